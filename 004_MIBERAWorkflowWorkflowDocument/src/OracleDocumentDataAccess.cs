@@ -1090,7 +1090,7 @@ namespace MIBERA.Workflow.WorkflowDocument
                     OracleParameter parameter2;
                     // Only drop-down and multi-value controls take the long-value split. Every
                     // other control type sends its whole value as one CLOB.
-                    if (nControlType != (int)ControlType.DropDown && nControlType != (int)ControlType.MultiValueSelector)
+                    if (nControlType != (int)ControlType.DropDownList && nControlType != (int)ControlType.CheckBoxList)
                     {
                         parameter2 = new OracleParameter();
                         parameter2.ParameterName = "P_CONTROL_VALUE";
@@ -1149,7 +1149,7 @@ namespace MIBERA.Workflow.WorkflowDocument
             // This step must run after the main insert, because the extension rows need the
             // P_DOC_CTRL_ID that the insert returns. The length test must match the one that chose
             // the "extend" marker above, or the marker would be stored with no pieces behind it.
-            if ((nControlType == (int)ControlType.DropDown || nControlType == (int)ControlType.MultiValueSelector) && sReturnValue.Length > 15000)
+            if ((nControlType == (int)ControlType.DropDownList || nControlType == (int)ControlType.CheckBoxList) && sReturnValue.Length > 15000)
             {
                 InsertDocumentControlsExtender(nDocumentID, sControlID, sControlValue, nControlType, Convert.ToInt32(sDocControlsID));
             }

@@ -283,9 +283,9 @@ namespace MIBERA.Workflow.WorkflowDocument
             _description = string.Empty;
             _title = string.Empty;
             _depositor = string.Empty;
-            _category = DocumentBase.Category.Normal;
-            // New documents start in draft until the database returns the stored status.
-            _status = DocumentBase.Status.InDraft;
+            _category = DocumentBase.Category.General;
+            // New documents start Open until the database returns the stored status.
+            _status = DocumentBase.Status.Open;
             _note = string.Empty;
             _workflowId = string.Empty;
             _workflowObjectId = -1;
@@ -293,7 +293,7 @@ namespace MIBERA.Workflow.WorkflowDocument
             // Both dates hold local time until a saved record overwrites them.
             _createdDate = DateTime.Now;
             _lastUpdatedDate = DateTime.Now;
-            _ReadStatus = DocumentBase.ReadStatus.Unread;
+            _ReadStatus = DocumentBase.ReadStatus.UnRead;
             _ActivityName = string.Empty;
             _AllowFormEdit = false;
             // A new document is marked as needing action by default.

@@ -1,5 +1,5 @@
 using Component.BLL;
-using Component.DAL;
+using Component.DAl;
 /// <summary>
 /// Summary description for DEPARTMENT_COLLECTION
 /// </summary>
@@ -19,7 +19,7 @@ namespace Component.BLL_COLLECTION
          /// </summary>
          public void DEPARTMENT()
         {
-            Component.DAL.Department_DAL t = new Component.DAL.Department_DAL();
+            Component.DAl.Department_DAL t = new Component.DAl.Department_DAL();
             FillList(t.Department());
         }
 

@@ -1,7 +1,6 @@
 using System;
 using Component.BLL;
 using Component.DAl;
-using Component.DAL;
 using Oracle.DataAccess.Client;
 using System.Web;
 

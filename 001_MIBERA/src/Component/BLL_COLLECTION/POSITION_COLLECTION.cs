@@ -1,5 +1,5 @@
 using Component.BLL;
-using Component.DAL;
+using Component.DAl;
 /// <summary>
 /// Summary description for POSITION_COLLECTION
 /// </summary>
@@ -19,7 +19,7 @@ namespace Component.BLL_COLLECTION
          /// </summary>
          public void POSITION()
         {
-            Component.DAL.Position_DAL t = new Component.DAL.Position_DAL();
+            Component.DAl.Position_DAL t = new Component.DAl.Position_DAL();
             FillList(t.Position());
         }
 

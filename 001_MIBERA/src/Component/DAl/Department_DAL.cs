@@ -1,7 +1,7 @@
 using Oracle.DataAccess.Client;
 using System.Data;
 using MIBERA.Workflow.Configuration;
-namespace Component.DAL
+namespace Component.DAl
 {
     public class Department_DAL
     {

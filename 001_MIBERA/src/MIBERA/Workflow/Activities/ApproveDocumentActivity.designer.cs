@@ -99,7 +99,7 @@ namespace MIBERA.Workflow.Activities
             this.Document.Status = MIBERA.Workflow.DocumentBase.Status.Approved;
             try
             {
-                if (MIBERA.Workflow.Configuration.DatabaseConfig.DataBaseType == MIBERA.Workflow.Configuration.DatabaseConfig.ProviderType.Microsoft)
+                if (MIBERA.Workflow.Configuration.DatabaseConfig.DataBaseType == MIBERA.Workflow.Configuration.DatabaseConfig.ProviderType.SQLServer)
                 {
                     //** Update the document with the Approved workflow status
                     MIBERA.Workflow.WorkflowDocument.SqlDocumentDataAccess.UpdateDocumentRecord(this.Document);

@@ -157,7 +157,7 @@ namespace MIBERA.Workflow.Activities
         {
             // The status is set before the try block, so it stays changed even when every
             // assignment below fails.
-            Document.Status = MIBERA.Workflow.DocumentBase.Status.And;
+            Document.Status = MIBERA.Workflow.DocumentBase.Status.Assigned;
             Document.ActivityName = this.QualifiedName.Trim();
 
             try
@@ -188,7 +188,7 @@ namespace MIBERA.Workflow.Activities
 
                     // On the Sql provider only the record and the workflow row are written; the
                     // transaction log and the e-mails below run only on the Oracle branch.
-                    if (DatabaseConfig.DataBaseType == DatabaseConfig.ProviderType.SqlProvider)
+                    if (DatabaseConfig.DataBaseType == DatabaseConfig.ProviderType.SQLServer)
                     {
                         SqlDocumentDataAccess.UpdateDocumentRecord(Document);
                         SqlDocumentDataAccess.InsertDocumentWorkflow(Document, this.WorkflowInstanceId, sEmp);

@@ -224,7 +224,7 @@ namespace MIBERA.Workflow.Activities
             // These changes are saved by UpdateDocumentRecord further down.
             docCurrentDocument.ActivityName = this.QualifiedName.Trim();
 
-            docCurrentDocument.Status = MIBERA.Workflow.DocumentBase.Status.InProgress;
+            docCurrentDocument.Status = MIBERA.Workflow.DocumentBase.Status.InWorkflow;
 
             string PerformerUserName = this.EmployeeUserName;
 

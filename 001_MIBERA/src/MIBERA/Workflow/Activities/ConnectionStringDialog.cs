@@ -136,7 +136,7 @@ namespace MIBERA.Workflow.Activities
             // is selected by default.
             dataSourceList = new List<DataSource>();
             dataSourceList.Add(new DataSource("Oracle Database (OracleClient)", DatabaseConfig.ProviderType.Oracle));
-            dataSourceList.Add(new DataSource("Microsoft SQL Server (SqlClient)", DatabaseConfig.ProviderType.SqlServer));
+            dataSourceList.Add(new DataSource("Microsoft SQL Server (SqlClient)", DatabaseConfig.ProviderType.SQLServer));
 
             ddlDataSourceType.Items.Clear();
             ddlDataSourceType.DisplayMember = "Name";
@@ -176,7 +176,7 @@ namespace MIBERA.Workflow.Activities
         {
             switch (dbType)
             {
-                case DatabaseConfig.ProviderType.SqlServer:
+                case DatabaseConfig.ProviderType.SQLServer:
                     gbConnectToDatabase.Visible = true;
 
                     txtServerName.Text = connectionStringsBuilders[dbType][SQL_SERVER_NAME_KEYWORD].ToString();
@@ -227,7 +227,7 @@ namespace MIBERA.Workflow.Activities
         private void createConnectionStringsBuilders()
         {
             connectionStringsBuilders.Add(DatabaseConfig.ProviderType.Oracle, new OracleConnectionStringBuilder("Data Source=local;User ID=user;Password=pass;Persist Security Info=True;"));
-            connectionStringsBuilders.Add(DatabaseConfig.ProviderType.SqlServer, new SQLServerConnectionStringBuilder("Server=local;User Id=user;Password=pass" ));
+            connectionStringsBuilders.Add(DatabaseConfig.ProviderType.SQLServer, new SQLServerConnectionStringBuilder("Server=local;User Id=user;Password=pass" ));
         }
 
         private void saveConnectionString()
@@ -269,7 +269,7 @@ namespace MIBERA.Workflow.Activities
 			if (!string.IsNullOrEmpty(serverName) &&
 				!string.IsNullOrEmpty(userName) &&
 				!string.IsNullOrEmpty(password) &&
-				SelectedDataSourceType == DatabaseConfig.ProviderType.SqlServer)
+				SelectedDataSourceType == DatabaseConfig.ProviderType.SQLServer)
 			{
                 DataTable table = null;
                 // On failure the list stays as it was; errors are swallowed in the helper.
@@ -293,7 +293,7 @@ namespace MIBERA.Workflow.Activities
             ddlDatabaseName.DataSource = null;
             ddlDatabaseName.Items.Clear();
             connectionStringsBuilders[DatabaseConfig.ProviderType.Oracle].ConnectionString = "Data Source=local;User ID=user;Password=pass;Persist Security Info=True";           
-            connectionStringsBuilders[DatabaseConfig.ProviderType.SqlServer].ConnectionString = "Server=local;User Id=user;Password=pass";
+            connectionStringsBuilders[DatabaseConfig.ProviderType.SQLServer].ConnectionString = "Server=local;User Id=user;Password=pass";
             txtServerName.Text = "local";
             txtUsername.Text = "user";
             txtPassword.Text = "pass";
@@ -340,7 +340,7 @@ namespace MIBERA.Workflow.Activities
             DatabaseConfig.ProviderType type = SelectedDataSourceType;
 
             // None is ignored since no builder exists for it.
-            if(type==DatabaseConfig.ProviderType.None)
+            if(type==default(DatabaseConfig.ProviderType))
                 return;
 
             applySettings(type);
@@ -356,11 +356,11 @@ namespace MIBERA.Workflow.Activities
             string keyWord = SQL_DATABASE_KEYWORD;
             string value = ddlDatabaseName.Text;
             if(!string.IsNullOrEmpty(value))
-                connectionStringsBuilders[DatabaseConfig.ProviderType.SqlServer][keyWord] = value;
+                connectionStringsBuilders[DatabaseConfig.ProviderType.SQLServer][keyWord] = value;
             else
-                connectionStringsBuilders[DatabaseConfig.ProviderType.SqlServer].Remove(keyWord);
+                connectionStringsBuilders[DatabaseConfig.ProviderType.SQLServer].Remove(keyWord);
 
-            ConnectionString = connectionStringsBuilders[DatabaseConfig.ProviderType.SqlServer].ConnectionString;
+            ConnectionString = connectionStringsBuilders[DatabaseConfig.ProviderType.SQLServer].ConnectionString;
         }
 
         /// <summary>
@@ -401,7 +401,7 @@ namespace MIBERA.Workflow.Activities
             DatabaseConfig.ProviderType provider = SelectedDataSourceType;
             switch (provider)
             {
-                case DatabaseConfig.ProviderType.SqlServer:
+                case DatabaseConfig.ProviderType.SQLServer:
                     keyWord = SQL_SERVER_NAME_KEYWORD;
                     break;
                 case DatabaseConfig.ProviderType.Oracle:
@@ -428,7 +428,7 @@ namespace MIBERA.Workflow.Activities
             DatabaseConfig.ProviderType provider = SelectedDataSourceType;
             switch (provider)
             {
-                case DatabaseConfig.ProviderType.SqlServer:
+                case DatabaseConfig.ProviderType.SQLServer:
                     keyWord = USER_NAME_KEYWORD;
                     break;
                 case DatabaseConfig.ProviderType.Oracle:
@@ -453,7 +453,7 @@ namespace MIBERA.Workflow.Activities
             DatabaseConfig.ProviderType provider = SelectedDataSourceType;
             switch (provider)
             {
-                case DatabaseConfig.ProviderType.SqlServer:
+                case DatabaseConfig.ProviderType.SQLServer:
                     keyWord = PASSWORD_KEYWORD;
                     break;
                 case DatabaseConfig.ProviderType.Oracle:

@@ -53,7 +53,7 @@ namespace MIBERA.Workflow.Activities
 
             try
             {
-                cxn = GetConnection(DatabaseConfig.ProviderType.SqlServer, connection);
+                cxn = GetConnection(DatabaseConfig.ProviderType.SQLServer, connection);
                 cxn.Open();
 
                 table = new DataTable();
@@ -89,7 +89,7 @@ namespace MIBERA.Workflow.Activities
             {
                 switch (dataProviderType)
                 {
-                    case DatabaseConfig.ProviderType.SqlServer:
+                    case DatabaseConfig.ProviderType.SQLServer:
                         cxn = new SQLServerConnection(connectionString);
                         break;
                     case DatabaseConfig.ProviderType.Oracle:

@@ -68,7 +68,7 @@ namespace MIBERA.Workflow.Activities
                     dataSourceConnection.Open();
                     // Parameters are derived from the server after the connection opens; this
                     // replaces any parameters on the command and needs an open connection.
-                    if (this.ConnectionString.DataSourceProvider == DatabaseConfig.ProviderType.Oracle10g)
+                    if (this.ConnectionString.DataSourceProvider == DatabaseConfig.ProviderType.Oracle)
                     {
                         OracleCommandBuilder.DeriveParameters(command as OracleCommand);
                     }
@@ -186,10 +186,10 @@ namespace MIBERA.Workflow.Activities
         {
             switch (this.ConnectionString.DataSourceProvider)
             {
-                case DatabaseConfig.ProviderType.Oracle10g:
+                case DatabaseConfig.ProviderType.Oracle:
                     return new OracleDataAdapter(command as OracleCommand);
 
-                case DatabaseConfig.ProviderType.SqlServer:
+                case DatabaseConfig.ProviderType.SQLServer:
                     return new SqlDataAdapter(command as SqlCommand);
             }
             // Unknown providers give a null adapter.
@@ -201,7 +201,7 @@ namespace MIBERA.Workflow.Activities
             {
                 switch (this.ConnectionString.DataSourceProvider)
                 {
-                    case DatabaseConfig.ProviderType.Oracle10g:
+                    case DatabaseConfig.ProviderType.Oracle:
                         if (ParamType == DbType.Date)
                         {
                             // Oracle DATE parameters get only the date part; a value that parses
@@ -233,7 +233,7 @@ namespace MIBERA.Workflow.Activities
                             oraParam.Size = 1000;
                             return oraParam;
                         }
-                    case DatabaseConfig.ProviderType.SqlServer:
+                    case DatabaseConfig.ProviderType.SQLServer:
                         // SQL Server parameters take the bound value as is, with no date
                         // conversion.
                         return new SqlParameter(param.ParameterName, param.Value);
@@ -279,9 +279,9 @@ namespace MIBERA.Workflow.Activities
             {
                 switch (connectionString.DataSourceProvider)
                 {
-                    case DatabaseConfig.ProviderType.Oracle10g:
+                    case DatabaseConfig.ProviderType.Oracle:
                         return new OracleConnection(this.ConnectionString.ConnectionStringText);
-                    case DatabaseConfig.ProviderType.SqlServer:
+                    case DatabaseConfig.ProviderType.SQLServer:
                         return new SqlConnection(this.ConnectionString.ConnectionStringText);
                 }
             }
@@ -296,11 +296,11 @@ namespace MIBERA.Workflow.Activities
             DbCommand command = null;
             switch (this.ConnectionString.DataSourceProvider)
             {
-                case DatabaseConfig.ProviderType.Oracle10g:
+                case DatabaseConfig.ProviderType.Oracle:
                     command = new OracleCommand(this.commandText);
                     command.CommandType = this.CommandType;
                     break;
-                case DatabaseConfig.ProviderType.SqlServer:
+                case DatabaseConfig.ProviderType.SQLServer:
                     command = new SqlCommand(this.commandText);
                     command.CommandType = this.CommandType;
                     break;

@@ -208,7 +208,7 @@ namespace MIBERA.Workflow.Activities
             IDocument document = docMember.GetValue(documentWorkflow, null) as IDocument ;
             document.ActivityName = this.QualifiedName.Trim();
             ActivityExecutionStatus aExecutionStatus = ActivityExecutionStatus.Executing;
-            document.Status = DocumentBase.Status.UnderProcess;
+            document.Status = DocumentBase.Status.InWorkflow;
             Component.DAl.DAL daler = new Component.DAl.DAL();
 
             string AssignedTo = UserName;
@@ -249,7 +249,7 @@ namespace MIBERA.Workflow.Activities
                 }
 
                
-                if (DatabaseConfig.DataBaseType == DatabaseConfig.ProviderType.SQLSERVER)
+                if (DatabaseConfig.DataBaseType == DatabaseConfig.ProviderType.SQLServer)
                 {
                     SqlDocumentDataAccess.UpdateDocumentRecord(document);
                     SqlDocumentDataAccess.InsertDocumentWorkflow(document, this.WorkflowInstanceId, AssignedTo);

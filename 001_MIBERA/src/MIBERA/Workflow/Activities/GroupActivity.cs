@@ -250,12 +250,12 @@ namespace MIBERA.Workflow.Activities
             {
                 // Each call reloads the groups and rebuilds both caches, keeping the untrimmed
                 // name in CoreGroups.
-                Component.BLL_COLLECTION.CORE_GROUP_COLLECTION obj = new Component.BLL_COLLECTION.CORE_GROUP_COLLECTION();
+                global::Component.BLL_COLLECTION.CORE_GROUP_COLLECTION obj = new global::Component.BLL_COLLECTION.CORE_GROUP_COLLECTION();
                 obj.GetCoreGruops();
                 List<string> lstGroups = new List<string>();
                 CoreGroups.Clear();
                 CoreGroupsIDs.Clear();
-                foreach (Component.BLL.Group objGroup in obj)
+                foreach (global::Component.BLL.Group objGroup in obj)
                 {
                     lstGroups.Add(objGroup.Name.Trim());
                     CoreGroups.Add(objGroup.Name);
@@ -294,13 +294,13 @@ namespace MIBERA.Workflow.Activities
 
             ActivityExecutionStatus aes = ActivityExecutionStatus.Executing;
 
-            doc.Status = DocumentBase.Status.Under_Process;
+            doc.Status = DocumentBase.Status.InWorkflow;
 
             try
             {
                 string t1 = GroupName;
 
-                Component.BLL_COLLECTION.CORE_GROUP_COLLECTION obj = new Component.BLL_COLLECTION.CORE_GROUP_COLLECTION();
+                global::Component.BLL_COLLECTION.CORE_GROUP_COLLECTION obj = new global::Component.BLL_COLLECTION.CORE_GROUP_COLLECTION();
                 DataTable dt = new DataTable();
 
                 if (WebsiteConfig.HRIntegrated)
@@ -317,7 +317,7 @@ namespace MIBERA.Workflow.Activities
 
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    if (DatabaseConfig.DataBaseType == DatabaseConfig.ProviderType.SqlProvider)
+                    if (DatabaseConfig.DataBaseType == DatabaseConfig.ProviderType.SQLServer)
                     {
                         SqlDocumentDataAccess.UpdateDocumentRecord(doc);
                         SqlDocumentDataAccess.InsertDocumentWorkflow(doc, WorkflowInstanceId, dt.Rows[i]["USERNAME"].ToString());

@@ -14,8 +14,7 @@ using MIBERA.Workflow.Configuration;
 using System.Diagnostics;
 using System.Reflection;
 using System.Data;
-using MIBERA.Workflow.Component.DAl;
-using MIBERA.Workflow.Component.MyMessageQueue;
+using Component.DAl;
 using MIBERA.Workflow.Activities.Workflow.Utility;
 using MIBERA.Workflow.WorkflowDocument;
 
@@ -134,7 +133,7 @@ namespace MIBERA.Workflow.Activities
                 string ApproverUserName = string.Empty;
                 // Only the Oracle path passes the step name, the zero and AllowEditOnForm to
                 // InsertDocumentWorkflow, and only it sends the action mail.
-                if (DatabaseConfig.DataBaseType == MIBERA.Workflow.Configuration.DatabaseConfig.ProviderType.SQL)
+                if (DatabaseConfig.DataBaseType == MIBERA.Workflow.Configuration.DatabaseConfig.ProviderType.SQLServer)
                 {
                     SqlDocumentDataAccess.UpdateDocumentRecord(document);
                     SqlDocumentDataAccess.InsertDocumentWorkflow(document, WorkflowInstanceId, sInitiatorMain);
@@ -152,7 +151,7 @@ namespace MIBERA.Workflow.Activities
                         // ApproverUserName is only set here, so on the SQL path it stays empty and
                         // the initiator copy below never goes out.
                         ApproverUserName = dtblEmployee.Rows[0]["UserName"].ToString();
-                        Notification.Send(sRecipientMail, sRecipientName,
+                        Workflow.Activities.Notification.Send(sRecipientMail, sRecipientName,
                            document, ApproverUserName, NotificationBodyTemplate.ActionOrNotifiedTemplate);
                         }
                 }
@@ -162,7 +161,7 @@ namespace MIBERA.Workflow.Activities
                 // into Faulting.
                 result = ActivityExecutionStatus.Closed;
                 
-                dalObject.AddTransaction(this.WorkflowInstanceId.ToString(), "", sInitiatorMain, MIBERA.Workflow.Component.DAl.DocumentStatus.Notified, "", "");
+                dalObject.AddTransaction(this.WorkflowInstanceId.ToString(), "", sInitiatorMain, Component.DAl.DocumentStatus.Notified, "", "");
                 
                  #endregion
 
@@ -173,7 +172,7 @@ namespace MIBERA.Workflow.Activities
                      if (MiberaMailMsg.InitiatorOnCC)
                      {
                          //Get Initiator Name and Email address
-                         dtblEmployee = dalObject.GetEmployeeInfo(Utility.EmployeeUtility.CheckEmployeeIsAbsent(document.Depositor));
+                         dtblEmployee = dalObject.GetEmployeeInfo(Workflow.Utility.EmployeeUtility.CheckEmployeeIsAbsent(document.Depositor));
                          if (dtblEmployee != null && dtblEmployee.Rows.Count > 0)
                          { 
                              //check this initiator is not belong to "Corporate Service Representatives" group
@@ -184,7 +183,7 @@ namespace MIBERA.Workflow.Activities
                                  string sRecipientMail = dtblEmployee.Rows[0]["Email"] == System.DBNull.Value ? string.Empty : dtblEmployee.Rows[0]["Email"].ToString();
                                  string sRecipientName = dtblEmployee.Rows[0]["Name"].ToString();
                                  ApproverUserName = dtblEmployee.Rows[0]["UserName"].ToString();
-                                 Notification.Send(sRecipientMail, sRecipientName,
+                                 Workflow.Activities.Notification.Send(sRecipientMail, sRecipientName,
                                          document, document.Depositor, NotificationBodyTemplate.InitiatorTemplate);
                              }
                          }

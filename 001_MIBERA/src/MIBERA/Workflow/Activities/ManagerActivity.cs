@@ -13,13 +13,13 @@ using System.Workflow.Activities;
 using System.Workflow.Activities.Rules;
 using MIBERA.Workflow.Activities.Properties;
 using System.Text;
-using MIBERA.Component.BLL;
+using Component.BLL;
 using MIBERA.Workflow.Activities.Workflow.Utility;
 using MIBERA.Workflow.Activities.Workflow.Activities;
-using MIBERA.Component.DAl;
+using Component.DAl;
 using MIBERA.Workflow.WorkflowDocument;
 using MIBERA.Workflow.Configuration;
-using MIBERA.Component.BLL_COLLECTION;
+using Component.BLL_COLLECTION;
 using System.Data;
 using MIBERA.Workflow.DocumentBase;
 using Oracle.DataAccess.Client;
@@ -261,7 +261,7 @@ namespace MIBERA.Workflow.Activities
 
                             List<string> lsManagers = new List<string>();
 
-                            foreach (User mng in emps_collection)
+                            foreach (Component.BLL.User mng in emps_collection)
                             {
                                 lsManagers.Add(mng.UserName);
                             }
@@ -306,7 +306,7 @@ namespace MIBERA.Workflow.Activities
                 // set document status
                 PropertyInfo ownerDocumentProperty = documentParent.GetType().GetProperty("Document");
                 IDocument document = ownerDocumentProperty.GetValue(documentParent, null) as IDocument;
-                document.Status = MIBERA.Workflow.DocumentBase.Status.Processing;
+                document.Status = MIBERA.Workflow.DocumentBase.Status.InWorkflow;
                 document.ActivityName = this.QualifiedName.Trim();
                 string sjaraUserName;
                 bool InAbsJara;
@@ -337,7 +337,7 @@ namespace MIBERA.Workflow.Activities
                     string sDepName = string.Empty;
                     // Only the Oracle branch passes QualifiedName and AllowEditOnForm, and only it
                     // sends the action e-mail and sets sDepName.
-                    if (DatabaseConfig.DataBaseType == DatabaseConfig.ProviderType.SQL)
+                    if (DatabaseConfig.DataBaseType == DatabaseConfig.ProviderType.SQLServer)
                     {
                         SqlDocumentDataAccess.UpdateDocumentRecord(document);
                         SqlDocumentDataAccess.InsertDocumentWorkflow(document, this.WorkflowInstanceId, sjaraUserName);
@@ -354,7 +354,7 @@ namespace MIBERA.Workflow.Activities
                             string sTo = dt.Rows[0]["Email"] == DBNull.Value ? string.Empty : dt.Rows[0]["Email"].ToString();
                             string sToShow = dt.Rows[0]["Name"].ToString();
                             sDepName = dt.Rows[0]["UserName"].ToString();
-                            Notification.Send(sTo, sToShow, document, sDepName, NotificationBodyTemplate.ActionOrNotifiedTemplate);
+                            Workflow.Activities.Notification.Send(sTo, sToShow, document, sDepName, NotificationBodyTemplate.ActionOrNotifiedTemplate);
                         }
                     }
                     // Closed is set before the transactions and mail below; an exception after
@@ -395,7 +395,7 @@ namespace MIBERA.Workflow.Activities
                                     string sToShow = dt.Rows[0]["Name"].ToString();
                                     sDepName = dt.Rows[0]["UserName"].ToString();
 
-                                    Notification.Send(sTo, sToShow, document, document.Depositor, NotificationBodyTemplate.InitiatorTemplate);
+                                    Workflow.Activities.Notification.Send(sTo, sToShow, document, document.Depositor, NotificationBodyTemplate.InitiatorTemplate);
                                 }
 
                             }

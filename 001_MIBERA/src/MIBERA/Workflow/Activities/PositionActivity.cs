@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Workflow.ComponentModel;
+using System.Workflow.ComponentModel.Compiler;
 using System.Workflow.ComponentModel.Serialization;
 using System.Workflow.Runtime;
 using System.Workflow.Activities;
@@ -191,7 +192,7 @@ namespace MIBERA.Workflow.Activities
             MIBERA.Workflow.DocumentBase.IDocument doc =  propertyInfo.GetValue(oParentActivity,null) as MIBERA.Workflow.DocumentBase.IDocument;
             ActivityExecutionStatus returnStatus = System.Workflow.ComponentModel.ActivityExecutionStatus.Executing;
 
-            doc.Status = MIBERA.Workflow.DocumentBase.Status.Inprogress;
+            doc.Status = MIBERA.Workflow.DocumentBase.Status.InWorkflow;
             doc.ActivityName = this.QualifiedName.Trim();
 
             try
@@ -249,7 +250,7 @@ namespace MIBERA.Workflow.Activities
                         string sPositionEmail = string.Empty;
                         // On SQL Server no e-mail is sent, so sPositionEmail stays empty and the
                         // initiator copy below is skipped as well.
-                        if (Configuration.DatabaseConfig.DataBaseType == Configuration.DatabaseConfig.ProviderType.SqlServer)
+                        if (Configuration.DatabaseConfig.DataBaseType == Configuration.DatabaseConfig.ProviderType.SQLServer)
                         {
                             MIBERA.Workflow.WorkflowDocument.SqlDocumentDataAccess.UpdateDocumentRecord(doc);
                             MIBERA.Workflow.WorkflowDocument.SqlDocumentDataAccess.InsertDocumentWorkflow(doc, WorkflowInstanceId, sEmployeeName);
@@ -269,7 +270,7 @@ namespace MIBERA.Workflow.Activities
                                 string sNotificationName = dtUserInfo.Rows[0]["Name"].ToString();
                                 sPositionEmail = dtUserInfo.Rows[0]["UserName"].ToString();
 
-                                Notification.Send(sNotificationMail, sNotificationName, doc, sPositionEmail, NotificationBodyTemplate.ActionOrNotifiedTemplate);
+                                Workflow.Activities.Notification.Send(sNotificationMail, sNotificationName, doc, sPositionEmail, NotificationBodyTemplate.ActionOrNotifiedTemplate);
 
                             }
                         }
@@ -293,7 +294,7 @@ namespace MIBERA.Workflow.Activities
                                         string sNotificationName = dtInitiatorInfo.Rows[0]["Name"].ToString();
                                         sPositionEmail = dtInitiatorInfo.Rows[0]["UserName"].ToString(); ;
 
-                                        Notification.Send(sNotificationMail, sNotificationName, doc, doc.Depositor, NotificationBodyTemplate.InitiatorTemplate);
+                                        Workflow.Activities.Notification.Send(sNotificationMail, sNotificationName, doc, doc.Depositor, NotificationBodyTemplate.InitiatorTemplate);
                                     }
                                 }
                             }

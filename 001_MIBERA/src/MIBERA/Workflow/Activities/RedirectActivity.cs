@@ -1,4 +1,5 @@
 using System.Workflow.ComponentModel;
+using System.Workflow.ComponentModel.Compiler;
 using System.Workflow.ComponentModel.Serialization;
 using System.Workflow.Runtime;
 using System.Workflow.Activities;

@@ -128,7 +128,7 @@ namespace MIBERA.Workflow.Activities
             try
             {
                 // Any provider other than Sql takes the Oracle path.
-                if (DatabaseConfig.DataBaseType == DatabaseConfig.ProviderType.Sql)
+                if (DatabaseConfig.DataBaseType == DatabaseConfig.ProviderType.SQLServer)
                 {
                     SqlDocumentDataAccess.UpdateDocumentRecord((this.Document));
                     // The document record is updated first and the workflow history row is

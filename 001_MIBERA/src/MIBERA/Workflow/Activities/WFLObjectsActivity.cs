@@ -10,7 +10,7 @@ using System.Workflow.ComponentModel.Compiler;
 using System.Security.Permissions;
 using System.Workflow.Runtime;
 using System.Collections;
-using System.Workflow.ComponentModel.Design.Serialization;
+using System.ComponentModel.Design.Serialization;
 using System.Data;
 using Component.DAl;
 using System.Data.Common;

@@ -10,7 +10,7 @@ using System.Workflow.ComponentModel;
 using System.Workflow.ComponentModel.Compiler;
 using System.Workflow.ComponentModel.Design;
 using System.Windows.Forms;
-using MIBERA.Workflow.Activities.WebServiceActivityUtility;
+using WebServiceActivityUtility;
 using MIBERA.Workflow.Configuration;
 
 namespace MIBERA.Workflow.Activities

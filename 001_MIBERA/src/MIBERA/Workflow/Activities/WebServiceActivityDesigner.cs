@@ -15,7 +15,7 @@ using System.Workflow.Runtime.Hosting;
 using System.Windows.Forms.Design;
 using System.Workflow.ComponentModel.Compiler;
 using System.Drawing.Drawing2D;
-using MIBERA.Workflow.Activities.WebServiceActivityUtility;
+using WebServiceActivityUtility;
 
 namespace MIBERA.Workflow.Activities
 {

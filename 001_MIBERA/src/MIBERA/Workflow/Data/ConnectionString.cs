@@ -25,14 +25,14 @@ namespace MIBERA.Workflow.Data
         /// </summary>
         int nDataSource = 1;
 
-        DatabaseConfig.ProviderType dataSource = DatabaseConfig.ProviderType.MIBERANormal;
+        DatabaseConfig.ProviderType dataSource = DatabaseConfig.ProviderType.Oracle;
 
         public ConnectionString()
         { }
 
         public ConnectionString(string name, string connectionString)
         {
-            setValues(name, connectionString, DatabaseConfig.ProviderType.MIBERANormal);
+            setValues(name, connectionString, DatabaseConfig.ProviderType.Oracle);
         }
 
         public ConnectionString(string name, string connectionString, DatabaseConfig.ProviderType dataSourceProvider)

@@ -25,7 +25,7 @@ namespace MIBERA.Workflow.Data
                     // is passed to the helper.
                     OracleDatabaseHelper.GetTextParameters(command as Oracle.DataAccess.Client.OracleCommand);
                     break;
-                case DatabaseConfig.ProviderType.SqlServer:
+                case DatabaseConfig.ProviderType.SQLServer:
                     SqlDatabaseHelper.GetTextParameters(command as System.Data.SqlClient.SqlCommand);
                     break;
             }
@@ -38,7 +38,7 @@ namespace MIBERA.Workflow.Data
                 case DatabaseConfig.ProviderType.Oracle:
                     OracleDatabaseHelper.GetSprocParameters(command as Oracle.DataAccess.Client.OracleCommand, connectionString.ConnectionStringText);
                     break;
-                case DatabaseConfig.ProviderType.SqlServer:
+                case DatabaseConfig.ProviderType.SQLServer:
                     SqlDatabaseHelper.GetSprocParameters(command as System.Data.SqlClient.SqlCommand, connectionString.ConnectionStringText);
                     break;
             }
@@ -54,7 +54,7 @@ namespace MIBERA.Workflow.Data
                 case DatabaseConfig.ProviderType.Oracle:
                     return OracleDatabaseHelper.GetSprocs(connectionString.ConnectionStringText);
 
-                case DatabaseConfig.ProviderType.SqlServer:
+                case DatabaseConfig.ProviderType.SQLServer:
                     return SqlDatabaseHelper.GetSprocs(connectionString.ConnectionStringText);
                 default:
                     return null;
@@ -68,7 +68,7 @@ namespace MIBERA.Workflow.Data
                 case DatabaseConfig.ProviderType.Oracle:
                     return OracleDatabaseHelper.GetTables(connectionString.ConnectionStringText);
 
-                case DatabaseConfig.ProviderType.SqlServer:
+                case DatabaseConfig.ProviderType.SQLServer:
                     return SqlDatabaseHelper.GetTables(connectionString.ConnectionStringText);
                 default:
                     return null;
@@ -83,8 +83,8 @@ namespace MIBERA.Workflow.Data
             switch (providerType)
             {
                 case DatabaseConfig.ProviderType.Oracle:
-                    return OracleDatabaseHelper.GetType(dbType);
-                case DatabaseConfig.ProviderType.SqlServer:
+                    return OracleDatabaseHelper.GetType(new Oracle.DataAccess.Client.OracleParameter { DbType = dbType }.OracleDbType);
+                case DatabaseConfig.ProviderType.SQLServer:
                     return SqlDatabaseHelper.GetType(dbType);
                 default:
                     return null;

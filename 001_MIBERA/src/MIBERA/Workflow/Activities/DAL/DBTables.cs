@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Oracle.DataAccess.Client;
 using System.Data;
 using MIBERA.Workflow.Configuration;
-namespace MIBERA.Workflow.Activities.DAL
+namespace MIBERA.Workflow.Activities
 {
     /// <summary>
     /// Opens a new Oracle connection per call and keeps the connection, command and reader in
