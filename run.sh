@@ -8,9 +8,9 @@ cd "$(dirname "$0")"
 ROOT="$(pwd)"
 export MONO_IOMAP=all
 PGBIN=/usr/lib/postgresql/15/bin
-PGDATA=/tmp/mibera-pg
 # The database port is the one the settings file's WorkflowDB connection string names.
 PGPORT=$(sed -n 's/.*Data Source=[^:]*:\([0-9]*\)\/.*/\1/p' config/MiberaWorkflow.config | head -1)
+PGDATA=/tmp/mibera-pg-$PGPORT
 
 install() {
   local need=()

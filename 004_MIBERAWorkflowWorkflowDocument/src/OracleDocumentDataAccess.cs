@@ -37,9 +37,9 @@ namespace MIBERA.Workflow.WorkflowDocument
         public static OracleDocumentWorkflowItem MakeDocumentWorkflow(DataRow row)
         {
             Document _Document = new Document();
-            GetDocumentByID(int.Parse(row["document_id"].ToString()));
+            Document docDetail = GetDocumentByID(int.Parse(row["document_id"].ToString()));
 
-            return new OracleDocumentWorkflowItem(_Document)
+            return new OracleDocumentWorkflowItem(docDetail ?? _Document)
             {
                 Status = (Status)Enum.Parse(typeof(Status), row["document_status"].ToString()),
                 WorkflowID = new Guid(row["document_workflow_id"].ToString()),

@@ -301,7 +301,7 @@ namespace MIBERA.Workflow.Activities
 
                     objDataAccess.AddTransaction(this.WorkflowInstanceId.ToString(), "", PerformerUserName, Component.DAl.DocumentStatus.Absent, "", "");
                     bool bIsListen = false, bIsAssign = false;
-                    Activities.Workflow.Activities.ActivitiesHelper.GetUserAction(out bIsListen, out bIsAssign, WorkflowInstanceId.ToString(), QualifiedName.Trim());
+                    OracleDocumentDataAccess.GetUserAction(out bIsListen, out bIsAssign, WorkflowInstanceId.ToString(), QualifiedName.Trim());
                     // Packed in the order RunAutoApproval reads: instance ID, qualified name,
                     // performer, document ID.
                     object objWorkflowInfo = new object[] { this.WorkflowInstanceId, this.QualifiedName, PerformerUserName, docCurrentDocument.ID };
@@ -352,7 +352,7 @@ namespace MIBERA.Workflow.Activities
                     if (!(Configuration.WebsiteConfig.ActivateAutoApprove && objDataAccess.bIsEmployeeAbsent(System.DateTime.Now, PerformerUserName)))
                     {
                         bool bIsListen = false, bIsAssign = false;
-                        Activities.Workflow.Activities.ActivitiesHelper.GetUserAction(out bIsListen, out bIsAssign, WorkflowInstanceId.ToString(), QualifiedName.Trim());
+                        OracleDocumentDataAccess.GetUserAction(out bIsListen, out bIsAssign, WorkflowInstanceId.ToString(), QualifiedName.Trim());
 
                         objDataAccess.InsertDelayQueue(WorkflowInstanceId.ToString(), QualifiedName,
                             minutesDelay, PerformerUserName, docCurrentDocument.ID);

@@ -66,9 +66,14 @@ namespace MIBERA.Workflow.Activities
                     dataSourceConnection = CreateConnection(this.ConnectionString);
                     command.Connection = dataSourceConnection;
                     dataSourceConnection.Open();
-                    // Parameters are derived from the server after the connection opens; this
-                    // replaces any parameters on the command and needs an open connection.
-                    if (this.ConnectionString.DataSourceProvider == DatabaseConfig.ProviderType.Oracle)
+                    // A text command takes its parameters from its text, as the designer does; a
+                    // stored procedure's are derived from the server, which replaces any
+                    // parameters on the command and needs an open connection.
+                    if (command.CommandType == CommandType.Text)
+                    {
+                        DatabaseHelper.GetTextParameters(command, this.ConnectionString.DataSourceProvider);
+                    }
+                    else if (this.ConnectionString.DataSourceProvider == DatabaseConfig.ProviderType.Oracle)
                     {
                         OracleCommandBuilder.DeriveParameters(command as OracleCommand);
                     }

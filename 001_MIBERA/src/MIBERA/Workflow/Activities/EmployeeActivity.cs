@@ -295,7 +295,7 @@ namespace MIBERA.Workflow.Activities
                     daler.AddTransaction(WorkflowInstanceId.ToString(), "", AssignedTo, Component.DAl.DocumentStatus.Absent, "", "");
                     bool bAllowReassigning;
                     bool bAutoAccept;
-                    Workflow.Activities.ActivitiesHelper.GetUserAction(out bAllowReassigning, out bAutoAccept, WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
+                    OracleDocumentDataAccess.GetUserAction(out bAllowReassigning, out bAutoAccept, WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
 
                    // Order must match RunAutoApproval: instance ID, activity name, assignee,
                    // document ID.
@@ -354,7 +354,7 @@ namespace MIBERA.Workflow.Activities
                     {
                     bool bAllowReassigning;
                     bool bAutoAccept;
-                    Workflow.Activities.ActivitiesHelper.GetUserAction(out bAllowReassigning, out bAutoAccept, WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
+                    OracleDocumentDataAccess.GetUserAction(out bAllowReassigning, out bAutoAccept, WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
 
                     daler.InsertDelayQueue(WorkflowInstanceId.ToString(), this.QualifiedName, delay, AssignedTo, document.ID);
                 }

@@ -385,7 +385,7 @@ namespace MIBERA.Workflow.Activities
                     bool isCallback = false;
                     bool isDelayDone = false;
 
-                    ActivitiesHelper.GetUserAction(out isCallback, out isDelayDone, WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
+                    OracleDocumentDataAccess.GetUserAction(out isCallback, out isDelayDone, WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
 
                     bool SaveDelayQueue = false;
 

@@ -330,9 +330,9 @@ namespace MIBERA.Workflow.Activities
                     bool isResignedManager = WebsiteConfig.HRIntegrated ? dal.bIsEmployeeResigned(ManagerUserName) : false;
                     if (isResignedManager)
                     {//schedule to remind Admin about resigned manager
-                        dal.GetResignedReplacement(ManagerUserName, document.ID);
+                        sjaraUserName = dal.GetResignedReplacement(ManagerUserName, document.ID);
                         err = new ErrorLogHandler();
-                        err.nInsertErrorToDB(" Employee : " + sjaraUserName + " is Resigned ", Name, this.WorkflowInstanceId.ToString());
+                        err.nInsertErrorToDB(" Employee : " + ManagerUserName + " is Resigned ", Name, this.WorkflowInstanceId.ToString());
                     }
                     string sDepName = string.Empty;
                     // Only the Oracle branch passes QualifiedName and AllowEditOnForm, and only it
@@ -367,7 +367,7 @@ namespace MIBERA.Workflow.Activities
                         dal.AddTransaction(this.WorkflowInstanceId.ToString(), "", sjaraUserName, DocumentStatus.Absent, "", "");
 
                         bool bShowSign, bShowComment;
-                        ActivitiesHelper.GetUserAction(out bShowSign, out bShowComment, this.WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
+                        OracleDocumentDataAccess.GetUserAction(out bShowSign, out bShowComment, this.WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
 
                         object[] o = new object[] { this.WorkflowInstanceId, this.QualifiedName, sjaraUserName, document.ID };
                         RunAutoApproval(o);
@@ -413,7 +413,7 @@ namespace MIBERA.Workflow.Activities
                         {
 
                             bool bShowSign, bShowComment;
-                            ActivitiesHelper.GetUserAction(out bShowSign, out bShowComment, this.WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
+                            OracleDocumentDataAccess.GetUserAction(out bShowSign, out bShowComment, this.WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
                             dal.InsertDelayQueue(this.WorkflowInstanceId.ToString(), this.QualifiedName, dDelay, sjaraUserName, document.ID);
                         }
                     }

@@ -216,18 +216,18 @@ namespace MIBERA.Workflow.Activities
                         throw new Exception("Position has no employees linked with " + sPositionInfo[1]);
                     foreach (Component.BLL.User emp in emps)
                     {
-                        sEmployeeName = emp.Name.Trim();
+                        sEmployeeName = emp.UserName.Trim();
                        bool bEmpStatus;
                         // The resignation check runs only when HR integration is on; otherwise
                         // every employee counts as active.
-                        bEmpStatus = (MIBERA.Workflow.Configuration.WebsiteConfig.HRIntegrated)? dbHR.bIsEmployeeResigned(emp.Name.Trim()):false;
+                        bEmpStatus = (MIBERA.Workflow.Configuration.WebsiteConfig.HRIntegrated)? dbHR.bIsEmployeeResigned(emp.UserName.Trim()):false;
                         if (bEmpStatus)
                         {
                             ErrorLogHandler logHanlder = new ErrorLogHandler();
-                            logHanlder.nInsertErrorToDB(" Employee : " + emp.Name.Trim() + " is Resigned ", this.Name, this.WorkflowInstanceId.ToString());
+                            logHanlder.nInsertErrorToDB(" Employee : " + emp.UserName.Trim() + " is Resigned ", this.Name, this.WorkflowInstanceId.ToString());
                             // A resigned employee is replaced outright and the absence check is
                             // skipped for the replacement.
-                            sEmployeeName = dbHR.GetResignedReplacement(emp.Name.Trim(), doc.ID);
+                            sEmployeeName = dbHR.GetResignedReplacement(emp.UserName.Trim(), doc.ID);
                         }
                         else if (dbHR.bIsEmployeeAbsent(DateTime.Now, sEmployeeName))
                         {
@@ -237,13 +237,13 @@ namespace MIBERA.Workflow.Activities
                             // document goes to the original employee.
                             if (string.IsNullOrEmpty(sEmployeeName))
                             {
-                                sEmployeeName = emp.Name.Trim();
+                                sEmployeeName = emp.UserName.Trim();
                             }
                             else
                             {
                                 if (dbHR.bIsEmployeeAbsent(DateTime.Now, sEmployeeName))
                                 {
-                                    sEmployeeName = emp.Name.Trim();
+                                    sEmployeeName = emp.UserName.Trim();
                                 }
                             }
                         }                  
@@ -315,7 +315,7 @@ namespace MIBERA.Workflow.Activities
 
                     bool bAutomatic, bAlert1;
 
-                    ActivitiesHelper.GetUserAction(out bAutomatic, out bAlert1, WorkflowInstanceId.ToString(), QualifiedName.Trim());
+                    OracleDocumentDataAccess.GetUserAction(out bAutomatic, out bAlert1, WorkflowInstanceId.ToString(), QualifiedName.Trim());
                     bool bRedirect = false;
 
                     // The delay is queued per activity with the full position string and the

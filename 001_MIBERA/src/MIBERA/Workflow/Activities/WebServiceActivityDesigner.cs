@@ -85,14 +85,14 @@ namespace MIBERA.Workflow.Activities
         #endregion
 
         /// <summary>
-        /// Changing WebMethods refreshes the type descriptor so the parameter properties are
+        /// Changing WebMethods or URL refreshes the type descriptor so the parameter properties are
         /// rebuilt for the new method.
         /// </summary>
         protected override void OnActivityChanged(System.Workflow.ComponentModel.Design.ActivityChangedEventArgs e)
         {
             base.OnActivityChanged(e);
             if (e.Member != null)
-                if (((e.Member.Name == "WebMethods") || (e.Member.Name == "WebMethods")))
+                if (((e.Member.Name == "WebMethods") || (e.Member.Name == "URL")))
                     TypeDescriptor.Refresh(e.Activity);
         }
     }
