@@ -233,7 +233,9 @@ namespace OracleStub
                 if (BindByName) sql.Append(Quote(p.ParameterName.Trim().TrimStart(':').ToLowerInvariant())).Append(" => ");
                 sql.Append("@p").Append(n);
                 bool sendsValue = p.Direction == ParameterDirection.Input || p.Direction == ParameterDirection.InputOutput;
-                call.Parameters.Add(new NpgsqlParameter("p" + n, NpgsqlDbType.Unknown) { Value = sendsValue ? p.ToPg() : DBNull.Value });
+                // Cursors go typed as refcursor (which also tells overloads apart), every other value untyped.
+                var type = p.Kind == ValueKind.Cursor ? NpgsqlDbType.Refcursor : NpgsqlDbType.Unknown;
+                call.Parameters.Add(new NpgsqlParameter("p" + n, type) { Value = sendsValue ? p.ToPg() : DBNull.Value });
                 if (p.IsOut) outs.Add(p);
                 n++;
             }
