@@ -615,7 +615,7 @@ BEGIN
    WHERE document_workflow_id = p_workflow_id AND group_id IS NOT NULL AND wfl_is_pending(document_status, NULL);
 END $$;
 
--- #52: the initiator may terminate the instance while it is still running
+-- #52: the initiator may terminate the instance while it still has pending tasks
 CREATE OR REPLACE PROCEDURE workflow_document_pkg.process_is_terminable(p_document_approval_user varchar,
     p_document_workflow_id varchar, INOUT p_is_terminable integer DEFAULT NULL)
 LANGUAGE plpgsql AS $$
@@ -624,7 +624,9 @@ BEGIN
     FROM wfl_documents d
    WHERE d.document_workflow_id = p_document_workflow_id
      AND upper(d.document_depositor) = upper(p_document_approval_user)
-     AND d.document_status NOT IN ('Approved', 'Rejected', 'Archived', 'Deleted', 'Terminated');
+     AND EXISTS (SELECT 1 FROM wfl_document_tasks t WHERE t.document_id = d.document_id
+                    AND t.document_workflow_id = p_document_workflow_id
+                    AND wfl_is_pending(t.document_status, d.document_status));
 END $$;
 
 -- #53
@@ -640,11 +642,10 @@ CREATE OR REPLACE PROCEDURE workflow_document_pkg.sp_insert_document_elements(p_
 LANGUAGE plpgsql AS $$
 BEGIN
   INSERT INTO wfl_document_controls (document_id, control_id, control_value, control_type)
-  SELECT (xpath('DOCUMENT_ID/text()', c))[1]::text::integer,
-         (xpath('CONTROL_ID/text()', c))[1]::text,
-         nullif(array_to_string(xpath('CONTROL_VALUE/text()', c)::text[], ''), ''),
-         (xpath('CONTROL_TYPE/text()', c))[1]::text::integer
-    FROM unnest(xpath('/*/*', xmlparse(document p_xml_content))) AS c;
+  SELECT x.document_id, x.control_id, nullif(x.control_value, ''), x.control_type
+    FROM XMLTABLE('/*/*' PASSING xmlparse(document p_xml_content)
+                  COLUMNS document_id integer PATH 'DOCUMENT_ID', control_id varchar PATH 'CONTROL_ID',
+                          control_value text PATH 'CONTROL_VALUE', control_type integer PATH 'CONTROL_TYPE') AS x;
 END $$;
 
 -- #54 (one control): returns the new row id
@@ -689,12 +690,15 @@ BEGIN
      ORDER BY c.doc_ctrl_id;
 END $$;
 
--- documents the user may see: initiated by the user or with a task row of the user
-CREATE FUNCTION wfl_user_sees_document(p_document_id integer, p_depositor varchar, p_username varchar) RETURNS boolean
+-- documents the user may see: initiated by the user, or with a task row or a transaction of the user
+CREATE FUNCTION wfl_user_sees_document(p_document_id integer, p_depositor varchar, p_workflow_id varchar,
+                                       p_username varchar) RETURNS boolean
 LANGUAGE sql STABLE AS $$
   SELECT nullif(p_username, '') IS NULL OR upper(p_depositor) = upper(p_username)
       OR EXISTS (SELECT 1 FROM wfl_document_tasks t WHERE t.document_id = p_document_id
                     AND upper(t.document_approval_user) = upper(p_username))
+      OR EXISTS (SELECT 1 FROM wfl_transactions tr WHERE tr.wfl_instance_id = p_workflow_id
+                    AND upper(tr.user_name) = upper(p_username))
 $$;
 
 -- a control value of a document, extended values whole
@@ -721,7 +725,7 @@ BEGIN
       LEFT JOIN wfl_forms f ON upper(f.form_name) = upper(d.document_title)
      WHERE (nullif(p_form, '') IS NULL OR upper(d.document_title) = upper(p_form) OR f.form_code::text = p_form)
        AND d.document_status <> 'Deleted'
-       AND wfl_user_sees_document(d.document_id, d.document_depositor, p_username)
+       AND wfl_user_sees_document(d.document_id, d.document_depositor, d.document_workflow_id, p_username)
        AND NOT EXISTS (
          SELECT 1 FROM unnest(string_to_array(coalesce(p_search_criteria, ''), ';')) AS k(crit)
           WHERE trim(k.crit) <> ''
@@ -754,7 +758,7 @@ BEGIN
             OR EXISTS (SELECT 1 FROM unnest(string_to_array(p_sub_menu_forms, ',')) AS s(frm)
                         WHERE upper(trim(s.frm)) = upper(d.document_title) OR trim(s.frm) = f.form_code::text))
        AND d.document_status <> 'Deleted'
-       AND wfl_user_sees_document(d.document_id, d.document_depositor, p_username)
+       AND wfl_user_sees_document(d.document_id, d.document_depositor, d.document_workflow_id, p_username)
        AND NOT EXISTS (
          SELECT 1 FROM regexp_split_to_table(coalesce(p_search_criteria, ''), '[\s,]+') AS k(word)
           WHERE k.word <> ''
@@ -859,12 +863,13 @@ END $$;
 
 -- #67
 CREATE OR REPLACE PROCEDURE workflow_document_pkg.insert_delay_queue(p_wfl_instance_id varchar, p_activity_name varchar,
-    p_delay_duration_minutes integer, p_username varchar DEFAULT NULL, p_document_id integer DEFAULT NULL)
+    p_delay_duration_minutes numeric, p_username varchar DEFAULT NULL, p_document_id integer DEFAULT NULL)
 LANGUAGE plpgsql AS $$
 BEGIN
+  -- the caller binds a double to an Int32 parameter: whole minutes are kept
   INSERT INTO wfl_delay_queue (wfl_instance_id, activity_name, delay_duration_minutes, username, document_id, due_date)
-  VALUES (p_wfl_instance_id, p_activity_name, p_delay_duration_minutes, p_username, p_document_id,
-          now() + make_interval(mins => coalesce(p_delay_duration_minutes, 0)));
+  VALUES (p_wfl_instance_id, p_activity_name, round(p_delay_duration_minutes)::integer, p_username, p_document_id,
+          now() + make_interval(mins => coalesce(round(p_delay_duration_minutes)::integer, 0)));
 END $$;
 
 -- ===================================================================== WORKFLOW_DOCUMENT_PKG_CORE (#43, #44, #59, #64)
