@@ -1,44 +1,32 @@
 using System;
-using System.Collections.Specialized;
 using System.Configuration;
 using System.IO;
-using System.Reflection;
 using System.Xml;
 
 namespace MIBERA.Tests
 {
     /// <summary>
-    /// Points the app setting MiberaWorkflowConfiguration at an edited copy of config/ for the
-    /// length of a using block, so a test can read another value or let a setter write.
+    /// Edits the test run's copy of the settings file (the one the app setting
+    /// MiberaWorkflowConfiguration names, copied from config/ into the output folder) for the
+    /// length of a using block, and puts the original text back afterwards.
     /// </summary>
     sealed class SettingsCopy : IDisposable
     {
-        const string Key = "MiberaWorkflowConfiguration";
+        public readonly string Path = ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"];
         readonly string original;
-        public readonly string Path;
 
         public SettingsCopy(Action<XmlDocument> edit)
         {
-            original = ConfigurationManager.AppSettings[Key];
+            original = File.ReadAllText(Path);
             XmlDocument doc = new XmlDocument();
-            doc.Load(original);
+            doc.Load(Path);
             edit(doc);
-            Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".config");
             doc.Save(Path);
-            Set(Path);
-        }
-
-        static void Set(string value)
-        {
-            NameValueCollection settings = ConfigurationManager.AppSettings;
-            typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settings, false);
-            settings[Key] = value;
         }
 
         public void Dispose()
         {
-            Set(original);
-            File.Delete(Path);
+            File.WriteAllText(Path, original);
         }
     }
 }
