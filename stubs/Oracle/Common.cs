@@ -30,7 +30,7 @@ namespace OracleStub
         }
 
         /// <summary>Translates Data Source (host[:port][/database]), User ID and Password; other keys are Oracle's own and dropped.</summary>
-        internal static string ToNpgsql(string oracle)
+        public static string ToNpgsql(string oracle)
         {
             var src = new DbConnectionStringBuilder { ConnectionString = oracle };
             var pg = new NpgsqlConnectionStringBuilder();
