@@ -141,6 +141,7 @@ namespace System.Workflow.ComponentModel
         /// <summary>True while the object is being designed; false once a runtime runs it.</summary>
         protected internal bool DesignMode { get { return designMode; } }
 
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ISite Site { get; set; }
         public event EventHandler Disposed;
         public void Dispose()
@@ -156,11 +157,10 @@ namespace System.Workflow.ComponentModel
         Faulting = 5
     }
 
-    /// <summary>Handed to Activity.Execute by the runtime; names the activity being run.</summary>
+    /// <summary>Handed to Activity.Execute by the runtime.</summary>
     public sealed class ActivityExecutionContext
     {
-        internal ActivityExecutionContext(Activity activity) { Activity = activity; }
-        internal Activity Activity { get; private set; }
+        internal ActivityExecutionContext() { }
     }
 
     public class Activity : DependencyObject
@@ -171,10 +171,13 @@ namespace System.Workflow.ComponentModel
         public Activity() { }
 
         public string Name { get; set; }
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public CompositeActivity Parent { get; internal set; }
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public string QualifiedName { get { return Name; } }
 
         /// <summary>The instance id of the workflow (the root activity) this activity runs in.</summary>
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public Guid WorkflowInstanceId
         {
             get
@@ -237,6 +240,7 @@ namespace System.Workflow.ComponentModel
 
         public CompositeActivity() { activities = new ActivityCollection(this); }
 
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ActivityCollection Activities { get { return activities; } }
 
         protected bool CanModifyActivities { get; set; }

@@ -75,6 +75,7 @@ namespace System.Workflow.ComponentModel.Design
     {
         private Activity activity;
         private Size size;
+        internal IServiceProvider host;
 
         public Activity Activity { get { return activity; } }
         public virtual Point Location { get; set; }
@@ -103,6 +104,18 @@ namespace System.Workflow.ComponentModel.Design
         protected virtual void OnActivityChanged(ActivityChangedEventArgs e)
         {
         }
+
+        /// <summary>A service of the host this designer was created by (e.g. IExtendedUIService), or null.</summary>
+        protected object GetService(Type serviceType)
+        {
+            return host == null ? null : host.GetService(serviceType);
+        }
+
+        internal void DoInitialize(Activity activity) { Initialize(activity); }
+        internal Size DoLayoutSize(ActivityDesignerLayoutEventArgs e) { return OnLayoutSize(e); }
+        internal void DoPaint(ActivityDesignerPaintEventArgs e) { OnPaint(e); }
+        internal void DoPreFilterProperties(IDictionary properties) { PreFilterProperties(properties); }
+        internal void DoActivityChanged(ActivityChangedEventArgs e) { OnActivityChanged(e); }
 
         IComponent IDesigner.Component { get { return activity; } }
         DesignerVerbCollection IDesigner.Verbs { get { return new DesignerVerbCollection(); } }

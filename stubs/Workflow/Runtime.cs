@@ -157,7 +157,7 @@ namespace System.Workflow.Runtime
             }
             else if (activity.status == null)
             {
-                ActivityExecutionStatus status = activity.Execute(new ActivityExecutionContext(activity));
+                ActivityExecutionStatus status = activity.Execute(new ActivityExecutionContext());
                 if (status == ActivityExecutionStatus.Faulting)
                     throw new InvalidOperationException("Activity '" + activity.QualifiedName + "' returned Faulting.");
                 activity.status = status;

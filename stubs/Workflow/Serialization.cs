@@ -56,12 +56,17 @@ namespace System.Workflow.ComponentModel.Serialization
             {
                 DesignerSerializerAttribute dsa = attribute as DesignerSerializerAttribute;
                 if (dsa == null) continue;
-                Type baseType = Type.GetType(dsa.SerializerBaseTypeName);
-                if (baseType != serializerType) continue;
+                if (!NamesType(dsa.SerializerBaseTypeName, serializerType)) continue;
                 Type type = Type.GetType(dsa.SerializerTypeName);
                 if (type != null) return Activator.CreateInstance(type);
             }
             return null;
+        }
+
+        // Whether typeName (full or assembly-qualified) names type.
+        internal static bool NamesType(string typeName, Type type)
+        {
+            return typeName == type.FullName || typeName.StartsWith(type.FullName + ",", StringComparison.Ordinal);
         }
 
         public ContextStack Context { get { return manager.Context; } }
