@@ -56,7 +56,8 @@ case "$1" in
     install; build; start_db examples/WorkflowHost/sample.sql
     trap stop_db EXIT
     mkdir -p var
-    xvfb-run -a mono examples/WorkflowHost/bin/Debug/net48/WorkflowHost.exe
+    cd examples/WorkflowHost/bin/Debug/net48
+    xvfb-run -a mono WorkflowHost.exe
     ;;
   *) echo "usage: $0 test|example"; exit 2 ;;
 esac

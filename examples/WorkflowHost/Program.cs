@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Workflow.Activities;
+using System.Workflow.Runtime;
+using MIBERA.Workflow.DocumentBase;
+using MIBERA.Workflow.WorkflowDocument;
+
+namespace MIBERA
+{
+    /// <summary>
+    /// The start: does the host's part that the web site and its WF3 runtime play in production.
+    /// It creates a document record, runs MyWorkflow on it, raises the approval as the task page
+    /// would, and prints what the project's own data access reads back.
+    /// </summary>
+    static class Program
+    {
+        static int Main()
+        {
+            Document document = new Document { Title = "Purchase request", Description = "A new laptop", Depositor = "JSMITH", Note = "Urgent" };
+            OracleDocumentDataAccess.CreateDocumentRecord(document);
+            OracleDocumentDataAccess.InsertDocumentControls(document.ID, "Purpose", "New laptop for the purchasing team", (int)ControlType.TextBox);
+            Console.WriteLine("Created document " + document.ID + " (" + document.Status + ")");
+
+            WorkflowRuntime runtime = new WorkflowRuntime();
+            ExternalDataExchangeService exchange = new ExternalDataExchangeService();
+            runtime.AddService(exchange);
+            DocumentService documentService = new DocumentService();
+            exchange.AddService(documentService);
+            Exception failure = null;
+            runtime.WorkflowCompleted += (s, e) => Console.WriteLine("Workflow " + e.WorkflowInstance.InstanceId + " completed");
+            runtime.WorkflowTerminated += (s, e) => failure = e.Exception;
+            runtime.StartRuntime();
+
+            WorkflowInstance instance = runtime.CreateWorkflow(typeof(MyWorkflow),
+                new Dictionary<string, object> { { "Document", document }, { "Initiator", "JSMITH" } });
+            instance.Start();
+            MyWorkflow workflow = (MyWorkflow)instance.GetWorkflowDefinition();
+            Console.WriteLine("Waiting for approval; Purpose = " + workflow.Purpose);
+
+            // The task page raises the approver's action with the document's workflow item.
+            documentService.RaiseApproveDocumentWorkflow(new OracleDocumentWorkflowItem(OracleDocumentDataAccess.GetDocumentByID(document.ID)), "BLEE");
+            if (failure != null)
+            {
+                Console.WriteLine("Workflow terminated: " + failure.Message);
+                return 1;
+            }
+
+            Document stored = OracleDocumentDataAccess.GetDocumentByID(document.ID);
+            Console.WriteLine("Document " + stored.ID + " \"" + stored.Title + "\": " + stored.Status);
+            Console.WriteLine("Task rows:");
+            foreach (string step in new[] { "initiatorActivity1", "employeeActivity1", "approveDocumentActivity1" })
+                foreach (DataRow row in OracleDocumentDataAccess.GET_ALL_ASSIGNED_USERS(step, stored.ID).Rows)
+                    Console.WriteLine("  " + step + ": " + row["username"] + " (" + row["empname"] + "), " + row["document_status"]);
+            Console.WriteLine("Transactions:");
+            foreach (string user in new[] { "JSMITH", "ADOE", "BLEE" })
+                Console.WriteLine("  " + user + ": " + (OracleDocumentDataAccess.Get_TaskHasTransaction(stored.ID, user) == 1 ? "has a transaction" : "none"));
+            return stored.Status == Status.Approved ? 0 : 1;
+        }
+    }
+}
