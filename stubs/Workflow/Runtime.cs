@@ -109,7 +109,6 @@ namespace System.Workflow.Runtime
             WorkflowRuntime = runtime;
             this.root = root;
             root.instanceId = Guid.NewGuid();
-            SetRuntimeMode(root);
         }
 
         public Guid InstanceId { get { return root.instanceId; } }
@@ -121,6 +120,7 @@ namespace System.Workflow.Runtime
         public void Start()
         {
             if (root.status != null) throw new InvalidOperationException("Workflow instance " + InstanceId + " has already been started.");
+            SetRuntimeMode(root);
             Continue(null);
         }
 
