@@ -1,4 +1,6 @@
+using System.Configuration;
 using System.Data;
+using System.Reflection;
 using MIBERA.Workflow.Configuration;
 using Npgsql;
 
@@ -10,6 +12,17 @@ namespace MIBERA.Tests
     /// </summary>
     static class Db
     {
+        static Db()
+        {
+            // Mono's System.Web, once loaded, puts its own configuration system in place of the
+            // application's, and outside the default AppDomain (xunit's test domain) that one
+            // finds no appSettings. Load it once here and put the test assembly's back.
+            FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            object own = configSystem.GetValue(null);
+            System.Web.HttpUtility.UrlEncode("a b");
+            configSystem.SetValue(null, own);
+        }
+
         static NpgsqlCommand Command(NpgsqlConnection conn, string sql, object[] args)
         {
             NpgsqlCommand cmd = new NpgsqlCommand(sql, conn);

@@ -64,7 +64,7 @@ namespace MIBERA.Tests
 
         public static Document Document(string depositor)
         {
-            Document document = new Document { Title = "Request " + (++nextId), Description = "Test request", Depositor = depositor };
+            Document document = new Document { Title = "Request " + (++nextId), Description = "Test request$TestForm.aspx", Depositor = depositor };
             OracleDocumentDataAccess.CreateDocumentRecord(document);
             return document;
         }

@@ -17,7 +17,7 @@ namespace MIBERA
     {
         static int Main()
         {
-            Document document = new Document { Title = "Purchase request", Description = "A new laptop", Depositor = "JSMITH", Note = "Urgent" };
+            Document document = new Document { Title = "Purchase request", Description = "A new laptop$PurchaseForm.aspx", Depositor = "JSMITH", Note = "Urgent" };
             OracleDocumentDataAccess.CreateDocumentRecord(document);
             OracleDocumentDataAccess.InsertDocumentControls(document.ID, "Purpose", "New laptop for the purchasing team", (int)ControlType.TextBox);
             Console.WriteLine("Created document " + document.ID + " (" + document.Status + ")");
