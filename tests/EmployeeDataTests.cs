@@ -127,6 +127,7 @@ namespace MIBERA.Tests
             Absence("T4A_GONE", -1, 1, "t4a_busy");
             Absence("t4a_busy", -1, 1, null);
             Absence("t4a_here", 10, 12, "t4a_cover");
+            string before = WebsiteConfig.AbsentEmployeesFromHR ? "true" : "false";
             foreach (bool[] c in new[] { new[] { false, false }, new[] { true, false }, new[] { true, true } })
                 try
                 {
@@ -146,7 +147,7 @@ namespace MIBERA.Tests
                 }
                 finally
                 {
-                    MIBERA.Workflow.Configuration.Configuration.Change("MiberaWebsite", "AbsentEmployeesFromHR", "false");
+                    MIBERA.Workflow.Configuration.Configuration.Change("MiberaWebsite", "AbsentEmployeesFromHR", before);
                 }
         }
 
@@ -203,6 +204,7 @@ namespace MIBERA.Tests
         public void ActivityHistoryAndTheApproverBeforeADatabaseStepAreRead()
         {
             Emp("t4h_first", "T4 First");
+            Emp("t4h_third", "T4 Third");
             Document doc = new Document { Title = "T4 history", Description = "history", Depositor = "t4h_first" };
             OracleDocumentDataAccess.CreateDocumentRecord(doc);
             Guid wf = Guid.NewGuid();
@@ -216,9 +218,9 @@ namespace MIBERA.Tests
             Assert.Empty(dal.dtGetNextExecutingActivity(wf.ToString(), Convert.ToInt32(order) + 1000).Rows);
             Assert.Empty(dal.dtGetCurrentActivity(Guid.NewGuid().ToString()).Rows);
 
-            OracleDocumentDataAccess.InsertDocumentWorkflow(doc, wf, "t4h_first", "Approve3", 0, false);
+            OracleDocumentDataAccess.InsertDocumentWorkflow(doc, wf, "t4h_third", "Approve3", 0, false);
             DataTable approver = dal.GetLastApprovaluserBeforeDBActivity(wf.ToString(), "Database4");
-            Assert.Equal(new object[] { "t4h_first", "t4h_first@mibera.local" }, new[] { approver.Rows[0]["USERNAME"], approver.Rows[0]["COMPANY_EMAIL"] });
+            Assert.Equal(new object[] { "t4h_third", "t4h_third@mibera.local" }, new[] { approver.Rows[0]["USERNAME"], approver.Rows[0]["COMPANY_EMAIL"] });
             Assert.Empty(dal.GetLastApprovaluserBeforeDBActivity(Guid.NewGuid().ToString(), "Database4").Rows);
         }
 
