@@ -16,7 +16,7 @@ install() {
   local need=()
   command -v mono >/dev/null || need+=(mono-complete)
   command -v xvfb-run >/dev/null || need+=(xvfb xauth)
-  [ -x "$PGBIN/initdb" ] || need+=(postgresql)
+  [ -x "$PGBIN/initdb" ] && id postgres >/dev/null 2>&1 || need+=(postgresql)
   /usr/bin/python3 -c 'import aiosmtpd' 2>/dev/null || need+=(python3-aiosmtpd)
   if [ ${#need[@]} -gt 0 ]; then
     apt-get update -qq
