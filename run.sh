@@ -15,7 +15,7 @@ PGDATA=/tmp/mibera-pg-$PGPORT
 install() {
   local need=()
   command -v mono >/dev/null || need+=(mono-complete)
-  command -v xvfb-run >/dev/null || need+=(xvfb xauth)
+  command -v xvfb-run >/dev/null && command -v xauth >/dev/null || need+=(xvfb xauth)
   [ -x "$PGBIN/initdb" ] && id postgres >/dev/null 2>&1 || need+=(postgresql)
   /usr/bin/python3 -c 'import aiosmtpd' 2>/dev/null || need+=(python3-aiosmtpd)
   if [ ${#need[@]} -gt 0 ]; then
