@@ -248,10 +248,6 @@ namespace MIBERA.Workflow.Activities
 
             try
             {
-                // Read for the originally assigned user, before any resignation replacement. Its
-                // first row supplies the mail recipient below.
-                DataTable empTable = objDataAccess.GetEmployeeInfo(this.EmployeeUserName);
-
                 if (string.IsNullOrEmpty(this.EmployeeUserName) == false && Configuration.WebsiteConfig.HRIntegrated == true)
                 {
 
@@ -263,13 +259,13 @@ namespace MIBERA.Workflow.Activities
                         {
                             ErrorLogHandler objError = new ErrorLogHandler();
                             objError.nInsertErrorToDB(" Employee : " + EmployeeUserName + " is Resigned ", Name, WorkflowInstanceId.ToString());
-                            // Overwrites EmployeeUserName with the replacement returned for this
-                            // document.
-                            this.EmployeeUserName = objDataAccess.GetResignedReplacement(EmployeeUserName, docCurrentDocument.ID);
+                            PerformerUserName = objDataAccess.GetResignedReplacement(EmployeeUserName, docCurrentDocument.ID);
                         }
 
                     }
                 }
+                // Its first row supplies the mail recipient below: the performer.
+                DataTable empTable = objDataAccess.GetEmployeeInfo(PerformerUserName);
                 retVal = ActivityExecutionStatus.Executing;
 
 
