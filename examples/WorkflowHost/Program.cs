@@ -1,7 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Workflow.Activities;
+using System.Workflow.ComponentModel;
+using System.Workflow.ComponentModel.Compiler;
+using System.Workflow.ComponentModel.Design;
+using MIBERA.Workflow.Activities;
 using System.Workflow.Runtime;
 using MIBERA.Workflow.DocumentBase;
 using MIBERA.Workflow.WorkflowDocument;
@@ -55,7 +62,39 @@ namespace MIBERA
             Console.WriteLine("Transactions:");
             foreach (string user in new[] { "JSMITH", "ADOE", "BLEE" })
                 Console.WriteLine("  " + user + ": " + (OracleDocumentDataAccess.Get_TaskHasTransaction(stored.ID, user) == 1 ? "has a transaction" : "none"));
+            Design();
             return stored.Status == Status.Approved ? 0 : 1;
+        }
+
+        /// <summary>
+        /// Does the workflow designer's part: paints the workflow's activity designers side by side
+        /// into workflow.png, then adds a manager step without its user and prints that step's
+        /// validation errors.
+        /// </summary>
+        static void Design()
+        {
+            MyWorkflow design = new MyWorkflow();
+            WorkflowDesignHost host = new WorkflowDesignHost(null);
+            string path = Path.GetFullPath("workflow.png");
+            using (Bitmap bitmap = new Bitmap(20 + 100 * design.Activities.Count, 100))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            {
+                graphics.Clear(Color.White);
+                int x = 20;
+                foreach (Activity activity in design.Activities)
+                {
+                    ActivityDesigner designer = host.CreateDesigner(activity);
+                    x += host.Layout(designer, graphics, new Point(x, 20)).Width + 20;
+                    host.Paint(designer, graphics);
+                }
+                bitmap.Save(path, ImageFormat.Png);
+            }
+            Console.WriteLine("Designers painted to " + path);
+            ManagerActivity manager = new ManagerActivity { Name = "managerActivity1" };
+            design.Activities.Add(manager);
+            Console.WriteLine("Validation of " + manager.Name + ":");
+            foreach (ValidationError error in host.Validate(manager))
+                Console.WriteLine("  " + error);
         }
     }
 }

@@ -68,8 +68,12 @@ namespace System.Workflow.ComponentModel.Design
             return designer.Size;
         }
 
+        /// <summary>Draws the designer's frame on the surface (background and border at its bounds), then lets the designer paint into it.</summary>
         public void Paint(ActivityDesigner designer, Graphics graphics)
         {
+            Rectangle bounds = new Rectangle(designer.Location, designer.Size);
+            graphics.FillRectangle(Brushes.Lavender, bounds);
+            graphics.DrawRectangle(Pens.SteelBlue, bounds.X, bounds.Y, bounds.Width - 1, bounds.Height - 1);
             designer.DoPaint(new ActivityDesignerPaintEventArgs(graphics));
         }
 
