@@ -21,7 +21,7 @@ namespace MIBERA.Workflow.Activities
     /// Activity whose browsable properties are the column aliases of the database object chosen in
     /// ObjectName.
     /// </summary>
-    [ToolboxItem(typeof(ActivityToolboxItem)), Designer(typeof(WFLObjectsDesigner))]
+    [ToolboxItem(typeof(ActivityToolboxItem)), Designer(typeof(WFLObjectsDesigner)), ActivityValidator(typeof(WFLObjectsActivityValidator))]
     [DesignerSerializer(typeof(ListSerializer), typeof(WorkflowMarkupSerializer))]
     [ToolboxBitmap(typeof(WFLObjectsActivity), "ToolboxResources.WFLObjectActivity.bmp")]
     public class WFLObjectsActivity : Activity
