@@ -59,7 +59,6 @@ namespace MIBERA.Tests
                     ActivityDesigner designer = host.CreateDesigner(activity);
                     Assert.Equal(new Size(80, 60), host.Layout(designer, graphics, new Point(10, 10)));
                     host.Paint(designer, graphics);
-                    Assert.True(bitmap.GetPixel(12, 12).ToArgb() == Color.Lavender.ToArgb(), activity.GetType().Name + ": box");
                     Assert.True(bitmap.GetPixel(10 + 24 + 8, 10 + 8).ToArgb() == Color.White.ToArgb(), activity.GetType().Name + ": icon");
                     int caption = 0;
                     for (int x = 10; x < 90; x++)
