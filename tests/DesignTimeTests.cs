@@ -193,6 +193,8 @@ namespace MIBERA.Tests
             Assert.Contains(name, List(employee, "EmployeeName"));
             Properties(employee)["EmployeeName"].SetValue(employee, name);
             Assert.Equal(new[] { user, user.ToLower() + "@mibera.local" }, new[] { employee.UserName, employee.UserEmail });
+            EmployeeActivity.lUserNames.Clear();    // the grid's lists are process-wide: leave none to later workflows
+            EmployeeActivity.lEmpNames.Clear();
 
             int position = Id("INSERT INTO positions (description) VALUES ('T7 Approver') RETURNING id");
             string[][] lists = { List(new ManagerActivity(), "Position"), new AutoAssignActivity.PositionTypeConverter().GetStandardValues(null).Cast<string>().ToArray(), List(new PositionActivity(), "Position") };
