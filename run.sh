@@ -11,6 +11,9 @@ PGBIN=/usr/lib/postgresql/15/bin
 # The database port is the one the settings file's WorkflowDB connection string names.
 PGPORT=$(sed -n 's/.*Data Source=[^:]*:\([0-9]*\)\/.*/\1/p' config/MiberaWorkflow.config | head -1)
 PGDATA=/tmp/mibera-pg-$PGPORT
+# The mail server listens on the settings' SMTPPort and delivers each mail as a file into this Maildir.
+SMTPPORT=$(sed -n 's/.*<SMTPPort>\([0-9]*\)<.*/\1/p' config/MiberaWorkflow.config | head -1)
+MAILDIR=/tmp/mibera-mail-$SMTPPORT
 
 install() {
   local need=()
@@ -44,10 +47,23 @@ stop_db() {
   if [ -f "$PGDATA/postmaster.pid" ]; then su postgres -c "$PGBIN/pg_ctl -D $PGDATA -m fast -w stop" >/dev/null || true; fi
 }
 
+start_mail() {
+  rm -rf "$MAILDIR"
+  /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:$SMTPPORT -c aiosmtpd.handlers.Mailbox "$MAILDIR" &
+  MAILPID=$!
+  for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/$SMTPPORT) 2>/dev/null && return; sleep 0.2; done
+  echo "mail server did not start on port $SMTPPORT"; exit 1
+}
+
+stop_mail() {
+  if [ -n "$MAILPID" ]; then kill $MAILPID 2>/dev/null || true; wait $MAILPID 2>/dev/null || true; fi
+}
+
 case "$1" in
   test)
     install; build; start_db
-    trap stop_db EXIT
+    trap 'stop_mail; stop_db' EXIT
+    start_mail
     mkdir -p var
     xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe \
       tests/bin/Debug/net48/MIBERA.Tests.dll -parallel none | tee var/test-output.txt

@@ -173,8 +173,9 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
                 oMailMessage.Priority = MailPriority.Normal;
 
                 SmtpClient smtp = new SmtpClient(MiberaMailMsg.SmtpHost);
+                smtp.Port = MiberaMailMsg.SmtpPort;
                 smtp.DeliveryMethod = SmtpDeliveryMethod.Network;
-                smtp.UseDefaultCredentials = true;
+                smtp.Credentials = CredentialCache.DefaultNetworkCredentials;
 
                 // The button block is only built when the image file exists; otherwise {0} is
                 // filled with nothing and no buttons appear.
@@ -355,6 +356,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
                 if (httpResponse != null)
                 {
                     StreamReader sr = new StreamReader(httpResponse.GetResponseStream());
+                    httpResponse.Close();
                 }
             }
             catch (Exception)
@@ -384,6 +386,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
                 if (httpResponse != null)
                 {
                     StreamReader sr = new StreamReader(httpResponse.GetResponseStream());
+                    httpResponse.Close();
                 }
             }
             catch (Exception)
@@ -417,6 +420,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
                 if (httpResponse != null)
                 {
                     StreamReader sr = new StreamReader(httpResponse.GetResponseStream());
+                    httpResponse.Close();
                 }
             }
             catch (Exception ex)

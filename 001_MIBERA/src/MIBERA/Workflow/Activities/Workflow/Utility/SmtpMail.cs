@@ -39,7 +39,6 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
             try
             {
                 // Mail is sent with the process's Windows credentials.
-                smtpClient.UseDefaultCredentials = true;
                 smtpClient.Credentials = System.Net.CredentialCache.DefaultNetworkCredentials;
                 smtpClient.DeliveryMethod = SmtpDeliveryMethod.Network;
                 // Port 25 leaves the client's default port in place.
