@@ -50,7 +50,8 @@ namespace MIBERA.Tests
         /// <summary>Adds an employee with a user name unique to the run and returns it.</summary>
         public static string Employee(string name, string manager = null, int? position = null)
         {
-            int id = ++nextId;
+            // Past the ids other tests take as max(id) + 1.
+            int id = nextId = Math.Max(nextId, Convert.ToInt32(Db.Scalar("SELECT coalesce(max(id), 0) FROM employees"))) + 1;
             string user = name.ToUpper() + id;
             Db.Exec("INSERT INTO employees (id, hrs_emp_id, username, empname, email, manager_username, position_id, department_id, csr_grp_id) VALUES (@p0, @p0, @p1, @p2, @p3, @p4, @p5, 1, '1')",
                 id, user, name + " " + id, user.ToLower() + "@mibera.local", manager, position);
