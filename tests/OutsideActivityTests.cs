@@ -113,7 +113,7 @@ END $$;");
             proc.CommandExecuting += (s, e) => events.Add("executing");
             proc.CommandExecuted += (s, e) => events.Add("executed");
             DatabaseActivity text = new DatabaseActivity { Name = "databaseActivity2", ConnectionString = connection, CommandType = CommandType.Text, ExecuteDataset = false,
-                CommandText = "UPDATE outside_db.orders SET amount = amount + @Extra WHERE item = @Item OR item = @Item || 'none'" };
+                CommandText = "UPDATE outside_db.orders SET amount = amount + @Extra WHERE item = @Item" };
             text.ParameterBindings.Add(new WorkflowParameterBinding("@Extra") { Value = "2" });
             text.ParameterBindings.Add(new WorkflowParameterBinding("@Item") { Value = item });
 
