@@ -229,12 +229,12 @@ namespace MIBERA.Tests
         {
             string wf = Guid.NewGuid().ToString();
             NotificationQueue queue = new NotificationQueue();
-            queue.Enqueue("wf@mibera.local", "t4n@mibera.local", "T4 & subject", "<p>{0} Dear T4</p>", "img.png", wf, "Approve1", 31, "t4n_user", NotificationBodyTemplate.ActionOrNotifiedTemplate);
+            queue.Enqueue("wf@mibera.local", "t4n@mibera.local", "T4 & subject", "<p>{0} Dear T4</p>", "img.png", wf, "Approve1", -31, "t4n_user", NotificationBodyTemplate.ActionOrNotifiedTemplate);
             queue.AcceptChanges();
             string id = queue.Single().ID;
             Func<DataRow> pending = () => { DataSet ds = new DataSet(); ds.Load(); return ds.Tables.Count == 0 ? null : ds.Tables["Notification"].Select("ID = '" + id + "'").SingleOrDefault(); };
             DataRow row = pending();
-            Assert.Equal(new object[] { "wf@mibera.local", "t4n@mibera.local", "T4 & subject", "<p>{0} Dear T4</p>", wf, 31, "t4n_user", 1, 0 },
+            Assert.Equal(new object[] { "wf@mibera.local", "t4n@mibera.local", "T4 & subject", "<p>{0} Dear T4</p>", wf, -31, "t4n_user", 1, 0 },
                 new[] { "From", "To", "Subject", "Body", "WorkflowID", "DocumentID", "UserName", "BodyTemplate", "IS_SEND" }.Select(c => row[c]));
 
             queue.Dequeue("no-such-id");
@@ -246,7 +246,7 @@ namespace MIBERA.Tests
             Assert.Equal(1, Db.Scalar("SELECT is_send FROM notifications WHERE id = @p0", id));
 
             NotificationQueue waiting = new NotificationQueue();
-            waiting.Enqueue("wf@mibera.local", "t4n@mibera.local", "T4 later", "<p>{0}</p>", "", wf, "Approve2", 31, "t4n_user", NotificationBodyTemplate.SendBack);
+            waiting.Enqueue("wf@mibera.local", "t4n@mibera.local", "T4 later", "<p>{0}</p>", "", wf, "Approve2", -31, "t4n_user", NotificationBodyTemplate.SendBack);
             waiting.AcceptChanges(true);
             id = waiting.Single().ID;
             Assert.Null(pending());

@@ -273,8 +273,8 @@ END $$;");
                     File.WriteAllBytes("var/images/" + image + ".png", new byte[] { 137, 80, 78, 71 });
                 string wf = Guid.NewGuid().ToString(), marker = Guid.NewGuid().ToString("N");
                 NotificationQueue queue = new NotificationQueue();
-                queue.Enqueue("workflow@mibera.local", "ann@mibera.local", "With buttons " + marker, "<p>Dear Ann</p>{0}", "var/images/logo.png", wf, "employeeActivity1", 41, "ANN", NotificationBodyTemplate.ActionOrNotifiedTemplate);
-                queue.Enqueue("workflow@mibera.local", "bob@mibera.local", "Plain " + marker, "<p>Dear Bob</p>{0}", "var/images/missing.png", wf, "employeeActivity2", 41, "BOB", NotificationBodyTemplate.ActionOrNotifiedTemplate);
+                queue.Enqueue("workflow@mibera.local", "ann@mibera.local", "With buttons " + marker, "<p>Dear Ann</p>{0}", "var/images/logo.png", wf, "employeeActivity1", -41, "ANN", NotificationBodyTemplate.ActionOrNotifiedTemplate);
+                queue.Enqueue("workflow@mibera.local", "bob@mibera.local", "Plain " + marker, "<p>Dear Bob</p>{0}", "var/images/missing.png", wf, "employeeActivity2", -41, "BOB", NotificationBodyTemplate.ActionOrNotifiedTemplate);
                 queue.AcceptChanges();
                 foreach (Notification notification in queue)
                 {
@@ -287,11 +287,11 @@ END $$;");
                 string buttons = Delivered("With buttons " + marker);
                 Assert.Contains("To: ann@mibera.local", buttons);
                 Assert.Contains("<p>Dear Ann</p><table", buttons);
-                string link = string.Format(MiberaMailMsg.DummyPageVPath, "action=approve&WFID=" + wf + "&ACTIVITY=employeeActivity1") + "&DOCID=41";
+                string link = string.Format(MiberaMailMsg.DummyPageVPath, "action=approve&WFID=" + wf + "&ACTIVITY=employeeActivity1") + "&DOCID=-41";
                 Assert.Contains("<a href='" + link + "'><img src='cid:2'", buttons);
                 Assert.Contains(">Yes</span>", buttons);
                 Assert.Contains(">No</span>", buttons);
-                Assert.Contains("action=assign&WFID=" + wf + "&DOCID=41", buttons);
+                Assert.Contains("action=assign&WFID=" + wf + "&DOCID=-41", buttons);
                 Assert.False(File.Exists("var/images/logo.png"));
                 // Without its image file a notification goes plain, and the page is not asked.
                 string plain = Delivered("Plain " + marker);
@@ -301,14 +301,14 @@ END $$;");
 
                 string page = MiberaMailMsg.DummyPageVPath.Replace("Process.aspx", "Process2.aspx");
                 process.Requests.Clear();
-                NotificationQueue.autoApproval(page, wf, "employeeActivity1", "ANN", "41");
-                NotificationQueue.DelayApprove(page, wf, "employeeActivity1", "ANN", "41");
-                NotificationQueue.PersistanceresolveApproval(page, wf, "employeeActivity1", "ANN", "41", "Reject");
-                string query = "&WorkflowID=" + wf + "&ActivityName=employeeActivity1&UserName=ANN&DocumentID=41";
+                NotificationQueue.autoApproval(page, wf, "employeeActivity1", "ANN", "-41");
+                NotificationQueue.DelayApprove(page, wf, "employeeActivity1", "ANN", "-41");
+                NotificationQueue.PersistanceresolveApproval(page, wf, "employeeActivity1", "ANN", "-41", "Reject");
+                string query = "&WorkflowID=" + wf + "&ActivityName=employeeActivity1&UserName=ANN&DocumentID=-41";
                 Assert.Equal(new[] { "autoApproval", "DelayApprove", "Reject" }.Select(a => "/Process2.aspx?action=" + a + query), process.Requests);
                 // A page that fails: auto-approval is silent, a delayed approval throws the workflow ID.
-                NotificationQueue.autoApproval(dummy.GetLeftPart(UriPartial.Authority) + "/Gone.aspx?{0}", wf, "a", "ANN", "41");
-                Assert.Equal(wf, Assert.ThrowsAny<Exception>(() => NotificationQueue.DelayApprove(dummy.GetLeftPart(UriPartial.Authority) + "/Gone.aspx?{0}", wf, "a", "ANN", "41")).Message);
+                NotificationQueue.autoApproval(dummy.GetLeftPart(UriPartial.Authority) + "/Gone.aspx?{0}", wf, "a", "ANN", "-41");
+                Assert.Equal(wf, Assert.ThrowsAny<Exception>(() => NotificationQueue.DelayApprove(dummy.GetLeftPart(UriPartial.Authority) + "/Gone.aspx?{0}", wf, "a", "ANN", "-41")).Message);
             }
         }
     }
