@@ -189,9 +189,7 @@ END $$;
 CREATE PROCEDURE pkg_employees.select_employee_position(p_hrs_pos_id integer, INOUT refselect refcursor DEFAULT NULL)
 LANGUAGE plpgsql AS $$
 BEGIN
-    OPEN refselect FOR
-        SELECT e.hrs_emp_id, e.empname, e.username, e.email FROM public.employees e
-        WHERE e.position_id = p_hrs_pos_id ORDER BY e.empname, e.username;
+    CALL pkg_employees.dbp_activityemppos_hr(p_hrs_pos_id, refselect);
 END $$;
 
 CREATE PROCEDURE pkg_employees_core.select_employee_position(p_hrs_pos_id integer, INOUT refselect refcursor DEFAULT NULL)
@@ -212,13 +210,13 @@ END $$;
 CREATE PROCEDURE pkg_employees.get_employee_manager(p_employee varchar, p_position varchar, INOUT refselect refcursor DEFAULT NULL)
 LANGUAGE plpgsql AS $$
 BEGIN
-    OPEN refselect FOR SELECT * FROM pkg_employees_core.employee_manager(p_employee, nullif(trim(p_position), '')::integer);
+    CALL pkg_employees.get_employee_manager_hr(p_employee, p_position, refselect);
 END $$;
 
 CREATE PROCEDURE pkg_employees_core.get_employee_manager(p_employee varchar, p_position varchar, INOUT refselect refcursor DEFAULT NULL)
 LANGUAGE plpgsql AS $$
 BEGIN
-    OPEN refselect FOR SELECT * FROM pkg_employees_core.employee_manager(p_employee, nullif(trim(p_position), '')::integer);
+    CALL pkg_employees.get_employee_manager_hr(p_employee, p_position, refselect);
 END $$;
 
 -- #4 absent at a date (AbsentEmployeesFromHR): IS_ABSENT 1 or 0.
@@ -231,7 +229,7 @@ END $$;
 CREATE PROCEDURE pkg_employees_core.is_employee_absent_at_date(p_username varchar, p_date timestamp, INOUT is_absent integer DEFAULT NULL)
 LANGUAGE plpgsql AS $$
 BEGIN
-    is_absent := pkg_employees_core.is_absent_at(p_username, p_date);
+    CALL pkg_employees.is_employee_absent_at_date(p_username, p_date, is_absent);
 END $$;
 
 -- #5 absent today.
@@ -374,7 +372,7 @@ END $$;
 CREATE PROCEDURE pkg_employees.select_position(INOUT refselect refcursor DEFAULT NULL)
 LANGUAGE plpgsql AS $$
 BEGIN
-    OPEN refselect FOR SELECT p.id, p.description FROM public.positions p ORDER BY p.description, p.id;
+    CALL pkg_employees.select_position_hr(refselect);
 END $$;
 
 -- ---------------------------------------------------------------------------------------------------------

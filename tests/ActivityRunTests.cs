@@ -24,35 +24,11 @@ namespace MIBERA.Tests
 
         /// <summary>
         /// Stands in for the web site's Process2.aspx on the host and port of DummyPageVPath: answers
-        /// every request with the given text and keeps the (unescaped) path and query it was asked.
+        /// every request with the given text and keeps the path and query it was asked.
         /// </summary>
-        sealed class ProcessPage : IDisposable
+        static Loopback ProcessPage(string answer)
         {
-            readonly HttpListener listener = new HttpListener();
-            readonly string answer;
-            public readonly List<string> Requests = new List<string>();
-
-            public ProcessPage(string answer)
-            {
-                this.answer = answer;
-                listener.Prefixes.Add(new Uri(MiberaMailMsg.DummyPageVPath).GetLeftPart(UriPartial.Authority) + "/");
-                listener.Start();
-                listener.BeginGetContext(Answer, null);
-            }
-
-            void Answer(IAsyncResult result)
-            {
-                HttpListenerContext context;
-                try { context = listener.EndGetContext(result); }
-                catch (Exception) { return; }   // the listener was closed
-                listener.BeginGetContext(Answer, null);
-                lock (Requests) Requests.Add(Uri.UnescapeDataString(context.Request.RawUrl));
-                byte[] body = Encoding.UTF8.GetBytes(answer);
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            }
-
-            public void Dispose() { listener.Close(); }
+            return new Loopback(new Uri(MiberaMailMsg.DummyPageVPath).GetLeftPart(UriPartial.Authority) + "/", (request, body) => answer);
         }
 
         static int Id(string sql, params object[] args) { return Convert.ToInt32(Db.Scalar(sql, args)); }
@@ -123,7 +99,7 @@ namespace MIBERA.Tests
             Configuration.Change("MiberaWebsite", "ActivateAutoApprove", "true");
             try
             {
-                using (ProcessPage page = new ProcessPage(""))
+                using (Loopback page = ProcessPage(""))
                 {
                     run = new RunningWorkflow(document, initiator, new AutoAssignActivity { Name = "autoAssign1", EmployeeUserName = gone });
                     Assert.Equal(new[] { "/Process2.aspx?action=autoApproval&WorkflowID=" + run.Id + "&ActivityName=autoAssign1&UserName=" + gone + "&DocumentID=" + document.ID }, page.Requests);
@@ -260,7 +236,7 @@ namespace MIBERA.Tests
             Configuration.Change("MiberaMailMsg", "ShowProcessStages", "true");
             try
             {
-                using (ProcessPage page = new ProcessPage("<b>Stages</b>"))
+                using (Loopback page = ProcessPage("<b>Stages</b>"))
                 {
                     Mail.Send(to, "Ann", stored, clerk, NotificationBodyTemplate.InitiatorTemplate);
                     Assert.StartsWith("/Process2.aspx?action=GetProcessStages&WorkflowID=" + run.Id + "&UserName=Domain", Assert.Single(page.Requests));

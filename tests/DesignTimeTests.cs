@@ -272,36 +272,15 @@ namespace MIBERA.Tests
                 "<s:element name='GetPrice'><s:complexType><s:sequence><s:element name='item' type='s:string'/><s:element name='qty' type='s:int'/></s:sequence></s:complexType></s:element>" +
                 "<s:element name='GetPriceResponse'><s:complexType><s:sequence><s:element name='GetPriceResult' type='s:decimal'/></s:sequence></s:complexType></s:element>" +
                 "<s:element name='Ping'><s:complexType/></s:element></s:schema></wsdl:types></wsdl:definitions>";
-            readonly HttpListener listener = new HttpListener();
-            public readonly string Url;
+            public readonly string Url = "http://127.0.0.1:" + Loopback.FreePort() + "/Service.asmx";
+            readonly Loopback listener;
 
             public Service()
             {
-                TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                int port = ((IPEndPoint)free.LocalEndpoint).Port;
-                free.Stop();
-                Url = "http://127.0.0.1:" + port + "/Service.asmx";
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                listener.Start();
-                new Thread(() =>
-                {
-                    try
-                    {
-                        while (true)
-                        {
-                            HttpListenerContext context = listener.GetContext();
-                            byte[] body = Encoding.UTF8.GetBytes(Wsdl);
-                            context.Response.ContentType = "text/xml";
-                            context.Response.OutputStream.Write(body, 0, body.Length);
-                            context.Response.Close();
-                        }
-                    }
-                    catch (Exception) { }                                    // stopped
-                }) { IsBackground = true }.Start();
+                listener = new Loopback(Url.Replace("Service.asmx", ""), (request, body) => Wsdl);
             }
 
-            public void Dispose() { listener.Close(); }
+            public void Dispose() { listener.Dispose(); }
         }
     }
 }
