@@ -2,7 +2,7 @@
 -- procedures PKG_Employees, PKG_Employees_core, dbpkg_wfl_objects and DBPKG_USERSIDE's notification queue
 -- (DBP_WRITE_NOTIFICATION, DBP_WRITE_NOTIFICATION_WAITING, DBP_GET_NOTIFICATIONS) that the 001 data layer
 -- calls through ODP.NET. An Oracle package is a schema; arguments are in the callers' order (ODP.NET binds
--- by position); every OUT is `INOUT ... DEFAULT NULL` (see notes/DBCONTRACT.md).
+-- by position); every OUT is `INOUT ... DEFAULT NULL` (see the header of stubs/Oracle/Common.cs).
 -- User names are stored as given and compared with upper() on both sides.
 -- Load: psql -v ON_ERROR_STOP=1 -d mibera -f db/10_employees.sql
 

@@ -21,6 +21,7 @@ namespace MIBERA.Workflow.Configuration
         /// </summary>
         public void vClearLog(string sXMLPath, bool bCopyLog)
         {
+            sXMLPath = sXMLPath.Replace('\\', Path.DirectorySeparatorChar);
             if (Path.GetExtension(sXMLPath).ToLower() == ".xml" && File.Exists(sXMLPath))
             {
                 DataSet dsError = new DataSet("dsError");
@@ -28,7 +29,7 @@ namespace MIBERA.Workflow.Configuration
 
                 if (bCopyLog)
                 {
-                    string sNewXMLLogPath = Path.GetDirectoryName(sXMLPath) + "\\Error Archive\\";
+                    string sNewXMLLogPath = Path.Combine(Path.GetDirectoryName(sXMLPath), "Error Archive");
 
                     if (!Directory.Exists(sNewXMLLogPath))
                     {
@@ -38,7 +39,7 @@ namespace MIBERA.Workflow.Configuration
                     // The archive name uses a timestamp down to seconds with AM/PM, such as
                     // "log_5-3-2024-02-07-09PM.xml", so two archives made within the same second
                     // overwrite each other.
-                    sNewXMLLogPath += Path.GetFileNameWithoutExtension(sXMLPath) + "_" + DateTime.Now.ToString("dd-M-yyyy-hh-mm-sstt") + ".xml";
+                    sNewXMLLogPath = Path.Combine(sNewXMLLogPath, Path.GetFileNameWithoutExtension(sXMLPath) + "_" + DateTime.Now.ToString("dd-M-yyyy-hh-mm-sstt") + ".xml");
 
                     dsError.WriteXml(sNewXMLLogPath);
                 }
@@ -113,7 +114,8 @@ namespace MIBERA.Workflow.Configuration
         /// </summary>
         public DataSet dsGetErrorLogData (string sErroLogFilePath)
         {
-            
+            sErroLogFilePath = sErroLogFilePath.Replace('\\', Path.DirectorySeparatorChar);
+
             if (File.Exists(sErroLogFilePath))
             {
                 DataSet dsErrorLog = new DataSet();
@@ -135,6 +137,7 @@ namespace MIBERA.Workflow.Configuration
         /// </summary>
         public int nInsertToLog(string sXMLPath, string sErrPageName, string sErrMessage, string sErrTrace, string sUserId)
         {
+            sXMLPath = sXMLPath.Replace('\\', Path.DirectorySeparatorChar);
             if (Path.GetExtension(sXMLPath).ToLower() == ".xml")
             {
                 if (!File.Exists(sXMLPath))

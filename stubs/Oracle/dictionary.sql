@@ -1,5 +1,5 @@
 -- Stand-in for Oracle's data dictionary: the views USER_PROCEDURES and ALL_TAB_COLUMNS that the code's own
--- SQL reads, over PostgreSQL's catalog. An Oracle package is a schema (see notes/DBCONTRACT.md).
+-- SQL reads, over PostgreSQL's catalog. An Oracle package is a schema (see the header of stubs/Oracle/Common.cs).
 -- Load before db/: psql -v ON_ERROR_STOP=1 -d mibera -f stubs/Oracle/dictionary.sql
 
 -- USER_PROCEDURES' name columns concatenate as Oracle's VARCHAR2 does, where NULL counts as '':
