@@ -166,18 +166,31 @@ namespace MIBERA.Tests
         public void GroupActivityGivesEveryMemberAGroupTask()
         {
             int group = Id("INSERT INTO employee_groups (name) VALUES ('A6 Reviewers') RETURNING id");
-            string ann = Sample.Employee("Ann"), bob = Sample.Employee("Bob"), cover = Sample.Employee("Cover"), initiator = Sample.Employee("Init");
-            Sample.Absent(bob, cover);
+            string ann = Sample.Employee("Ann"), initiator = Sample.Employee("Init");
             // ZGHOST has no employee record: a task row but no mail.
-            Db.Exec("INSERT INTO group_users (group_id, username) VALUES (@p0, @p1), (@p0, @p2), (@p0, 'ZGHOST')", group, ann, bob);
+            Db.Exec("INSERT INTO group_users (group_id, username) VALUES (@p0, @p1), (@p0, 'ZGHOST')", group, ann);
             Document document = Sample.Document(initiator);
             RunningWorkflow run = new RunningWorkflow(document, initiator, new GroupActivity { Name = "group1", GroupName = "A6 Reviewers", GroupID = group, Days = 1 });
             Assert.True(run.Completed);
-            Assert.Equal("group1:" + ann + ":InWorkflow group1:" + cover + ":InWorkflow group1:ZGHOST:InWorkflow", Sample.Tasks(run));
-            Assert.Equal(3, Sample.Count("SELECT count(*) FROM wfl_document_tasks WHERE document_workflow_id = @p0 AND group_id = @p1", run.Id, group));
+            Assert.Equal("group1:" + ann + ":InWorkflow group1:ZGHOST:InWorkflow", Sample.Tasks(run));
+            Assert.Equal(2, Sample.Count("SELECT count(*) FROM wfl_document_tasks WHERE document_workflow_id = @p0 AND group_id = @p1", run.Id, group));
             Assert.Equal("A6 Reviewers Group:" + (int)DocumentStatus.Notified, Sample.Transactions(run));
-            Assert.Equal(Set(ann + Action, bob + Action, initiator + Copy), Mails(document.ID));
+            Assert.Equal(Set(ann + Action, initiator + Copy), Mails(document.ID));
             Assert.Equal("A6 Reviewers:1440", Delays(run));
+        }
+
+        [Fact]
+        public void GroupActivityMailsTheReplacementOfAnAbsentMember()
+        {
+            int group = Id("INSERT INTO employee_groups (name) VALUES ('A6 Deputies') RETURNING id");
+            string bob = Sample.Employee("Bob"), cover = Sample.Employee("Cover"), initiator = Sample.Employee("Init");
+            Sample.Absent(bob, cover);
+            Db.Exec("INSERT INTO group_users (group_id, username) VALUES (@p0, @p1)", group, bob);
+            Document document = Sample.Document(initiator);
+            RunningWorkflow run = new RunningWorkflow(document, initiator, new GroupActivity { Name = "group1", GroupName = "A6 Deputies", GroupID = group });
+            Assert.Equal("group1:" + cover + ":InWorkflow", Sample.Tasks(run));
+            Assert.Equal(Set(cover + Action, initiator + Copy), Mails(document.ID));
+            Assert.Equal(1, Sample.Count("SELECT count(*) FROM notifications WHERE document_id = @p0 AND email_to = @p1", document.ID, cover.ToLower() + "@mibera.local"));
         }
 
         [Fact]

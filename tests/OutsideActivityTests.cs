@@ -188,6 +188,19 @@ END $$;");
         }
 
         [Fact]
+        public void SendEmailActivityReachesEveryToAddress()
+        {
+            string marker = "Order " + Guid.NewGuid().ToString("N"), initiator = Sample.Employee("Init");
+            RunningWorkflow run = new RunningWorkflow(Sample.Document(initiator), initiator, new SendEmailActivity
+            {
+                Name = "sendEmailActivity1", From = "shop@mibera.local", To = "ann@mibera.local; ;dan@mibera.local", Subject = marker, Body = "Ready",
+                SmtpHost = MiberaMailMsg.SmtpHost, Port = MiberaMailMsg.SmtpPort
+            });
+            Assert.True(run.Completed);
+            Assert.Matches(@"(?i)\nX-RcptTo: ann@mibera.local, ?dan@mibera.local", Delivered(marker));
+        }
+
+        [Fact]
         public void MessageBoxAndRedirectActOnTheCurrentPageRequest()
         {
             string initiator = Sample.Employee("Init");

@@ -35,6 +35,15 @@ namespace MIBERA.Tests
         }
 
         [Fact]
+        public void RoutingStepMailsCarryTheirWorkflowsInstanceId()
+        {
+            string initiator = Sample.Employee("Init"), clerk = Sample.Employee("Clerk");
+            Document document = Sample.Document(initiator);
+            RunningWorkflow run = new RunningWorkflow(document, initiator, new EmployeeActivity { Name = "employeeActivity1", UserName = clerk });
+            Assert.Equal(2, Sample.Count("SELECT count(*) FROM notifications WHERE document_id = @p0 AND workflow_id = @p1", document.ID, run.Id));
+        }
+
+        [Fact]
         public void EmployeeActivityAssignsTheEmployeeOrThePresentReplacement()
         {
             string initiator = Sample.Employee("Init"), clerk = Sample.Employee("Clerk");

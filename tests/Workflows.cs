@@ -32,6 +32,7 @@ namespace MIBERA.Tests
             runtime.WorkflowTerminated += (s, e) => Failure = e.Exception;
             runtime.StartRuntime();
             Instance = runtime.CreateWorkflow(typeof(MyWorkflow), new Dictionary<string, object> { { "Document", document }, { "Initiator", initiator } });
+            document.WorkflowId = Id;
             Workflow = (MyWorkflow)Instance.GetWorkflowDefinition();
             Workflow.Activities.Clear();
             foreach (Activity step in steps)

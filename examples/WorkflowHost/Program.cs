@@ -41,6 +41,7 @@ namespace MIBERA
 
             WorkflowInstance instance = runtime.CreateWorkflow(typeof(MyWorkflow),
                 new Dictionary<string, object> { { "Document", document }, { "Initiator", "JSMITH" } });
+            document.WorkflowId = instance.InstanceId.ToString();
             instance.Start();
             MyWorkflow workflow = (MyWorkflow)instance.GetWorkflowDefinition();
             Console.WriteLine("Waiting for approval; Purpose = " + workflow.Purpose);

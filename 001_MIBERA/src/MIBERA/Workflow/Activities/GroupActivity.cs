@@ -342,14 +342,14 @@ namespace MIBERA.Workflow.Activities
                     if (MiberaMailMsg.EnableSendMsg)
                     {
                         DAL dal2 = new DAL();
-                        DataTable dt2 = dal2.GetEmployeeInfo(dt.Rows[i]["USERNAME"].ToString());
+                        string sUsername = Workflow.Utility.EmployeeUtility.CheckEmployeeIsAbsent(dt.Rows[i]["USERNAME"].ToString(), doc.ID);
+                        DataTable dt2 = dal2.GetEmployeeInfo(sUsername);
 
                         // Members with no info row are skipped, not treated as errors.
                         if (dt2.Rows.Count > 0)
                         {
                             string strEmail = dt2.Rows[0]["Email"] == System.DBNull.Value ? string.Empty : dt2.Rows[0]["Email"].ToString();
                             string strName = dt2.Rows[0]["Name"].ToString();
-                            string sUsername = dt.Rows[i]["UserName"].ToString();
                             Notification.Send(strEmail, strName, doc, sUsername, NotificationBodyTemplate.ActionOrNotifiedTemplate);
                         }
                     }

@@ -13,13 +13,21 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
         /// </summary>
         public static void Send(string from, string to, string cc, string host, int port, string subject, string body)
         {
-            // The body is sent as HTML; the recipient goes in To, while cc is a
-            // semicolon-separated list whose blank entries are skipped, e.g. "a@x; ;b@x" gives two
-            // CC addresses.
-            MailMessage message = new MailMessage(from, to);
+            // The body is sent as HTML; to and cc are semicolon-separated lists whose blank entries
+            // are skipped, e.g. "a@x; ;b@x" gives two addresses.
+            MailMessage message = new MailMessage();
             SmtpClient smtpClient = new SmtpClient(host);
 
+            message.From = new MailAddress(from);
             message.IsBodyHtml = true;
+
+            foreach (string sTo in to.Split(';'))
+            {
+                if (!string.IsNullOrEmpty(sTo.Trim()))
+                {
+                    message.To.Add(new MailAddress(sTo.Trim()));
+                }
+            }
 
             if (!string.IsNullOrEmpty(cc))
             {
