@@ -247,6 +247,12 @@ BEGIN
     p_result := coalesce(p_result, 0);
 END $$;
 
+CREATE PROCEDURE pkg_employees_core.dbp_isempresigned(p_username varchar, INOUT p_result integer DEFAULT NULL)
+LANGUAGE plpgsql AS $$
+BEGIN
+    CALL pkg_employees.dbp_isempresigned(p_username, p_result);
+END $$;
+
 -- #7 / #8 the replacement of the user's absence at P_FROM (column USERNAME; no row when none).
 CREATE PROCEDURE pkg_employees.dbp_getrepempbyname(empname varchar, p_from timestamp, INOUT p_ref_cur refcursor DEFAULT NULL)
 LANGUAGE plpgsql AS $$

@@ -134,6 +134,10 @@ namespace MIBERA.Tests
             Db.Exec("INSERT INTO employee_managers (username, manager_username) VALUES (@p0, @p1)", loner, chief);
             run = new RunningWorkflow(Sample.Document(initiator), initiator, new ManagerActivity { Name = "managerActivity1", EmployeeUserName = loner });
             Assert.Equal("managerActivity1:" + chief + ":InWorkflow", Sample.Tasks(run));
+            // One with no employee record at all, his manager in the manager table.
+            Db.Exec("INSERT INTO employee_managers (username, manager_username) VALUES (@p0, @p1)", "X" + loner, chief);
+            run = new RunningWorkflow(Sample.Document(initiator), initiator, new ManagerActivity { Name = "managerActivity1", EmployeeUserName = "X" + loner });
+            Assert.Equal("managerActivity1:" + chief + ":InWorkflow", Sample.Tasks(run));
 
             // An employee nobody manages.
             run = new RunningWorkflow(Sample.Document(initiator), initiator, new ManagerActivity { Name = "managerActivity1", EmployeeUserName = initiator });
@@ -224,10 +228,9 @@ namespace MIBERA.Tests
             Assert.Equal(new[] { a + ":Please check:quote.pdf", b + "::" }, Db.Table("SELECT user_name || ':' || coalesce(comments, '') || ':' || coalesce(attachments, '') FROM wfl_transactions WHERE wfl_instance_id = @p0 AND status = @p1 ORDER BY id",
                 run.Id, (int)DocumentStatus.Assign).AsEnumerable().Select(r => (string)r[0]));
 
-            // An assignee without an employee record: assigned, but his mail fails and is logged.
-            run.Service.RaiseAssignDocumentWorkflow(Item(document), "NOBODY");
-            Assert.EndsWith("assignDocumentActivity2:nobody:Assigned", Sample.Tasks(run));
-            AssertErrorLogged(run, "assignDocumentActivity2");
+            // An assignee without an employee record gets no mail; the one after him is still assigned.
+            run.Service.RaiseAssignDocumentWorkflow(Item(document), "NOBODY$" + ann);
+            Assert.EndsWith("assignDocumentActivity2:nobody:Assigned assignDocumentActivity2:" + a + ":Assigned", Sample.Tasks(run));
 
             run.Service.RaiseRejectDocumentWorkflow(Item(document), bob);
             Assert.True(run.Completed);

@@ -122,6 +122,8 @@ namespace MIBERA.Tests
                 ((Button)dialog.AcceptButton).PerformClick();
             }))
                 Assert.Equal(DesignTimeTests.Page, drive.EditValue(new DesignTimeTests.Grid(page, property), null, null));
+            using (new User(dialog => dialog.Close()))                       // cancelled: the value stays
+                Assert.Equal("kept.aspx", drive.EditValue(new DesignTimeTests.Grid(page, property), null, "kept.aspx"));
 
             using (new User(dialog =>
             {

@@ -117,12 +117,14 @@ namespace MIBERA.Tests
                 host.GetProperties(designer)["CommandType"].SetValue(activity, CommandType.Text);
                 host.GetProperties(designer)["CommandText"].SetValue(activity, "SELECT * FROM orders WHERE customer = @CUSTOMER AND day > @DAY");
                 Assert.Equal("@CUSTOMER @DAY", added());
+                host.GetProperties(designer)["CommandText"].SetValue(activity, "SELECT * FROM orders WHERE customer = :CUSTOMER");   // Oracle's binds
+                Assert.Equal(":CUSTOMER", added());
                 Assert.NotNull(host.GetProperties(designer)["DataSet"]);
                 host.GetProperties(designer)["ExecuteDataset"].SetValue(activity, false);   // a command that returns no rows has no DataSet
                 Assert.Null(host.GetProperties(designer)["DataSet"]);
-                Assert.Equal(4, refreshed.Count);
+                Assert.Equal(5, refreshed.Count);
                 host.GetProperties(designer)["Name"].SetValue(activity, "t7db");
-                Assert.Equal(4, refreshed.Count);
+                Assert.Equal(5, refreshed.Count);
                 Assert.All(refreshed, c => Assert.Same(activity, c));
             }
             finally { TypeDescriptor.Refreshed -= onRefresh; }
@@ -193,6 +195,8 @@ namespace MIBERA.Tests
             Assert.Contains(name, List(employee, "EmployeeName"));
             Properties(employee)["EmployeeName"].SetValue(employee, name);
             Assert.Equal(new[] { user, user.ToLower() + "@mibera.local" }, new[] { employee.UserName, employee.UserEmail });
+            Properties(employee)["EmployeeName"].SetValue(employee, "T7 Typed Name");   // no employee's name: the user stays
+            Assert.Equal(new[] { user, user.ToLower() + "@mibera.local" }, new[] { employee.UserName, employee.UserEmail });
             EmployeeActivity.lUserNames.Clear();    // the grid's lists are process-wide: leave none to later workflows
             EmployeeActivity.lEmpNames.Clear();
 
@@ -202,12 +206,16 @@ namespace MIBERA.Tests
             Assert.Equal(new[] { true, true, false }, lists.Select(l => l[0] == ""));    // Manager and AutoAssign offer a blank to clear it
 
             int group = Id("INSERT INTO employee_groups (name) VALUES ('T7 Reviewers') RETURNING id");
+            int padded = Id("INSERT INTO employee_groups (name) VALUES ('T7 Padded  ') RETURNING id");
             GroupActivity groupActivity = new GroupActivity();
             Assert.Contains("T7 Reviewers", List(groupActivity, "GroupName"));
             groupActivity.GroupName = "T7 Reviewers";
             Assert.Equal(group, groupActivity.GroupID);
-            groupActivity.GroupName = "T7 Nobody";                           // not a group: the ID stays
-            Assert.Equal(group, groupActivity.GroupID);
+            groupActivity.GroupName = "T7 Nobody";                           // not a group: no group's ID
+            Assert.Equal(0, groupActivity.GroupID);
+            Assert.Contains("T7 Padded", List(groupActivity, "GroupName"));
+            groupActivity.GroupName = "T7 Padded";
+            Assert.Equal(padded, groupActivity.GroupID);
 
             int department = Id("INSERT INTO departments (name) VALUES ('T7 Audit') RETURNING id");
             Assert.Contains(department + "-T7 Audit", List(new DepartmentActivity(), "DepartmentName"));
@@ -236,7 +244,8 @@ namespace MIBERA.Tests
             ImportPageActivity missing = new ImportPageActivity();
             missing.ReadFile(Page + ".missing");                             // an unreadable page adds nothing
             Assert.Empty(missing.DynamicProperties);
-            Assert.Empty(ImportPageActivity.ActionButtons);
+            Assert.Empty(missing.ActionButtons);
+            Assert.Equal(new[] { "btnReject", "btnSubmit" }, List(page, "ActionButton"));   // each keeps its own
         }
 
         [Fact]

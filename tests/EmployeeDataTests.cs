@@ -85,6 +85,17 @@ namespace MIBERA.Tests
         }
 
         [Fact]
+        public void EmptyReadsAndFailedStatementsGiveTheirConnectionsBack()
+        {
+            DBTables tables = new DBTables();
+            for (int i = 0; i < 120; i++)                     // more than the pool and the server hold
+            {
+                new EMP_COLLECTION().EMP_POS(-4);             // nobody holds it: no rows
+                Assert.ThrowsAny<Exception>(() => tables.Update("UPDATE t4_no_such_table SET x = 1"));
+            }
+        }
+
+        [Fact]
         public void PositionDepartmentAndGroupListsAreRead()
         {
             int position = Id("INSERT INTO positions (description) VALUES ('T4 Auditor') RETURNING id");
@@ -160,7 +171,7 @@ namespace MIBERA.Tests
             Db.Exec("INSERT INTO resigned_replacements (username, replacement_username, document_id) VALUES ('t4r_quit', 't4r_any', NULL), ('T4R_QUIT', 't4r_doc', 77)");
             Db.Exec("INSERT INTO employee_managers (username, manager_username) VALUES ('t4r_stay', 't4r_boss')");
             DAL dal = new DAL();
-            foreach (bool[] hr in new[] { new[] { true, false }, new[] { false, true } })
+            foreach (bool[] hr in new[] { new[] { true, false }, new[] { false, true }, new[] { false, false } })
                 using (Hr(hr[0], hr[1]))
                 {
                     Assert.True(dal.bIsEmployeeResigned("T4R_QUIT"));
@@ -290,7 +301,7 @@ namespace MIBERA.Tests
             Context context = new Context { Instance = activity };
             var procedures = new CommandTextConverter().GetStandardValues(context).Cast<string>().ToList();
             Assert.Contains("PKG_EMPLOYEES.SELECT_EMPLOYEE", procedures);
-            Assert.Contains("GET_CURRENT_ACTIVITY.", procedures);
+            Assert.Contains("GET_CURRENT_ACTIVITY", procedures);                        // a procedure outside a package
             var names = new SourceTableConverter().GetStandardValues(context).Cast<string>().ToList();
             Assert.Contains("T4_ITEMS", names);
             Assert.DoesNotContain("T4_ELSEWHERE", names);

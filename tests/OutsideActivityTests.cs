@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -116,6 +117,7 @@ END $$;");
       <s:element minOccurs=""1"" maxOccurs=""1"" name=""quantity"" type=""s:int"" />
       <s:element minOccurs=""1"" maxOccurs=""1"" name=""price"" type=""s:double"" />
       <s:element minOccurs=""1"" maxOccurs=""1"" name=""express"" type=""s:boolean"" />
+      <s:element minOccurs=""1"" maxOccurs=""1"" name=""due"" type=""s:dateTime"" />
     </s:sequence></s:complexType></s:element>
     <s:element name=""QuoteResponse""><s:complexType><s:sequence><s:element minOccurs=""0"" maxOccurs=""1"" name=""QuoteResult"" type=""s:string"" /></s:sequence></s:complexType></s:element>
   </s:schema></wsdl:types>
@@ -124,28 +126,38 @@ END $$;");
             {
                 if (request.HttpMethod == "GET") return request.Url.Query == "?wsdl" ? wsdl : null;
                 var form = HttpUtility.ParseQueryString(body);
-                double total = int.Parse(form["quantity"]) * double.Parse(form["price"]) + (bool.Parse(form["express"]) ? 10 : 0);
-                return "<?xml version=\"1.0\" encoding=\"utf-8\"?><string xmlns=\"http://tempuri.org/\">" + form["item"] + ": " + total + "</string>";
+                // As an ASMX service reads its form: in the invariant culture.
+                double total = int.Parse(form["quantity"]) * double.Parse(form["price"], CultureInfo.InvariantCulture) + (bool.Parse(form["express"]) ? 10 : 0);
+                DateTime due;
+                DateTime.TryParse(form["due"], CultureInfo.InvariantCulture, DateTimeStyles.None, out due);
+                return "<?xml version=\"1.0\" encoding=\"utf-8\"?><string xmlns=\"http://tempuri.org/\">" + form["item"] + ": " + total.ToString(CultureInfo.InvariantCulture) + " by " + due.ToString("yyyy-MM-dd") + "</string>";
             }))
             {
-                Func<string, string, WebServiceActivity> quote = (method, quantity) =>
+                Func<string, string, string, string, WebServiceActivity> quote = (method, quantity, price, due) =>
                 {
                     WebServiceActivity call = new WebServiceActivity { Name = "webService1", URL = url + "Shop.asmx", WebMethods = method };
                     call.ParameterBindings.Add(new WorkflowParameterBinding("item") { Value = "Paper" });
                     call.ParameterBindings.Add(new WorkflowParameterBinding("quantity") { Value = quantity });
-                    call.ParameterBindings.Add(new WorkflowParameterBinding("price") { Value = "2.5" });
+                    call.ParameterBindings.Add(new WorkflowParameterBinding("price") { Value = price });
                     call.ParameterBindings.Add(new WorkflowParameterBinding("express") { Value = "True" });
+                    call.ParameterBindings.Add(new WorkflowParameterBinding("due") { Value = due });
                     string initiator = Sample.Employee("Init");
                     Assert.True(new RunningWorkflow(Sample.Document(initiator), initiator, call).Completed);
                     return call;
                 };
-                Assert.Equal("Paper: 17.5", quote("Quote", "3").WebServiceResult);
-                Assert.Equal(new[] { "/Shop.asmx?wsdl", "/Shop.asmx/Quote item=Paper&quantity=3&price=2.5&express=True" }, service.Requests);
+                Assert.Equal("Paper: 17.5 by 2024-03-15", quote("Quote", "3", "2.5", "03/15/2024").WebServiceResult);
+                Assert.Equal(new[] { "/Shop.asmx?wsdl", "/Shop.asmx/Quote item=Paper&quantity=3&price=2.5&express=True&due=" + HttpUtility.UrlEncode("03/15/2024 00:00:00") }, service.Requests);
+
+                // Typed in a culture with a decimal comma, the price and the date still reach the service as meant.
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try { Assert.Equal("Paper: 17.5 by 2024-03-15", quote("Quote", "3", "2,5", "15.03.2024").WebServiceResult); }
+                finally { Thread.CurrentThread.CurrentCulture = culture; }
 
                 // A quantity that is no number goes as 0; a method the service lacks is not called.
-                Assert.Equal("Paper: 10", quote("quote", "three").WebServiceResult);
+                Assert.Equal("Paper: 10 by 2024-03-15", quote("quote", "three", "2.5", "03/15/2024").WebServiceResult);
                 service.Requests.Clear();
-                Assert.Null(quote("Qoute", "3").WebServiceResult);
+                Assert.Null(quote("Qoute", "3", "2.5", "03/15/2024").WebServiceResult);
                 Assert.Equal(new[] { "/Shop.asmx?wsdl" }, service.Requests);
             }
         }
@@ -248,6 +260,7 @@ END $$;");
                 NotificationQueue queue = new NotificationQueue();
                 queue.Enqueue("workflow@mibera.local", "ann@mibera.local", "With buttons " + marker, "<p>Dear Ann</p>{0}", "var/images/logo.png", wf, "employeeActivity1", -41, "ANN", NotificationBodyTemplate.ActionOrNotifiedTemplate);
                 queue.Enqueue("workflow@mibera.local", "bob@mibera.local", "Plain " + marker, "<p>Dear Bob</p>{0}", "var/images/missing.png", wf, "employeeActivity2", -41, "BOB", NotificationBodyTemplate.ActionOrNotifiedTemplate);
+                queue.Enqueue("workflow@mibera.local", "cat@mibera.local", "No image " + marker, "<p>Dear Cat</p>{0}", "", wf, "employeeActivity3", -41, "CAT", NotificationBodyTemplate.ActionOrNotifiedTemplate);
                 queue.AcceptChanges();
                 foreach (Notification notification in queue)
                 {
@@ -255,7 +268,8 @@ END $$;");
                     queue.Dequeue(notification.ID);
                 }
                 queue.AcceptChanges();
-                Assert.Equal(2, Sample.Count("SELECT count(*) FROM notifications WHERE workflow_id = @p0 AND is_send = 1", wf));
+                Assert.Equal(3, Sample.Count("SELECT count(*) FROM notifications WHERE workflow_id = @p0 AND is_send = 1", wf));
+                Assert.Contains("<p>Dear Cat</p>", Delivered("No image " + marker));
 
                 string buttons = Delivered("With buttons " + marker);
                 Assert.Contains("To: ann@mibera.local", buttons);

@@ -79,7 +79,28 @@ namespace MIBERA.Tests
             Assert.True(run.Completed);
             Assert.Equal(Status.Approved, OracleDocumentDataAccess.GetDocumentByID(document.ID).Status);
             Assert.EndsWith("approveDocumentActivity1:" + approver.ToLower() + ":Approved", Sample.Tasks(run));
+
+            // In a workflow class of another name the steps take the root workflow's document.
+            document = Sample.Document(initiator);
+            run = new RunningWorkflow(typeof(RenamedWorkflow), document, initiator,
+                new InitiatorActivity { Name = "initiatorActivity1" }, new ApproveDocumentActivity { Name = "approveDocumentActivity1" });
+            run.Service.RaiseApproveDocumentWorkflow(new OracleDocumentWorkflowItem(OracleDocumentDataAccess.GetDocumentByID(document.ID)), approver);
+            Assert.True(run.Completed);
+            Assert.Equal(Status.Approved, OracleDocumentDataAccess.GetDocumentByID(document.ID).Status);
+
+            // A document deleted while it waits: the approval cannot be saved, and the workflow ends with the error.
+            document = Sample.Document(initiator);
+            run = new RunningWorkflow(document, initiator,
+                new InitiatorActivity { Name = "initiatorActivity1" }, new ApproveDocumentActivity { Name = "approveDocumentActivity1" });
+            OracleDocumentWorkflowItem item = new OracleDocumentWorkflowItem(OracleDocumentDataAccess.GetDocumentByID(document.ID));
+            Assert.Equal(run.Instance.InstanceId, item.WorkflowID);
+            OracleDocumentDataAccess.vDeleteDocument(run.Id, document.ID);
+            run.Service.RaiseApproveDocumentWorkflow(item, approver);
+            Assert.False(run.Completed);
+            Assert.NotNull(run.Failure);
         }
+
+        public class RenamedWorkflow : MyWorkflow { }
 
         [Fact]
         public void LoadWorkflowParametersCopiesStoredControlsOntoTheWorkflow()

@@ -23,6 +23,12 @@ namespace MIBERA.Tests
         public bool Completed;
 
         public RunningWorkflow(Document document, string initiator, params Activity[] steps)
+            : this(typeof(MyWorkflow), document, initiator, steps)
+        {
+        }
+
+        /// <summary>The same with a workflow class of another name, derived from MyWorkflow.</summary>
+        public RunningWorkflow(Type workflowType, Document document, string initiator, params Activity[] steps)
         {
             WorkflowRuntime runtime = new WorkflowRuntime();
             ExternalDataExchangeService exchange = new ExternalDataExchangeService();
@@ -31,7 +37,7 @@ namespace MIBERA.Tests
             runtime.WorkflowCompleted += (s, e) => Completed = true;
             runtime.WorkflowTerminated += (s, e) => Failure = e.Exception;
             runtime.StartRuntime();
-            Instance = runtime.CreateWorkflow(typeof(MyWorkflow), new Dictionary<string, object> { { "Document", document }, { "Initiator", initiator } });
+            Instance = runtime.CreateWorkflow(workflowType, new Dictionary<string, object> { { "Document", document }, { "Initiator", initiator } });
             document.WorkflowId = Id;
             Workflow = (MyWorkflow)Instance.GetWorkflowDefinition();
             Workflow.Activities.Clear();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Net;
@@ -116,7 +117,9 @@ namespace WebServiceActivityUtility
             {
                 // Int, double, DateTime, bool and decimal values that fail to parse are sent as
                 // their default values, e.g. "abc" for an int is sent as "0". A null value for
-                // these types throws; a null string is sent as an empty string.
+                // these types throws; a null string is sent as an empty string. Numbers and dates
+                // are read in the process's culture and sent in the invariant one, which the
+                // service reads whatever its own.
                 if (oParams.ElementAt(i).DataType == typeof(int))
                 {
                     
@@ -139,13 +142,13 @@ namespace WebServiceActivityUtility
                 else if (oParams.ElementAt(i).DataType == typeof(double))
                 {
                     double.TryParse(oParams.ElementAt(i).Value.ToString(), out nDouble);
-                    values.Add(oParams[i].Name, nDouble.ToString());
+                    values.Add(oParams[i].Name, nDouble.ToString(CultureInfo.InvariantCulture));
                 }
 
                 else if (oParams.ElementAt(i).DataType == typeof(DateTime))
                 {
                     DateTime.TryParse(oParams.ElementAt(i).Value.ToString(),out oDateTime);
-                    values.Add(oParams[i].Name, oDateTime.ToString());
+                    values.Add(oParams[i].Name, oDateTime.ToString(CultureInfo.InvariantCulture));
                 }
 
                 else if (oParams.ElementAt(i).DataType == typeof(bool))
@@ -157,7 +160,7 @@ namespace WebServiceActivityUtility
                 else if (oParams.ElementAt(i).DataType == typeof(decimal))
                 {
                     decimal.TryParse(oParams.ElementAt(i).Value.ToString(), out nDecimal);
-                    values.Add(oParams[i].Name, nDecimal.ToString());
+                    values.Add(oParams[i].Name, nDecimal.ToString(CultureInfo.InvariantCulture));
                 }
             }
 

@@ -17,7 +17,7 @@ namespace Component.BLL_COLLECTION
         public void GetCoreGruops()
         {
             DAL objDataAccess = new DAL();
-            FillList(objDataAccess.GetGroups());
+            using (Oracle.DataAccess.Client.OracleDataReader reader = objDataAccess.GetGroups()) FillList(reader);
         }
         public DataTable dtGetAllGroups()
         {
@@ -43,7 +43,7 @@ namespace Component.BLL_COLLECTION
         }
         /// <summary>
         /// Each row must carry ID and NAME columns. The list is cleared only when the reader has
-        /// rows, so an empty result leaves earlier items in place.
+        /// rows, so an empty result leaves earlier items in place. The caller closes the reader.
         /// </summary>
         private void FillList(Oracle.DataAccess.Client.OracleDataReader dtrDataReader)
         {

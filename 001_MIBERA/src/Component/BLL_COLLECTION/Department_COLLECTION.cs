@@ -20,13 +20,13 @@ namespace Component.BLL_COLLECTION
          public void DEPARTMENT()
         {
             Component.DAl.Department_DAL t = new Component.DAl.Department_DAL();
-            FillList(t.Department());
+            using (Oracle.DataAccess.Client.OracleDataReader reader = t.Department()) FillList(reader);
         }
 
          private void FillList(Oracle.DataAccess.Client.OracleDataReader dtrDataReader)
          {
-             // When the reader has no rows the collection keeps its old items and the reader is
-             // not closed here.
+             // When the reader has no rows the collection keeps its old items; the caller closes
+             // the reader either way.
              if (dtrDataReader.HasRows)
              {
                  // Clearing only after rows are known to exist means an empty result never wipes a

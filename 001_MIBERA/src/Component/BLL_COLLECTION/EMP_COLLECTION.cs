@@ -21,7 +21,7 @@ namespace Component.BLL_COLLECTION
         public void EMP_NAME()
         {
             Component.DAl.DAL d = new Component.DAl.DAL();         
-            FillList(d.EMPLOYEE_NAME()); 
+            using (OracleDataReader reader = d.EMPLOYEE_NAME()) FillList(reader);
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace Component.BLL_COLLECTION
         public void EMP_POS(int pos)
         {
             Component.DAl.DAL d = new Component.DAl.DAL();
-            FillList(d.EMPLOYEE_POSITION(pos));
+            using (OracleDataReader reader = d.EMPLOYEE_POSITION(pos)) FillList(reader);
         }
 
         /// <summary>
@@ -39,13 +39,13 @@ namespace Component.BLL_COLLECTION
         public void EMP_MNGR(String EMP, int? PositionID)
         {
             Component.DAl.DAL d = new Component.DAl.DAL();
-            FillList(d.EMPLOYEE_MANAGER(EMP, PositionID));
+            using (OracleDataReader reader = d.EMPLOYEE_MANAGER(EMP, PositionID)) FillList(reader);
         }
 
         private void FillList(OracleDataReader dtrDataReader)
         {
-            // With no rows the existing items stay and the reader is left open; only a non-empty
-            // read clears and closes.
+            // With no rows the existing items stay; the callers close the reader either way,
+            // also when a column lookup throws.
             if (dtrDataReader.HasRows)
             {
                 this.Clear();
@@ -80,8 +80,6 @@ namespace Component.BLL_COLLECTION
                     }
                 } 
 
-                // Close and Dispose run only after all rows are read; an exception from a column
-                // lookup skips them.
                 dtrDataReader.Close();
                 dtrDataReader.Dispose();
             }

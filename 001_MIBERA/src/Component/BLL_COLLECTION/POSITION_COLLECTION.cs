@@ -20,12 +20,12 @@ namespace Component.BLL_COLLECTION
          public void POSITION()
         {
             Component.DAl.Position_DAL t = new Component.DAl.Position_DAL();
-            FillList(t.Position());
+            using (Oracle.DataAccess.Client.OracleDataReader reader = t.Position()) FillList(reader);
         }
 
          private void FillList(Oracle.DataAccess.Client.OracleDataReader dtrDataReader)
          {
-             // An empty result keeps the previous items and does not close the reader.
+             // An empty result keeps the previous items; the caller closes the reader either way.
              if (dtrDataReader.HasRows)
              {
                  Clear();

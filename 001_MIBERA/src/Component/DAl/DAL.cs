@@ -196,11 +196,17 @@ namespace Component.DAl
             _RefCursor.Direction = ParameterDirection.Output;
             _RefCursor.Value = null;
 
-            _conConnection.Open();
+            try
+            {
+                _conConnection.Open();
 
-            _dataAdapter.SelectCommand = _cmdCommand;
-            _dataAdapter.Fill(dt);
-            _conConnection.Close();
+                _dataAdapter.SelectCommand = _cmdCommand;
+                _dataAdapter.Fill(dt);
+            }
+            finally
+            {
+                _conConnection.Close();
+            }
             return dt;
         }
 
@@ -220,11 +226,17 @@ namespace Component.DAl
             _RefCursor.Direction = ParameterDirection.Output;
             _RefCursor.Value = null;
 
-            _conConnection.Open();
+            try
+            {
+                _conConnection.Open();
 
-            _dataAdapter.SelectCommand = _cmdCommand;
-            _dataAdapter.Fill(dt);
-            _conConnection.Close();
+                _dataAdapter.SelectCommand = _cmdCommand;
+                _dataAdapter.Fill(dt);
+            }
+            finally
+            {
+                _conConnection.Close();
+            }
             return dt;
         }
 
@@ -305,7 +317,7 @@ namespace Component.DAl
 
             // Only an output of exactly 1 counts as absent. NULL, 0 or any other number gives
             // false.
-            return P_RESULT.Value != DBNull.Value ? (Convert.ToInt32(P_RESULT.Value.ToString()) == 1 ? true : false) : false;
+            return !IsNull(P_RESULT.Value) ? (Convert.ToInt32(P_RESULT.Value.ToString()) == 1 ? true : false) : false;
         }
 
         public bool bIsEmployeeResigned(string sEmpUserName)
@@ -321,6 +333,10 @@ namespace Component.DAl
             if (MIBERA.Workflow.Configuration.WebsiteConfig.HRIntegrated || MIBERA.Workflow.Configuration.WebsiteConfig.HRStructure)
             {
                 _cmdCommand.CommandText = "PKG_Employees.DBP_IsEmpResigned";
+            }
+            else
+            {
+                _cmdCommand.CommandText = "PKG_Employees_Core.DBP_IsEmpResigned";
             }
 
             OracleParameter P_P = new OracleParameter("P_USERNAME", OracleDbType.Varchar2);
@@ -350,9 +366,17 @@ namespace Component.DAl
                 }
             }
 
-            // Only a status of 3 means resigned. If the output is NULL, the text is empty and
-            // Convert.ToInt32 throws instead of returning false.
-            return Convert.ToInt32(P_RESULT.Value.ToString()) == 3 ? true : false;
+            // Only a status of 3 means resigned; NULL gives false.
+            return !IsNull(P_RESULT.Value) ? (Convert.ToInt32(P_RESULT.Value.ToString()) == 3 ? true : false) : false;
+        }
+
+        /// <summary>
+        /// True for an output the procedure left NULL: DBNull, or the provider's own null value
+        /// (OracleDecimal.Null, OracleString.Null), whose text is "null".
+        /// </summary>
+        private static bool IsNull(object value)
+        {
+            return value == null || value == DBNull.Value || (value is System.Data.SqlTypes.INullable && ((System.Data.SqlTypes.INullable)value).IsNull);
         }
 
         public string sGetReplacementEmp(string sEmpUserName, DateTime dtFrom)
@@ -442,11 +466,17 @@ namespace Component.DAl
             _RefCursor.Direction = ParameterDirection.Output;
             _RefCursor.Value = null;
 
-            _conConnection.Open();
+            try
+            {
+                _conConnection.Open();
 
-            _dataAdapter.SelectCommand = _cmdCommand;
-            _dataAdapter.Fill(dt);
-            _conConnection.Close();
+                _dataAdapter.SelectCommand = _cmdCommand;
+                _dataAdapter.Fill(dt);
+            }
+            finally
+            {
+                _conConnection.Close();
+            }
             return dt;
         }
 
@@ -501,11 +531,17 @@ namespace Component.DAl
             _RefCursor.Direction = ParameterDirection.Output;
             _RefCursor.Value = null;
 
-            _conConnection.Open();
+            try
+            {
+                _conConnection.Open();
 
-            _dataAdapter.SelectCommand = _cmdCommand;
-            _dataAdapter.Fill(dt);
-            _conConnection.Close();
+                _dataAdapter.SelectCommand = _cmdCommand;
+                _dataAdapter.Fill(dt);
+            }
+            finally
+            {
+                _conConnection.Close();
+            }
             return dt;
         }
 
@@ -528,11 +564,17 @@ namespace Component.DAl
             _RefCursor.Direction = ParameterDirection.Output;
             _RefCursor.Value = null;
 
-            _conConnection.Open();
+            try
+            {
+                _conConnection.Open();
 
-            _dataAdapter.SelectCommand = _cmdCommand;
-            _dataAdapter.Fill(dt);
-            _conConnection.Close();
+                _dataAdapter.SelectCommand = _cmdCommand;
+                _dataAdapter.Fill(dt);
+            }
+            finally
+            {
+                _conConnection.Close();
+            }
             return dt;
         }
 
@@ -557,11 +599,17 @@ namespace Component.DAl
             _RefCursor.Direction = ParameterDirection.Output;
             _RefCursor.Value = null;
 
-            _conConnection.Open();
+            try
+            {
+                _conConnection.Open();
 
-            _dataAdapter.SelectCommand = _cmdCommand;
-            _dataAdapter.Fill(dt);
-            _conConnection.Close();
+                _dataAdapter.SelectCommand = _cmdCommand;
+                _dataAdapter.Fill(dt);
+            }
+            finally
+            {
+                _conConnection.Close();
+            }
             return dt;
         }
 
@@ -594,11 +642,17 @@ namespace Component.DAl
             _RefCursor.Direction = ParameterDirection.Output;
             _RefCursor.Value = null;
 
-            _conConnection.Open();
+            try
+            {
+                _conConnection.Open();
 
-            _dataAdapter.SelectCommand = _cmdCommand;
-            _dataAdapter.Fill(dt);
-            _conConnection.Close();
+                _dataAdapter.SelectCommand = _cmdCommand;
+                _dataAdapter.Fill(dt);
+            }
+            finally
+            {
+                _conConnection.Close();
+            }
             return dt;
         }
         #endregion Get
@@ -805,11 +859,17 @@ namespace Component.DAl
             _RefCursor.Direction = ParameterDirection.Output;
             _RefCursor.Value = null;
 
-            _conConnection.Open();
+            try
+            {
+                _conConnection.Open();
 
-            _dataAdapter.SelectCommand = _cmdCommand;
-            _dataAdapter.Fill(dt);
-            _conConnection.Close();
+                _dataAdapter.SelectCommand = _cmdCommand;
+                _dataAdapter.Fill(dt);
+            }
+            finally
+            {
+                _conConnection.Close();
+            }
 
             if (dt.Rows.Count > 0)
             {
@@ -851,11 +911,17 @@ namespace Component.DAl
             _RefCursor.Direction = ParameterDirection.Output;
             _RefCursor.Value = null;
 
-            _conConnection.Open();
+            try
+            {
+                _conConnection.Open();
 
-            _dataAdapter.SelectCommand = _cmdCommand;
-            _dataAdapter.Fill(dt);
-            _conConnection.Close();
+                _dataAdapter.SelectCommand = _cmdCommand;
+                _dataAdapter.Fill(dt);
+            }
+            finally
+            {
+                _conConnection.Close();
+            }
 
             return dt;
         }
@@ -1011,8 +1077,8 @@ namespace Component.DAl
                                      string p_USERNAME, int p_DOCUMENT_ID)
         {
             OracleConnection oraConn = new OracleConnection(MIBERA.Workflow.Configuration.DatabaseConfig.WorkflowDBConnectionString);
-            // The connection is opened before the command is built. An exception from
-            // ExecuteNonQuery skips the Close call below.
+            // The connection is opened before the command is built, and closed whatever
+            // ExecuteNonQuery does.
             oraConn.Open();
 
             OracleCommand myCommand = new OracleCommand();
@@ -1048,9 +1114,14 @@ namespace Component.DAl
             param.Value = p_DOCUMENT_ID;
             myCommand.Parameters.Add(param);
 
-            myCommand.ExecuteNonQuery();
-
-            oraConn.Close();
+            try
+            {
+                myCommand.ExecuteNonQuery();
+            }
+            finally
+            {
+                oraConn.Close();
+            }
 
 
         }
@@ -1086,14 +1157,20 @@ namespace Component.DAl
             OP3.Direction = ParameterDirection.Output;
             OP3.Value = null;
 
-            _conConnection.Open();
+            try
+            {
+                _conConnection.Open();
 
-            _cmdCommand.ExecuteNonQuery();
-            _conConnection.Close();
+                _cmdCommand.ExecuteNonQuery();
+            }
+            finally
+            {
+                _conConnection.Close();
+            }
 
             // When the output is NULL or empty, the original username comes back. Callers
             // therefore always get a user to route to, possibly the resigned one.
-            if(!string.IsNullOrEmpty(OP3.Value.ToString()))
+            if(!IsNull(OP3.Value) && !string.IsNullOrEmpty(OP3.Value.ToString()))
                 response = OP3.Value.ToString();
             else
                 response = username;

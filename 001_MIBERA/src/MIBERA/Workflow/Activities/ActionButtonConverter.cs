@@ -5,15 +5,15 @@ using System.ComponentModel.Design.Serialization;
 namespace MIBERA.Workflow.Activities
 {
     /// <summary>
-    /// Offers the names of ImportPageActivity.ActionButtons as a drop-down list in the property
-    /// grid.
+    /// Offers the names of the edited ImportPageActivity's ActionButtons as a drop-down list in
+    /// the property grid.
     /// </summary>
     public class ActionButtonConverter : TypeConverter
     {
         public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
         {
             List<string> list = new List<string>();
-            foreach (Parameter p in ImportPageActivity.ActionButtons)
+            foreach (Parameter p in ((ImportPageActivity)context.Instance).ActionButtons)
             {
                 list.Add(p.Name);
             }

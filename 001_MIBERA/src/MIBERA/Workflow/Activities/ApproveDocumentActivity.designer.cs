@@ -121,6 +121,8 @@ namespace MIBERA.Workflow.Activities
                 Configuration.ErrorLogHandler erHandler = new MIBERA.Workflow.Configuration.ErrorLogHandler();
                 erHandler.nInsertToLog(Configuration.WebsiteConfig.ErrorLogPath + "Activites Log\\ErrorLog.xml", this.Name, "Document ID = " + this.Document.ID + " " + ex.Message, ex.StackTrace, this.WorkflowInstanceId.ToString());
                 erHandler.nInsertErrorToDB(ex.Message, this.Name, this.WorkflowInstanceId.ToString());
+                // Thrown on, so the workflow does not carry on as if the approval were saved.
+                throw;
             }
 
            
@@ -128,7 +130,8 @@ namespace MIBERA.Workflow.Activities
 
         private System.Workflow.ComponentModel.CompositeActivity GetDocumentParent(System.Workflow.ComponentModel.CompositeActivity activity)
         {
-            if (activity.GetType().ToString() == "MIBERA.MyWorkflow")
+            // The root workflow stands in when no ancestor has that name.
+            if (activity.GetType().ToString() == "MIBERA.MyWorkflow" || activity.Parent == null)
             {
                 return activity;
             }

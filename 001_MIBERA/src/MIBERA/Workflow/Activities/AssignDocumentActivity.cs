@@ -155,8 +155,8 @@ namespace MIBERA.Workflow.Activities
 
         private void executeActivity()
         {
-            // The status is set before the try block, so it stays changed even when every
-            // assignment below fails.
+            // The status is set before the try block; a failure below is logged and thrown on,
+            // so the workflow does not carry on as if the document were assigned.
             Document.Status = MIBERA.Workflow.DocumentBase.Status.Assigned;
             Document.ActivityName = this.QualifiedName.Trim();
 
@@ -205,12 +205,16 @@ namespace MIBERA.Workflow.Activities
                         if (MiberaMailMsg.EnableSendMsg)
                         {
                             DataTable dt = dal.GetEmployeeInfo(sEmp);
-                            // Rows[0] is read without a row-count check, so an employee with no
-                            // info row throws and stops the loop for the remaining assignees.
-                            string strEmail = dt.Rows[0]["Email"] == System.DBNull.Value ? string.Empty : dt.Rows[0]["Email"].ToString();
-                            string strName = dt.Rows[0]["Name"].ToString();
-                            string sUsername = dt.Rows[0]["UserName"].ToString();
-                            Notification.Send(strEmail, strName, Document, sUsername, NotificationBodyTemplate.ActionOrNotifiedTemplate);
+                            // An employee with no info row gets no mail; the remaining assignees
+                            // are still assigned.
+                            string strEmail = string.Empty, strName, sUsername;
+                            if (dt.Rows.Count > 0)
+                            {
+                                strEmail = dt.Rows[0]["Email"] == System.DBNull.Value ? string.Empty : dt.Rows[0]["Email"].ToString();
+                                strName = dt.Rows[0]["Name"].ToString();
+                                sUsername = dt.Rows[0]["UserName"].ToString();
+                                Notification.Send(strEmail, strName, Document, sUsername, NotificationBodyTemplate.ActionOrNotifiedTemplate);
+                            }
 
 
                             //Get initiator to send him CC email 
@@ -246,6 +250,7 @@ namespace MIBERA.Workflow.Activities
                     this.WorkflowInstanceId.ToString()
                     );
                 objWorkFlowLogs.nInsertErrorToDB(ex.Message, this.Name, this.WorkflowInstanceId.ToString());
+                throw;
             }
         }
         #endregion

@@ -385,12 +385,12 @@ namespace MIBERA.Workflow.Activities
 
         }
         /// <summary>
-        /// Must run inside a workflow whose runtime type name is exactly MIBERA.MyWorkflow.
-        /// Otherwise the recursion reaches a null Parent and throws.
+        /// Finds the workflow whose runtime type name is exactly MIBERA.MyWorkflow, or else the
+        /// root workflow.
         /// </summary>
         private CompositeActivity GetDocumentParent(CompositeActivity activity)
         {
-            if (activity.GetType().ToString() == "MIBERA.MyWorkflow")
+            if (activity.GetType().ToString() == "MIBERA.MyWorkflow" || activity.Parent == null)
             {
                 return activity;
             }

@@ -33,11 +33,11 @@ namespace MIBERA.Workflow.Activities
         }
         /// <summary>
         /// Walks up the parent chain until it reaches the activity whose runtime type name matches
-        /// exactly; reaching the root without a match ends in a NullReferenceException.
+        /// exactly; without a match the root workflow is returned.
         /// </summary>
         CompositeActivity GetDocumentParent(CompositeActivity activity)
         {
-            if (activity.GetType().ToString() == "MIBERA.MyWorkflow")
+            if (activity.GetType().ToString() == "MIBERA.MyWorkflow" || activity.Parent == null)
             {
                 return activity;
             }
@@ -83,16 +83,15 @@ namespace MIBERA.Workflow.Activities
                     }
                     for (int i = 0; i < command.Parameters.Count; i++)
                     {
-                        // Only input parameters with a binding of the same trimmed name receive a
-                        // value; unbound parameters keep the derived state.
-                        if (this.ParameterBindings.Contains(command.Parameters[i].ParameterName.Trim()) && command.Parameters[i].Direction == ParameterDirection.Input)
+                        // Only input parameters and the return value with a binding of the same
+                        // trimmed name are taken; unbound parameters keep the derived state.
+                        if (this.ParameterBindings.Contains(command.Parameters[i].ParameterName.Trim()) && (command.Parameters[i].Direction == ParameterDirection.Input || command.Parameters[i].Direction == ParameterDirection.ReturnValue))
                         {
                             WorkflowParameterBinding param = this.ParameterBindings.GetItem(command.Parameters[i].ParameterName.Trim());
                             command.Parameters[i] = GetParamWithValue(param, command.Parameters[i].DbType);
-                            // After replacement the new parameter is checked for the return-value
-                            // name; since only input parameters reach here, this branch runs only
-                            // if the bound name matches and the direction is then forced to
-                            // ReturnValue.
+                            // The replacement is made as an input; a bound return value gets its
+                            // direction back, and its value is copied to the binding after the
+                            // call.
                             if (command.Parameters[i].ParameterName == "@RETURN_VALUE")
                             {
                                 command.Parameters[@"@RETURN_VALUE"].Direction = ParameterDirection.ReturnValue;

@@ -36,9 +36,9 @@ namespace MIBERA.Workflow.Activities
 
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            // The dialog result is not checked, so cancelling returns whatever FileName already
-            // holds, which is empty on first use.
-            openAspxWebFile.ShowDialog();
+            // Cancelling keeps the property's value.
+            if (openAspxWebFile.ShowDialog() != DialogResult.OK)
+                return value;
             return openAspxWebFile.FileName;
         }
         public override bool GetPaintValueSupported(ITypeDescriptorContext context)

@@ -94,12 +94,11 @@ namespace MIBERA.Workflow.Activities
 
             {
                 this.SetValue(EmployeeNameProperty, value);
-                // Only maps the name when the converter has filled the lists; otherwise UserName
-                // and UserEmail keep their earlier values.
-                if (lUserNames != null && lUserNames.Count > 0 && lEmpNames != null && lEmpNames.Count > 0)
+                // Only maps the name when the converter has filled the lists and holds it;
+                // otherwise, as for a typed name that no employee has, UserName and UserEmail
+                // keep their earlier values.
+                if (lUserNames != null && lUserNames.Count > 0 && lEmpNames != null && lEmpNames.Count > 0 && lEmpNames.Contains(value))
             {
-                // IndexOf returns -1 for a name not in the list, and indexing with -1 throws
-                // ArgumentOutOfRangeException, so a typed name that no employee has fails here.
                 UserName = lUserNames[lEmpNames.IndexOf(value)];
                 UserEmail = string.Empty;
 
@@ -382,9 +381,8 @@ namespace MIBERA.Workflow.Activities
 
         private CompositeActivity GetDocumentParent(CompositeActivity activity)
         {
-            // Compares by full type name; if no ancestor matches, recursion reaches a null Parent
-            // and throws NullReferenceException.
-            if (activity.GetType().ToString() == "MIBERA.MyWorkflow")
+            // Compares by full type name; if no ancestor matches, the root workflow is returned.
+            if (activity.GetType().ToString() == "MIBERA.MyWorkflow" || activity.Parent == null)
                 return activity;
             else
                 return GetDocumentParent(activity.Parent);

@@ -131,11 +131,15 @@ namespace MIBERA.Workflow.Activities
                 if (CoreGroupsIDs.Count > 0 && CoreGroups.Count > 0)
                 {
                     // The two lists are filled in step, so the same index in both belongs to the
-                    // same group.
+                    // same group. A typed name that is no group clears the ID chosen before.
                     int index = CoreGroups.IndexOf(value);
                     if (index >= 0)
                     {
                         base.SetValue(GroupActivity.GroupIDProperty, CoreGroupsIDs[index]);
+                    }
+                    else
+                    {
+                        base.SetValue(GroupActivity.GroupIDProperty, 0);
                     }
                 }
             }
@@ -248,8 +252,8 @@ namespace MIBERA.Workflow.Activities
 
             public override System.ComponentModel.TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
             {
-                // Each call reloads the groups and rebuilds both caches, keeping the untrimmed
-                // name in CoreGroups.
+                // Each call reloads the groups and rebuilds both caches with the trimmed names the
+                // list shows.
                 global::Component.BLL_COLLECTION.CORE_GROUP_COLLECTION obj = new global::Component.BLL_COLLECTION.CORE_GROUP_COLLECTION();
                 obj.GetCoreGruops();
                 List<string> lstGroups = new List<string>();
@@ -258,7 +262,7 @@ namespace MIBERA.Workflow.Activities
                 foreach (global::Component.BLL.Group objGroup in obj)
                 {
                     lstGroups.Add(objGroup.Name.Trim());
-                    CoreGroups.Add(objGroup.Name);
+                    CoreGroups.Add(objGroup.Name.Trim());
                     CoreGroupsIDs.Add(objGroup.ID);
                 }
                 return new StandardValuesCollection(lstGroups);
@@ -406,8 +410,7 @@ namespace MIBERA.Workflow.Activities
                     this.WorkflowInstanceId.ToString()
                     );
                 objWorkFlowLogs.nInsertErrorToDB(ex.Message, this.Name, this.WorkflowInstanceId.ToString());
-                // Unlike AssignDocumentActivity, failure here faults the activity instead of
-                // letting the workflow carry on.
+                // Failure here faults the activity instead of letting the workflow carry on.
                 aes = ActivityExecutionStatus.Faulting;
             }
 
@@ -425,7 +428,7 @@ namespace MIBERA.Workflow.Activities
         /// </returns>
         private CompositeActivity GetDocumentParent(CompositeActivity activity)
         {
-            if (activity.GetType().ToString() == "MIBERA.MyWorkflow")
+            if (activity.GetType().ToString() == "MIBERA.MyWorkflow" || activity.Parent == null)
             {
                 return activity;
             }

@@ -47,14 +47,19 @@ namespace MIBERA.Workflow.Activities
             DependencyProperty.Register("DynamicProperties", typeof(List<Parameter>), typeof(ImportPageActivity));
 
         /// <summary>
-        /// ActionButtons is a static field and not a dependency property value, so the button list
-        /// is shared by every instance of this activity. Each new instance or FilePath change
-        /// clears it for all of them.
+        /// Each instance keeps the button list of its own page: a new instance or a FilePath
+        /// change leaves the other instances' choices alone. It is read again from the page, not
+        /// written to markup.
         /// </summary>
         public static DependencyProperty ActionButtonsProperty =
             DependencyProperty.Register("ActionButtons", typeof(List<Parameter>), typeof(ImportPageActivity));
         [Browsable(false)]
-        public static List<Parameter> ActionButtons;
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public List<Parameter> ActionButtons
+        {
+            get { return (List<Parameter>)GetValue(ActionButtonsProperty); }
+            set { SetValue(ActionButtonsProperty, value); }
+        }
 
 
         /// <summary>

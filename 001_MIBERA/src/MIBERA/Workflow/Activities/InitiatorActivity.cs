@@ -214,16 +214,15 @@ namespace MIBERA.Workflow.Activities
         /// <returns></returns>
         private CompositeActivity GetDocumentParent(CompositeActivity activity)
         {
-            // Matched by full type name text, so renaming or moving that workflow class breaks the
-            // lookup.
-            if (activity.GetType().ToString() == "MIBERA.MyWorkflow")
+            // Matched by full type name text; another workflow class is found as the root.
+            if (activity.GetType().ToString() == "MIBERA.MyWorkflow" || activity.Parent == null)
             {
                 return activity;
             }
             else
             {
-                // Walks up one parent at a time; with no matching ancestor, the root's null Parent
-                // ends the walk with a NullReferenceException.
+                // Walks up one parent at a time; with no matching ancestor, the walk ends at the
+                // root workflow.
                 return GetDocumentParent(activity.Parent);
             }
 

@@ -229,9 +229,10 @@ namespace MIBERA.Workflow.Activities
                 {
                     DAL dal = new DAL();
                     DataTable dt = dal.GetEmployeeInfo(EmployeeUserName);
-                    // Throws when the employee has no row; the catch below only logs it, and
-                    // execution goes on with whatever ManagerUserName already holds.
-                    empSurname = dt.Rows[0]["Name"].ToString();
+                    // An employee with no row has no name for the log, and the manager lookup
+                    // below still runs.
+                    if (dt.Rows.Count > 0)
+                        empSurname = dt.Rows[0]["Name"].ToString();
                     // EmployeeUserName may hold several names joined with '$'. The lookup runs
                     // only while ManagerUserName is empty, so the first employee whose manager
                     // resolves decides it.
@@ -440,11 +441,11 @@ namespace MIBERA.Workflow.Activities
 
         /// <summary>
         /// Recurses up to the activity whose runtime type name is exactly "MIBERA.MyWorkflow".
-        /// With no such ancestor it reaches a null parent and throws NullReferenceException.
+        /// With no such ancestor it returns the root workflow.
         /// </summary>
         private CompositeActivity GetDocumentParent(CompositeActivity activity)
         {
-            if (activity.GetType().ToString() == "MIBERA.MyWorkflow")
+            if (activity.GetType().ToString() == "MIBERA.MyWorkflow" || activity.Parent == null)
             {
                 return activity;
             }

@@ -347,11 +347,11 @@ namespace MIBERA.Workflow.Activities
 
         /// <summary>
         /// Matches the root by exact runtime type name; if no ancestor matches, the recursion
-        /// reaches a null parent and throws.
+        /// stops at the root workflow.
         /// </summary>
         private CompositeActivity GetDocumentParent(CompositeActivity activity)
         {
-            if (activity.GetType().ToString() == "MIBERA.MyWorkflow")
+            if (activity.GetType().ToString() == "MIBERA.MyWorkflow" || activity.Parent == null)
                 return activity;
             else
                 return GetDocumentParent(activity.Parent);

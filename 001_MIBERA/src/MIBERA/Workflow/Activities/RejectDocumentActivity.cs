@@ -99,7 +99,7 @@ namespace MIBERA.Workflow.Activities
         private void RejectDocument_Invoked(object sender, ExternalDataEventArgs e)
         {
             // The workflow parameters are loaded from the enclosing workflow of type
-            // MIBERA.MyWorkflow, so this activity must sit somewhere under such a workflow.
+            // MIBERA.MyWorkflow, or else from the root workflow.
             CompositeActivity myWorkflow = GetDocumentParent(this.Parent);
             WorkflowParameters.LoadWorkflowParameters(myWorkflow);
 
@@ -122,8 +122,8 @@ namespace MIBERA.Workflow.Activities
         /// </summary>
         private void executeActivity()
         {
-            // The status is set before the database calls, so if they fail the in-memory document
-            // still reads as rejected while the database does not.
+            // The status is set before the database calls; if they fail, the error is logged and
+            // thrown on, so the workflow does not carry on as if the rejection were saved.
             this.Document.Status = Status.Rejected;
             try
             {
@@ -146,6 +146,7 @@ namespace MIBERA.Workflow.Activities
                 Configuration.ErrorLogHandler logHandler2 = new Configuration.ErrorLogHandler();
                 logHandler2.nInsertToLog(Configuration.WebsiteConfig.ErrorLogPath + "Activites Log\\ErrorLog.xml", this.Name, "Document ID = " + this.Document.ID + " " + ex.Message, ex.StackTrace, this.WorkflowInstanceId.ToString());
                 logHandler2.nInsertErrorToDB(ex.Message, this.Name, this.WorkflowInstanceId.ToString());
+                throw;
             }
         }
 
@@ -154,11 +155,11 @@ namespace MIBERA.Workflow.Activities
 
         /// <summary>
         /// Walks up the parent chain until it finds the activity whose runtime type name is exactly
-        /// MIBERA.MyWorkflow; if no ancestor matches, the null parent at the root throws.
+        /// MIBERA.MyWorkflow; if no ancestor matches, the root workflow is returned.
         /// </summary>
         CompositeActivity GetDocumentParent(CompositeActivity activity)
         {
-            if (activity.GetType().ToString() == "MIBERA.MyWorkflow")
+            if (activity.GetType().ToString() == "MIBERA.MyWorkflow" || activity.Parent == null)
                 return activity;
             else
                 return GetDocumentParent(activity.Parent);

@@ -188,11 +188,12 @@ namespace MIBERA.Workflow.Activities
 
         /// <summary>
         /// Walks up the parents until it finds the workflow whose type name is MIBERA.MyWorkflow;
-        /// that type's full name is matched as a string, so renaming it changes this lookup.
+        /// that type's full name is matched as a string, and without a match the root workflow is
+        /// returned.
         /// </summary>
         private CompositeActivity GetDocumentParent(CompositeActivity activity)
         {
-            if (activity.GetType().ToString() == "MIBERA.MyWorkflow")
+            if (activity.GetType().ToString() == "MIBERA.MyWorkflow" || activity.Parent == null)
                 return activity;
             return GetDocumentParent(activity.Parent);
         }

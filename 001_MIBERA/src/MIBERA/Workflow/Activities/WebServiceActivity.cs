@@ -190,7 +190,7 @@ namespace MIBERA.Workflow.Activities
         #region Methods
         private CompositeActivity GetDocumentParent(CompositeActivity activity)
         {
-            if (activity.GetType().ToString() == "MIBERA.MyWorkflow")
+            if (activity.GetType().ToString() == "MIBERA.MyWorkflow" || activity.Parent == null)
                 return activity;
             return GetDocumentParent(activity.Parent);
         }

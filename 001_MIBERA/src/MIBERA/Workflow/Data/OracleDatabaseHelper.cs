@@ -9,23 +9,24 @@ namespace MIBERA.Workflow.Data
 {
     internal static class OracleDatabaseHelper
     {
-        private const string SprocListCommandText = @"SELECT OBJECT_NAME || '.'|| PROCEDURE_NAME name  FROM USER_PROCEDURES  WHERE  PROCEDURE_NAME IS NOT NULL OR OBJECT_TYPE='PROCEDURE' ORDER BY   OBJECT_NAME";
+        private const string SprocListCommandText = @"SELECT CASE WHEN PROCEDURE_NAME IS NULL THEN OBJECT_NAME ELSE OBJECT_NAME || '.'|| PROCEDURE_NAME END name  FROM USER_PROCEDURES  WHERE  PROCEDURE_NAME IS NOT NULL OR OBJECT_TYPE='PROCEDURE' ORDER BY   OBJECT_NAME";
         private const string TableListCommandText = @"select distinct TABLE_NAME name from ALL_TAB_COLUMNS where owner in('igeneral','ERP','WFL','ICORE3','sales')ORDER BY TABLE_NAME";
         internal static void GetTextParameters(OracleCommand command)
         {
             if (command.CommandText != null && command.CommandText.Length > 0 && command.CommandType == CommandType.Text)
             {
-                // Every character other than word characters, the fullwidth low line, '@', '#' and
-                // '$' becomes a space, so "WHERE id=@Id" yields the word "@Id".
-                string commandText = System.Text.RegularExpressions.Regex.Replace(command.CommandText, @"[^\w\uff3f_@#\$]", " ");
+                // Every character other than word characters, the fullwidth low line, '@', '#', '$'
+                // and ':' becomes a space, so "WHERE id=@Id" yields the word "@Id" and Oracle's
+                // "WHERE id=:Id" the word ":Id".
+                string commandText = System.Text.RegularExpressions.Regex.Replace(command.CommandText, @"[^\w\uff3f_@#\$:]", " ");
                 string[] words = commandText.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length > 0)
                 {
-                    // Existing parameters are cleared only when the text has words; each '@' word
-                    // is added with a null value, and duplicates are added again.
+                    // Existing parameters are cleared only when the text has words; each '@' or ':'
+                    // word is added with a null value, and duplicates are added again.
                     command.Parameters.Clear();
                     foreach (string word in words)
-                        if (word.StartsWith("@", StringComparison.Ordinal))
+                        if (word.StartsWith("@", StringComparison.Ordinal) || (word.StartsWith(":", StringComparison.Ordinal) && word.Length > 1))
                             command.Parameters.Add(word, DBNull.Value);
                 }
             }
@@ -100,20 +101,17 @@ namespace MIBERA.Workflow.Data
             switch (oracleType)
             {
                 case OracleDbType.Int32:
-                    // Int32 maps to Int64 and Single to Byte here; types not listed fall through
-                    // to Object.
+                    // Int32 maps to Int64 here; types not listed fall through to Object.
                     return typeof(Int64);
 
                 case OracleDbType.BFile:
                 case OracleDbType.Blob:
-                case OracleDbType.Clob:
-                case OracleDbType.TimeStampLTZ:
-                case OracleDbType.TimeStampTZ:
                     return typeof(byte[]);
 
                 case OracleDbType.Single:
-                    return typeof(Byte);
+                    return typeof(Single);
 
+                case OracleDbType.Clob:
                 case OracleDbType.Char:
                 case OracleDbType.Long:
                 case OracleDbType.NChar:
@@ -122,6 +120,8 @@ namespace MIBERA.Workflow.Data
                     return typeof(string);
 
                 case OracleDbType.Date:
+                case OracleDbType.TimeStampLTZ:
+                case OracleDbType.TimeStampTZ:
                     return typeof(DateTime);
 
                 case OracleDbType.Decimal:

@@ -33,16 +33,22 @@ namespace MIBERA.Workflow.Activities
             // once per column.
             _cmdCommand.CommandText = "select * from ALL_TAB_COLUMNS where owner in('ERP','WFL','ICORE3')";
 
-            _conConnection.Open();
-            _dtrDataReader = _cmdCommand.ExecuteReader(CommandBehavior.CloseConnection);
-
-            while (_dtrDataReader.Read())
+            try
             {
-                // Each entry reads OWNER.TABLE_NAME.COLUMN_NAME.
-                sTables.Add(_dtrDataReader["OWNER"].ToString() + "." + _dtrDataReader["TABLE_NAME"].ToString() + "." + _dtrDataReader["COLUMN_NAME"].ToString());
+                _conConnection.Open();
+                _dtrDataReader = _cmdCommand.ExecuteReader(CommandBehavior.CloseConnection);
+
+                while (_dtrDataReader.Read())
+                {
+                    // Each entry reads OWNER.TABLE_NAME.COLUMN_NAME.
+                    sTables.Add(_dtrDataReader["OWNER"].ToString() + "." + _dtrDataReader["TABLE_NAME"].ToString() + "." + _dtrDataReader["COLUMN_NAME"].ToString());
+                }
             }
-            // An exception while reading skips this Close, leaving the connection open.
-            _conConnection.Close();
+            finally
+            {
+                // Also when reading throws.
+                _conConnection.Close();
+            }
 
             return sTables;
 
@@ -64,9 +70,17 @@ namespace MIBERA.Workflow.Activities
             _cmdCommand.CommandText = CommandText;
 
 
-            _conConnection.Open();
-            _cmdCommand.ExecuteNonQuery();
-            _conConnection.Close();
+            try
+            {
+                _conConnection.Open();
+                _cmdCommand.ExecuteNonQuery();
+            }
+            finally
+            {
+                // Also when the statement fails.
+                _conConnection.Close();
+                _cmdCommand.Dispose();
+            }
 
 
 

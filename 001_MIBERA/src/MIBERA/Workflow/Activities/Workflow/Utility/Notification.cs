@@ -267,8 +267,9 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
                 smtp.Send(oMailMessage);
             }
             // The image is deleted only after a successful send; if sending throws, the file is
-            // left on disk and a retry still finds it.
-            File.Delete(oNotification.ImagePath);
+            // left on disk and a retry still finds it. A notification without one has none to delete.
+            if (File.Exists(oNotification.ImagePath))
+                File.Delete(oNotification.ImagePath);
         }
 
         private void CreateFile()
