@@ -157,7 +157,7 @@ namespace MIBERA.Tests
             Assert.True(run.Completed);
             Assert.Equal("positionActivity1:" + first + ":InWorkflow positionActivity1:" + cover + ":InWorkflow", Sample.Tasks(run));
             Assert.Equal(first + ":" + (int)DocumentStatus.Notified + " " + cover + ":" + (int)DocumentStatus.Notified, Sample.Transactions(run));
-            Assert.Equal(Set(first + Action, cover + Action, initiator + Copy, initiator + Copy), Mails(document.ID));
+            Assert.Equal(Set(first + Action, cover + Action, initiator + Copy), Mails(document.ID));     // one copy to the initiator
             Assert.Equal(auditor + "-A6 Auditor:45", Delays(run));
 
             // A position nobody holds.

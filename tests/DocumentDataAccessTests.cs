@@ -296,11 +296,16 @@ namespace MIBERA.Tests
             ODA.InsertDocumentWorkflow(doc, wf, initiator, "Initiator1", 0, false);
 
             OracleDocumentWorkflowItem item = new OracleDocumentWorkflowItem(doc);
-            item.Status = Status.Rejected;          // the first read still loads from the database
             Assert.Equal(wf, item.WorkflowID);
             Assert.Equal(Status.Assigned, item.Status);
             Db.Exec("UPDATE wfl_documents SET document_status = 'Approved' WHERE document_id = @p0", doc.ID);
             Assert.Equal(Status.Assigned, item.Status);   // loaded once
+            item = new OracleDocumentWorkflowItem(doc) { Status = Status.Rejected };
+            Assert.Equal(wf, item.WorkflowID);
+            Assert.Equal(Status.Rejected, item.Status);   // set before the first read: kept
+            DataRow row = Db.Table("SELECT document_id, document_status, document_workflow_id FROM wfl_document_tasks WHERE document_id = @p0", doc.ID).Rows[0];
+            OracleDocumentWorkflowItem made = ODA.MakeDocumentWorkflow(row);                 // wraps the stored document
+            Assert.Equal(new object[] { doc.ID, "Item" + u, wf }, new object[] { made.Document.ID, made.Document.Title, made.WorkflowID });
             Assert.Throws<InvalidOperationException>(() => new OracleDocumentWorkflowItem(bare).WorkflowID);
 
             DocumentService service = new DocumentService();

@@ -55,6 +55,12 @@ namespace MIBERA.Tests
             Assert.Equal(@"var\dms\cabinets", DmsConfig.CabinetsPath);
             Assert.True(DmsConfig.DMSAndWorkflowIntegration);
             Assert.Equal(new[] { 1, 2, 3 }, DmsConfig.GroupIDs);
+            try
+            {
+                Configuration.Change("MiberaDms", "GroupIDs", "");       // no groups
+                Assert.Empty(DmsConfig.GroupIDs);
+            }
+            finally { Configuration.Change("MiberaDms", "GroupIDs", "1,2,3"); }
         }
 
         [Fact]

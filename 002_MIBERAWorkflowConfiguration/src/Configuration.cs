@@ -117,10 +117,10 @@ namespace MIBERA.Workflow.Configuration
                     else if (field.FieldType == typeof(int[]))
                     {
                         // Each comma-separated part is converted with Convert.ToInt32, so "1,2,3"
-                        // becomes {1,2,3}. A non-numeric part throws FormatException and the field
-                        // keeps its old value. Field types other than the ones handled here are
-                        // left unchanged.
-                        string[] values = sValue.Split(new char[] { ',' });
+                        // becomes {1,2,3} and "" an empty list. A non-numeric part throws
+                        // FormatException and the field keeps its old value. Field types other
+                        // than the ones handled here are left unchanged.
+                        string[] values = sValue.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         field.SetValue(null, (from value in values
                                               select Convert.ToInt32(value)).ToArray());
                     }
@@ -213,10 +213,9 @@ namespace MIBERA.Workflow.Configuration
     public static class DesignerConfig
     {
         /// <summary>
-        /// The getter below assigns this field on every call, so a value set through Change is
-        /// replaced at the next read.
+        /// -1 until the getter below reads the file; a value set through Change is kept.
         /// </summary>
-        static int nDefaultDelayTimeMin;
+        static int nDefaultDelayTimeMin = -1;
         /// <summary>
         /// each activity node in the workflow.xml has a start time and a max delay time
         /// this is the activity’s default delay time till it’s timed out by watcher service
@@ -226,12 +225,14 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                // Not cached: every read loads the file again and parses the entry. A missing or
-                // non-numeric entry throws.
-                System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
-                xmlDoc.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                System.Xml.XmlNode node = xmlDoc.SelectSingleNode("//MiberaDesigner/DefaultDelayTimeMin");
-                nDefaultDelayTimeMin = Convert.ToInt32(node.InnerText);
+                // Read once, like Timeout. A missing or non-numeric entry throws.
+                if (nDefaultDelayTimeMin == -1)
+                {
+                    System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
+                    xmlDoc.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
+                    System.Xml.XmlNode node = xmlDoc.SelectSingleNode("//MiberaDesigner/DefaultDelayTimeMin");
+                    nDefaultDelayTimeMin = Convert.ToInt32(node.InnerText);
+                }
                 return nDefaultDelayTimeMin;
 
             }

@@ -232,9 +232,9 @@ namespace MIBERA.Workflow.Configuration
                     XmlDocument doc = new XmlDocument();
                     doc.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
                     XmlNode xmlNode = doc.SelectSingleNode("//MiberaDms/GroupIDs");
-                    // Splitting "1,2,3" gives {"1","2","3"}; an empty element or a trailing comma
-                    // yields an empty entry, and Convert.ToInt32 then throws.
-                    string[] strArrGroupIDs = xmlNode.InnerText.Split(new char[]{','});
+                    // Splitting "1,2,3" gives {"1","2","3"}; empty entries are dropped, so an empty
+                    // element gives an empty array.
+                    string[] strArrGroupIDs = xmlNode.InnerText.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
                     // Convert.ToInt32 allows spaces around each number, so "1, 2" parses to {1,
                     // 2}; duplicates are kept as they are.
                     nArrGroupIDs = strArrGroupIDs.Select(value => Convert.ToInt32(value)).ToArray();

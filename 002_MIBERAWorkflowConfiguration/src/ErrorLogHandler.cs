@@ -199,8 +199,8 @@ namespace MIBERA.Workflow.Configuration
         
         public void nInsertErrorToDB(string sErrMessage, string sSource, string sDocumentID)
         {
-            // The connection opens only around the call. If Open or ExecuteNonQuery throws, Close
-            // is never reached.
+            // The connection opens only around the call and is closed also when Open or
+            // ExecuteNonQuery throws.
             string sConnection =  DatabaseConfig.WorkflowDBConnectionString;
 
             OracleConnection conUError = new OracleConnection();
@@ -228,11 +228,16 @@ namespace MIBERA.Workflow.Configuration
             param1.Value = sSource;
             cmdUError.Parameters.Add(param1);
        
-            conUError.Open();
+            try
+            {
+                conUError.Open();
 
-            cmdUError.ExecuteNonQuery();
-            
-            conUError.Close();
+                cmdUError.ExecuteNonQuery();
+            }
+            finally
+            {
+                conUError.Close();
+            }
         }
 
         

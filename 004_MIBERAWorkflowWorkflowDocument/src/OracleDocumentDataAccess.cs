@@ -1106,7 +1106,7 @@ namespace MIBERA.Workflow.WorkflowDocument
                         // Drop-down and multi-value values longer than 15000 characters are not
                         // stored in the main row. The literal "extend" is stored there as a
                         // marker, and the real text goes into extension rows afterwards.
-                        if (sReturnValue.Length > 15000)
+                        if (sReturnValue != null && sReturnValue.Length > 15000)
                         {
                             parameter2 = new OracleParameter();
                             parameter2.ParameterName = "P_CONTROL_VALUE";
@@ -1149,7 +1149,7 @@ namespace MIBERA.Workflow.WorkflowDocument
             // This step must run after the main insert, because the extension rows need the
             // P_DOC_CTRL_ID that the insert returns. The length test must match the one that chose
             // the "extend" marker above, or the marker would be stored with no pieces behind it.
-            if ((nControlType == (int)ControlType.DropDownList || nControlType == (int)ControlType.CheckBoxList) && sReturnValue.Length > 15000)
+            if ((nControlType == (int)ControlType.DropDownList || nControlType == (int)ControlType.CheckBoxList) && sReturnValue != null && sReturnValue.Length > 15000)
             {
                 InsertDocumentControlsExtender(nDocumentID, sControlID, sControlValue, nControlType, Convert.ToInt32(sDocControlsID));
             }
@@ -1540,9 +1540,15 @@ namespace MIBERA.Workflow.WorkflowDocument
             param.Value = null;
             _Command.Parameters.Add(param);
 
-            _Connection.Open();
-            _Command.ExecuteNonQuery();
-            _Connection.Close();
+            try
+            {
+                _Connection.Open();
+                _Command.ExecuteNonQuery();
+            }
+            finally
+            {
+                _Connection.Close();
+            }
             // The output value stays readable on the command after the connection is closed.
             return Convert.ToInt32(_Command.Parameters["P_HASTRANSACTION"].Value.ToString());
 
@@ -1567,10 +1573,16 @@ namespace MIBERA.Workflow.WorkflowDocument
             param.Value = sUserName;
             _Command.Parameters.Add(param);
 
-            // The connection is opened only for this call and closed after it.
-            _Connection.Open();
-            _Command.ExecuteNonQuery();
-            _Connection.Close();
+            // The connection is opened only for this call and closed after it, also when it fails.
+            try
+            {
+                _Connection.Open();
+                _Command.ExecuteNonQuery();
+            }
+            finally
+            {
+                _Connection.Close();
+            }
 
         }
 

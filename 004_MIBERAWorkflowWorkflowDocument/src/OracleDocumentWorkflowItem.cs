@@ -12,6 +12,8 @@ namespace MIBERA.Workflow.WorkflowDocument
         Status _status;
 
         private bool isLoaded = false;
+        // A value set before the first read is kept when the other one is loaded.
+        private bool isStatusSet, isWorkflowIDSet;
 
         public OracleDocumentWorkflowItem(IDocument document)
         {
@@ -41,9 +43,7 @@ namespace MIBERA.Workflow.WorkflowDocument
 
                 return _status; 
             }
-            // Setting a value before the first read does not stop the load; a later get overwrites
-            // it with the database value.
-            set { _status = value; }
+            set { _status = value; isStatusSet = true; }
         }
 
         public Guid WorkflowID
@@ -58,21 +58,21 @@ namespace MIBERA.Workflow.WorkflowDocument
 
                 return _workflowID; 
             }
-            set { _workflowID = value; }
+            set { _workflowID = value; isWorkflowIDSet = true; }
         }
         
         #endregion
 
         /// <summary>
-        /// Copies both fields from a freshly fetched item, so that item's own lazy load is never
-        /// triggered.
+        /// Copies the fields not set already from a freshly fetched item, so that item's own lazy
+        /// load is never triggered.
         /// </summary>
         private void LoadWorkflow()
         {
             OracleDocumentWorkflowItem wf = OracleDocumentDataAccess.GetWorkflowItem(this.Document.ID);
             
-            _status = wf._status;
-            _workflowID = wf._workflowID;
+            if (!isStatusSet) _status = wf._status;
+            if (!isWorkflowIDSet) _workflowID = wf._workflowID;
             isLoaded = true;
         }
     }

@@ -18,6 +18,8 @@ namespace MIBERA.Workflow.WorkflowDocument
         private Guid _workflowID;
         private Status _status;
         private bool isLoaded = false;
+        // A value set before the first read is kept when the other one is loaded.
+        private bool isStatusSet, isWorkflowIDSet;
         public SqlDocumentWorkflowItem(IDocument document)
         {
             _document = document;
@@ -32,10 +34,6 @@ namespace MIBERA.Workflow.WorkflowDocument
             }
         }
 
-        /// <summary>
-        /// The setter does not mark the item loaded, so the first get can still replace a value
-        /// that was set.
-        /// </summary>
         public Status Status
         {
             get
@@ -50,6 +48,7 @@ namespace MIBERA.Workflow.WorkflowDocument
             set
             {
                 _status = value;
+                isStatusSet = true;
             }
         }
 
@@ -67,6 +66,7 @@ namespace MIBERA.Workflow.WorkflowDocument
             set
             {
                 _workflowID = value;
+                isWorkflowIDSet = true;
             }
         }
 
@@ -77,8 +77,8 @@ namespace MIBERA.Workflow.WorkflowDocument
         private void LoadWorkflow()
         {
             SqlDocumentWorkflowItem childItem= SqlDocumentDataAccess.GetWorkflowItem(this.Document.ID);
-            _status= childItem._status;
-            _workflowID = childItem._workflowID;
+            if (!isStatusSet) _status= childItem._status;
+            if (!isWorkflowIDSet) _workflowID = childItem._workflowID;
             isLoaded = true;
         }
 

@@ -123,6 +123,9 @@ namespace MIBERA.Workflow.Activities
                 x += (text.Width / 2) - ((int)textBounds.Width / 2);
                 gfx.DrawString(activityText, fnt, Brushes.Black, (float)x, text.Y + 20, format);
             }
+            fore.Dispose();
+            format.Dispose();
+            fnt.Dispose();
         }
 
         #endregion

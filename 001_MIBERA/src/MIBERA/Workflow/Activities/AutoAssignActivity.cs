@@ -277,10 +277,10 @@ namespace MIBERA.Workflow.Activities
                 OracleDocumentDataAccess.InsertDocumentWorkflow(docCurrentDocument, this.WorkflowInstanceId, PerformerUserName,
                     this.QualifiedName.Trim(), 0, this.AllowEditOnForm);
 
-                if (Configuration.MiberaMailMsg.EnableSendMsg)
+                if (Configuration.MiberaMailMsg.EnableSendMsg && empTable.Rows.Count > 0)
                 {
-                    // empTable needs at least one row, otherwise the index throws and the step
-                    // ends Faulting. A null Email becomes an empty address.
+                    // A performer with no employee row gets no mail. A null Email becomes an empty
+                    // address.
                     string sManagerEmail = empTable.Rows[0]["Email"] == DBNull.Value ? string.Empty : empTable.Rows[0]["Email"].ToString();
                     string sManagerName = empTable.Rows[0]["Name"].ToString();
                     string sManagerUserName = empTable.Rows[0]["UserName"].ToString();

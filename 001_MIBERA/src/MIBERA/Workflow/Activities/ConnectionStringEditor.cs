@@ -38,12 +38,14 @@ namespace MIBERA.Workflow.Activities
                 // The result is a new object with an empty first argument, not an edit of the
                 // existing value.
                 ConnectionString csettings = new ConnectionString("", dialog.ConnectionString, dialog.SelectedDataSourceType);
+                dialog.Dispose();
 
                 return csettings;
             }
             else
             {
                 // Cancelling leaves the property unchanged.
+                dialog.Dispose();
                 return value;
             }
         }

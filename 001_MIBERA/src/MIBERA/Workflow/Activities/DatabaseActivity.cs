@@ -157,12 +157,15 @@ namespace MIBERA.Workflow.Activities
                         Activities.Workflow.Activities.Notification.Send(email, username, doc, doc.Depositor, NotificationBodyTemplate.ErrorINProcessTemplate, descToshowInMail);
 
                         DataTable dt = objDal.GetEmployeeInfo(Workflow.Utility.EmployeeUtility.CheckEmployeeIsAbsent(doc.Depositor));
-                        // Assumes the employee lookup returns at least one row; an empty table
-                        // throws from inside the catch block.
-                        string strMail = dt.Rows[0]["Email"] == DBNull.Value ? string.Empty : dt.Rows[0]["Email"].ToString();
-                        string strUserName = dt.Rows[0]["Name"].ToString();
-                        string strCompanyMail = dt.Rows[0]["UserName"].ToString();
-                        Activities.Workflow.Activities.Notification.Send(strMail, strCompanyMail, doc, doc.Depositor, NotificationBodyTemplate.ErrorINProcessTemplate, descToshowInMail);
+                        // A depositor with no employee row gets no mail; the administrator still
+                        // does.
+                        if (dt.Rows.Count > 0)
+                        {
+                            string strMail = dt.Rows[0]["Email"] == DBNull.Value ? string.Empty : dt.Rows[0]["Email"].ToString();
+                            string strUserName = dt.Rows[0]["Name"].ToString();
+                            string strCompanyMail = dt.Rows[0]["UserName"].ToString();
+                            Activities.Workflow.Activities.Notification.Send(strMail, strCompanyMail, doc, doc.Depositor, NotificationBodyTemplate.ErrorINProcessTemplate, descToshowInMail);
+                        }
                         if (!string.IsNullOrEmpty(MiberaMailMsg.AdministratorEmail))
                         {
                             Activities.Workflow.Activities.Notification.Send(MiberaMailMsg.AdministratorEmail, MiberaMailMsg.AdminUsername, doc, doc.Depositor, NotificationBodyTemplate.ErrorINProcessTemplate, descToshowInMail);
@@ -231,10 +234,10 @@ namespace MIBERA.Workflow.Activities
                         else
                         {
                             OracleParameter oraParam = new OracleParameter(param.ParameterName, param.Value);
-                            // A fixed size of 1000 is set on every other Oracle parameter so
-                            // output and variable-length values have a buffer; longer values are
-                            // limited by it.
-                            oraParam.Size = 1000;
+                            // A size of at least 1000 is set on every other Oracle parameter so
+                            // output and variable-length values have a buffer; a longer value
+                            // gets its own length, so it is not cut.
+                            oraParam.Size = Math.Max(1000, Convert.ToString(param.Value).Length);
                             return oraParam;
                         }
                     case DatabaseConfig.ProviderType.SQLServer:
@@ -383,7 +386,7 @@ namespace MIBERA.Workflow.Activities
         Category("Database"),
         Description("Specifies whether the activity executes command that returns rows."),
         ValidationOption(ValidationOption.Optional),
-        DefaultValue(false)]
+        DefaultValue(true)]
         public bool ExecuteDataset
         {
             get

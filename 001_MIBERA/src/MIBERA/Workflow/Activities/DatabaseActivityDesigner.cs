@@ -69,6 +69,7 @@ namespace MIBERA.Workflow.Activities
                                 properties[paramDescriptor.Name] = paramDescriptor;
                             }
                         }
+                        command.Dispose();
                     }
                 }
                 catch (InvalidOperationException)
@@ -97,7 +98,7 @@ namespace MIBERA.Workflow.Activities
             {
                 // These members change which properties exist, so the descriptor cache is
                 // refreshed to rebuild the grid.
-                if (e.Member.Name == "CommandText" || e.Member.Name == "CommandType" || e.Member.Name == "ExecuteDataset")
+                if (e.Member.Name == "CommandText" || e.Member.Name == "CommandType" || e.Member.Name == "ExecuteDataset" || e.Member.Name == "ConnectionString")
                     TypeDescriptor.Refresh(e.Activity);
             }
         }

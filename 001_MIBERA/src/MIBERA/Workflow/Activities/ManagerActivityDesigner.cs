@@ -34,7 +34,7 @@ namespace MIBERA.Workflow.Activities
             else if (!string.IsNullOrEmpty(parentActivity.Position) && parentActivity.Position.IndexOf('-') >= 0)
             {
                 // Shows the part after the first '-', i.e. the name in "ID-Name".
-                message = parentActivity.Position.Split('-')[1];
+                message = parentActivity.Position.Substring(parentActivity.Position.IndexOf('-') + 1);
             }
             PaintActivity(message, Properties.Resources.ManagerActivity, e.Graphics);
         }

@@ -198,6 +198,8 @@ namespace MIBERA.Workflow.Activities
             try
             {
                 string sEmployeeName = string.Empty;
+                // The initiator's copy goes out once, not once per holder of the position.
+                bool bInitiatorCopied = false;
 
                 DAL dbHR=new DAL();
                 Component.BLL_COLLECTION.EMP_COLLECTION emps = new Component.BLL_COLLECTION.EMP_COLLECTION();  // get emp list from posistion activity
@@ -279,8 +281,9 @@ namespace MIBERA.Workflow.Activities
                         dbHR.AddTransaction(WorkflowInstanceId.ToString(), "", sEmployeeName, DocumentStatus.Notified, "", "");
                         if (!sPositionEmail.Equals(string.Empty) && MiberaMailMsg.EnableSendMsg)
                         {
-                            if (MiberaMailMsg.InitiatorOnCC)
+                            if (MiberaMailMsg.InitiatorOnCC && !bInitiatorCopied)
                             {
+                                bInitiatorCopied = true;
                                 // The initiator is replaced by cover when absent and is copied
                                 // only if none of their comma-separated groups is the
                                 // not-authorized group.

@@ -20,9 +20,11 @@ namespace MIBERA.Workflow.Activities
         }
         public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            frmFile ff = new frmFile();
-            ff.ShowDialog();
-            return ff.FileName;
+            using (frmFile ff = new frmFile())
+            {
+                ff.ShowDialog();
+                return ff.FileName;
+            }
         }
         public override bool GetPaintValueSupported(System.ComponentModel.ITypeDescriptorContext context)
         {

@@ -38,12 +38,14 @@ namespace MIBERA.Workflow.Activities
 
             public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, IServiceProvider provider, object value)
             {
-                WebServiceURLDialog urlDlg = new WebServiceURLDialog(Convert.ToString(value));
-                DialogResult result = urlDlg.ShowDialog();
-                if (result == DialogResult.OK)
-                    return urlDlg.ServiceURL;
-                else
-                    return value;
+                using (WebServiceURLDialog urlDlg = new WebServiceURLDialog(Convert.ToString(value)))
+                {
+                    DialogResult result = urlDlg.ShowDialog();
+                    if (result == DialogResult.OK)
+                        return urlDlg.ServiceURL;
+                    else
+                        return value;
+                }
             }
 
             public override bool GetPaintValueSupported(System.ComponentModel.ITypeDescriptorContext context)
@@ -234,6 +236,10 @@ namespace MIBERA.Workflow.Activities
             }
             catch (Exception ex)
             {
+                // The cause goes to both error logs; the step ends Faulting.
+                ErrorLogHandler objErrorLogHandler = new ErrorLogHandler();
+                objErrorLogHandler.nInsertToLog(WebsiteConfig.ErrorLogPath + "Activites Log\\ErrorLog.xml", this.Name, ex.Message, ex.StackTrace, WorkflowInstanceId.ToString());
+                objErrorLogHandler.nInsertErrorToDB(ex.Message, this.Name, WorkflowInstanceId.ToString());
             }
             finally
             { }

@@ -43,15 +43,17 @@ namespace MIBERA.Workflow.Activities
                 {
                     WebClient webClient = new WebClient();
                     HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(txtServiceURL.Text.Trim());
-                    HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
-                    if (resp.StatusCode == HttpStatusCode.OK)
+                    using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
                     {
-                        DialogResult = DialogResult.OK;
-                        Close();
-                    }
-                    else
-                    {
-                        MessageBox.Show("Please enter online valid web service.");
+                        if (resp.StatusCode == HttpStatusCode.OK)
+                        {
+                            DialogResult = DialogResult.OK;
+                            Close();
+                        }
+                        else
+                        {
+                            MessageBox.Show("Please enter online valid web service.");
+                        }
                     }
 
 

@@ -46,6 +46,7 @@ namespace MIBERA.Workflow.Data
                         value = Enum.ToObject(enumType, Enum.Parse(enumType, listBox.SelectedItem.ToString()));
 
                     editorService.CloseDropDown();
+                    listBox.Dispose();
 
                 }
 

@@ -221,7 +221,7 @@ namespace MIBERA.Workflow.Activities.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap WebServiceActivity {
             get {
-                object obj = ResourceManager.GetObject("DatabaseActivity", resourceCulture);
+                object obj = ResourceManager.GetObject("WebServiceActivity", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }

@@ -183,8 +183,8 @@ namespace MIBERA.Workflow.Activities.Workflow.Activities
         }
 
         /// <summary>
-        /// Used to report a process error. ErrorMSG is appended to the subject template before
-        /// formatting, so any braces in it are read as format items and can throw FormatException.
+        /// Used to report a process error. ErrorMSG is appended to the formatted subject, so braces
+        /// in it are kept as text.
         /// </summary>
         public static void Send(string toAddress, string Name, MIBERA.Workflow.DocumentBase.IDocument Document, string UserName,
             NotificationBodyTemplate oBodyTemplate, string ErrorMSG)
@@ -201,7 +201,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Activities
                 string SmtpServer = MiberaMailMsg.SmtpHost;
 
 
-                string Subject = string.Format(MiberaMailMsg.ErrorSubjectTemplate + ErrorMSG, Document.Title, Document.ID);
+                string Subject = string.Format(MiberaMailMsg.ErrorSubjectTemplate, Document.Title, Document.ID) + ErrorMSG;
                 string Params = "{0}${1}${2}${3}${4}${5}${6}${7}";
                 string ParamsVal = string.Format(Params,
                     base64Encode(Document.Description),
@@ -315,7 +315,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Activities
         /// </summary>
         private static string GetFormContent(string PageURL, string formName, string UserName)
         {
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=RetriveformContent&formName=" + formName + @"&UserName=Domain\" + UserName));
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=RetriveformContent&formName=" + HttpUtility.UrlEncode(formName) + "&UserName=" + HttpUtility.UrlEncode(@"Domain\" + UserName)));
 
             request.Method = "POST";
             request.ContentType = "text/xml; encoding='utf-8';";
@@ -331,8 +331,9 @@ namespace MIBERA.Workflow.Activities.Workflow.Activities
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             if (response != null)
             {
-                StreamReader sr = new StreamReader(response.GetResponseStream());
-                return sr.ReadToEnd();
+                // Closing the reader closes the response and gives its connection back.
+                using (StreamReader sr = new StreamReader(response.GetResponseStream()))
+                    return sr.ReadToEnd();
             }
             return string.Empty;
         }
@@ -340,9 +341,8 @@ namespace MIBERA.Workflow.Activities.Workflow.Activities
 
         private static string GetProcessStages(string PageURL, string UserName, string WorkflowID)
         {
-            // WorkflowID and UserName are inserted without URL encoding, so an '&' or '#' in them
-            // changes the query.
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=GetProcessStages&WorkflowID=" + WorkflowID + @"&UserName=Domain\" + UserName));
+            // The user name is URL-encoded, so an '&' or '#' in it stays part of the value.
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=GetProcessStages&WorkflowID=" + WorkflowID + "&UserName=" + HttpUtility.UrlEncode(@"Domain\" + UserName)));
 
 
             request.Method = "POST";
@@ -359,8 +359,9 @@ namespace MIBERA.Workflow.Activities.Workflow.Activities
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             if (response != null)
             {
-                StreamReader sr = new StreamReader(response.GetResponseStream());
-                return sr.ReadToEnd();
+                // Closing the reader closes the response and gives its connection back.
+                using (StreamReader sr = new StreamReader(response.GetResponseStream()))
+                    return sr.ReadToEnd();
             }
             return string.Empty;
         }

@@ -308,7 +308,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
         /// </summary>
         public static void GetUserAction(string PageURL, ref bool bIsListen, ref bool bIsAssign, ref string sActionTitle, string WorkflowID, string ActivityName, string UserName)
         {
-            HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=GetuUserAction&WorkflowID=" + WorkflowID + "&ActivityName=" + ActivityName + "&UserName=" + UserName));
+            HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=GetuUserAction&WorkflowID=" + WorkflowID + "&ActivityName=" + System.Web.HttpUtility.UrlEncode(ActivityName) + "&UserName=" + System.Web.HttpUtility.UrlEncode(UserName)));
             httpReqest.Method = "POST";
             httpReqest.ContentType = "text/xml; encoding='utf-8';";
 
@@ -326,6 +326,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
             {
                 StreamReader sr = new StreamReader(httpResponse.GetResponseStream());
                 string result = sr.ReadToEnd();
+                httpResponse.Close();
                 bIsListen = Convert.ToBoolean(result.Split(',')[0]);
                 bIsAssign = Convert.ToBoolean(result.Split(',')[1]);
                 sActionTitle = Convert.ToString(result.Split(',')[2]);
@@ -342,7 +343,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
         {
             try
             {
-                HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=autoApproval&WorkflowID=" + WorkflowID + "&ActivityName=" + ActivityName + "&UserName=" + UserName + "&DocumentID=" + DocumentID));
+                HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=autoApproval&WorkflowID=" + WorkflowID + "&ActivityName=" + System.Web.HttpUtility.UrlEncode(ActivityName) + "&UserName=" + System.Web.HttpUtility.UrlEncode(UserName) + "&DocumentID=" + DocumentID));
                 httpReqest.Method = "POST";
                 httpReqest.ContentType = "text/xml; encoding='utf-8';";
 
@@ -372,7 +373,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
         {
             try
             {
-                HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=DelayApprove&WorkflowID=" + WorkflowID + "&ActivityName=" + ActivityName + "&UserName=" + UserName + "&DocumentID=" + DocumentID));
+                HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=DelayApprove&WorkflowID=" + WorkflowID + "&ActivityName=" + System.Web.HttpUtility.UrlEncode(ActivityName) + "&UserName=" + System.Web.HttpUtility.UrlEncode(UserName) + "&DocumentID=" + DocumentID));
                 httpReqest.Method = "POST";
                 httpReqest.ContentType = "text/xml; encoding='utf-8';";
 
@@ -406,7 +407,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
         {
             try
             {
-                HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=" + documentAction + "&WorkflowID=" + WorkflowID + "&ActivityName=" + ActivityName + "&UserName=" + UserName + "&DocumentID=" + DocumentID));
+                HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=" + documentAction + "&WorkflowID=" + WorkflowID + "&ActivityName=" + System.Web.HttpUtility.UrlEncode(ActivityName) + "&UserName=" + System.Web.HttpUtility.UrlEncode(UserName) + "&DocumentID=" + DocumentID));
                 httpReqest.Method = "POST";
                 httpReqest.ContentType = "text/xml; encoding='utf-8';";
 

@@ -63,6 +63,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
             {
                 message.Dispose();
                 message = null;
+                smtpClient.Dispose();
                 smtpClient = null;
             }
         }
