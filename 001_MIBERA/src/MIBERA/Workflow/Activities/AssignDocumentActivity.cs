@@ -207,7 +207,7 @@ namespace MIBERA.Workflow.Activities
                             DataTable dt = dal.GetEmployeeInfo(sEmp);
                             // An employee with no info row gets no mail; the remaining assignees
                             // are still assigned.
-                            string strEmail = string.Empty, strName, sUsername;
+                            string strEmail, strName, sUsername;
                             if (dt.Rows.Count > 0)
                             {
                                 strEmail = dt.Rows[0]["Email"] == System.DBNull.Value ? string.Empty : dt.Rows[0]["Email"].ToString();

@@ -8,6 +8,7 @@ using System.IO;
 using MIBERA.Workflow.Configuration;
 using Component.DAl;
 using System.Net;
+using System.Web;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 using System.Collections;
@@ -308,7 +309,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
         /// </summary>
         public static void GetUserAction(string PageURL, ref bool bIsListen, ref bool bIsAssign, ref string sActionTitle, string WorkflowID, string ActivityName, string UserName)
         {
-            HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=GetuUserAction&WorkflowID=" + WorkflowID + "&ActivityName=" + System.Web.HttpUtility.UrlEncode(ActivityName) + "&UserName=" + System.Web.HttpUtility.UrlEncode(UserName)));
+            HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=GetuUserAction&WorkflowID=" + WorkflowID + "&ActivityName=" + HttpUtility.UrlEncode(ActivityName) + "&UserName=" + HttpUtility.UrlEncode(UserName)));
             httpReqest.Method = "POST";
             httpReqest.ContentType = "text/xml; encoding='utf-8';";
 
@@ -343,7 +344,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
         {
             try
             {
-                HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=autoApproval&WorkflowID=" + WorkflowID + "&ActivityName=" + System.Web.HttpUtility.UrlEncode(ActivityName) + "&UserName=" + System.Web.HttpUtility.UrlEncode(UserName) + "&DocumentID=" + DocumentID));
+                HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=autoApproval&WorkflowID=" + WorkflowID + "&ActivityName=" + HttpUtility.UrlEncode(ActivityName) + "&UserName=" + HttpUtility.UrlEncode(UserName) + "&DocumentID=" + DocumentID));
                 httpReqest.Method = "POST";
                 httpReqest.ContentType = "text/xml; encoding='utf-8';";
 
@@ -373,7 +374,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
         {
             try
             {
-                HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=DelayApprove&WorkflowID=" + WorkflowID + "&ActivityName=" + System.Web.HttpUtility.UrlEncode(ActivityName) + "&UserName=" + System.Web.HttpUtility.UrlEncode(UserName) + "&DocumentID=" + DocumentID));
+                HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=DelayApprove&WorkflowID=" + WorkflowID + "&ActivityName=" + HttpUtility.UrlEncode(ActivityName) + "&UserName=" + HttpUtility.UrlEncode(UserName) + "&DocumentID=" + DocumentID));
                 httpReqest.Method = "POST";
                 httpReqest.ContentType = "text/xml; encoding='utf-8';";
 
@@ -407,7 +408,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
         {
             try
             {
-                HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=" + documentAction + "&WorkflowID=" + WorkflowID + "&ActivityName=" + System.Web.HttpUtility.UrlEncode(ActivityName) + "&UserName=" + System.Web.HttpUtility.UrlEncode(UserName) + "&DocumentID=" + DocumentID));
+                HttpWebRequest httpReqest = (HttpWebRequest)WebRequest.Create(string.Format(PageURL, "action=" + documentAction + "&WorkflowID=" + WorkflowID + "&ActivityName=" + HttpUtility.UrlEncode(ActivityName) + "&UserName=" + HttpUtility.UrlEncode(UserName) + "&DocumentID=" + DocumentID));
                 httpReqest.Method = "POST";
                 httpReqest.ContentType = "text/xml; encoding='utf-8';";
 
