@@ -5,7 +5,7 @@ namespace MIBERA.Workflow.DocumentBase
     public interface IDocument
     {
 
-        #region IDocumen Member
+        #region IDocument Members
         /// <summary>
         /// Kept as a string, unlike the Guid used by the service methods, so callers convert
         /// between them.
