@@ -1,3 +1,0 @@
-namespace MIBERA.Workflow.Activities
-{
-}
