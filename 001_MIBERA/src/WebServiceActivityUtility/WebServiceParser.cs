@@ -173,9 +173,7 @@ namespace WebServiceActivityUtility
             XDocument loaded = XDocument.Parse(sResponse);
             // Single requires exactly one root element, and its combined text content is returned
             // as the result.
-            string sResult = loaded.Elements().Single().Value;
-
-            return sResult;
+            return loaded.Elements().Single().Value;
         }
         
         #endregion

@@ -245,7 +245,6 @@ namespace Component.DAl
 
         public bool bIsEmployeeAbsent(DateTime sDate, string sEmpUserName)
         {
-            DataTable dt = new DataTable();
             _conConnection = new OracleConnection();
             _cmdCommand = new OracleCommand();
             _conConnection.ConnectionString = MIBERA.Workflow.Configuration.DatabaseConfig.WorkflowDBConnectionString;
@@ -301,7 +300,7 @@ namespace Component.DAl
             try
             {
                 _conConnection.Open();
-                int nResult = _cmdCommand.ExecuteNonQuery();
+                _cmdCommand.ExecuteNonQuery();
             }
             catch (Exception ex)
             {
@@ -317,12 +316,11 @@ namespace Component.DAl
 
             // Only an output of exactly 1 counts as absent. NULL, 0 or any other number gives
             // false.
-            return !IsNull(P_RESULT.Value) ? (Convert.ToInt32(P_RESULT.Value.ToString()) == 1 ? true : false) : false;
+            return !IsNull(P_RESULT.Value) ? (Convert.ToInt32(P_RESULT.Value.ToString()) == 1) : false;
         }
 
         public bool bIsEmployeeResigned(string sEmpUserName)
         {
-            DataTable dt = new DataTable();
             _conConnection = new OracleConnection();
             _cmdCommand = new OracleCommand();
             _conConnection.ConnectionString = MIBERA.Workflow.Configuration.DatabaseConfig.WorkflowDBConnectionString;
@@ -367,7 +365,7 @@ namespace Component.DAl
             }
 
             // Only a status of 3 means resigned; NULL gives false.
-            return !IsNull(P_RESULT.Value) ? (Convert.ToInt32(P_RESULT.Value.ToString()) == 3 ? true : false) : false;
+            return !IsNull(P_RESULT.Value) ? (Convert.ToInt32(P_RESULT.Value.ToString()) == 3) : false;
         }
 
         /// <summary>
@@ -692,11 +690,11 @@ namespace Component.DAl
             oracleParameterUN.Value = userName.ToUpper();
             _cmdCommand.Parameters.Add(oracleParameterUN);
 
-            OracleParameter oracle2p = new OracleParameter("P_EmployeeID", OracleDbType.Int32);
-            oracle2p.Direction = ParameterDirection.Input;
+            OracleParameter oracleParameterEmpID = new OracleParameter("P_EmployeeID", OracleDbType.Int32);
+            oracleParameterEmpID.Direction = ParameterDirection.Input;
             // The employee ID argument is always -1; only the user name varies between calls.
-            oracle2p.Value = -1;
-            _cmdCommand.Parameters.Add(oracle2p);
+            oracleParameterEmpID.Value = -1;
+            _cmdCommand.Parameters.Add(oracleParameterEmpID);
 
 
             OracleParameter oracleParameterRC = new OracleParameter("p_ref_cur", OracleDbType.RefCursor);
@@ -945,9 +943,9 @@ namespace Component.DAl
             // user.
             _cmdCommand.CommandText = "GET_CURRENT_ACTIVITY";
 
-            OracleParameter oracleParameterUN = _cmdCommand.Parameters.Add("P_DOCUMENT_WORKFLOW_ID", OracleDbType.Varchar2);
-            oracleParameterUN.Direction = ParameterDirection.Input;
-            oracleParameterUN.Value = sWorkflowGUID;
+            OracleParameter oracleParameterWFID = _cmdCommand.Parameters.Add("P_DOCUMENT_WORKFLOW_ID", OracleDbType.Varchar2);
+            oracleParameterWFID.Direction = ParameterDirection.Input;
+            oracleParameterWFID.Value = sWorkflowGUID;
 
             OracleParameter oracleParameterACT = _cmdCommand.Parameters.Add("P_REFCURSOR", OracleDbType.RefCursor);
             oracleParameterACT.Direction = ParameterDirection.Output;
@@ -988,9 +986,9 @@ namespace Component.DAl
 
             _cmdCommand.CommandText = "GET_USER_ACTIVITY_STATUS";
 
-            OracleParameter oracleParameterUN = _cmdCommand.Parameters.Add("P_DOCUMENT_WORKFLOW_ID", OracleDbType.Varchar2);
-            oracleParameterUN.Direction = ParameterDirection.Input;
-            oracleParameterUN.Value = sWorkflowGUID;
+            OracleParameter oracleParameterWFID = _cmdCommand.Parameters.Add("P_DOCUMENT_WORKFLOW_ID", OracleDbType.Varchar2);
+            oracleParameterWFID.Direction = ParameterDirection.Input;
+            oracleParameterWFID.Value = sWorkflowGUID;
 
             OracleParameter oracleParameterQN = _cmdCommand.Parameters.Add("P_QUALIFIED_NAME", OracleDbType.Varchar2);
             oracleParameterQN.Direction = ParameterDirection.Input;
@@ -1025,7 +1023,6 @@ namespace Component.DAl
         /// </summary>
         public DataTable dtGetNextExecutingActivity(string sWorkflowGUID, int nEventOrder)
         {
-            DataTable dt = new DataTable();
             _conConnection = new OracleConnection();
             _cmdCommand = new OracleCommand();
             _dataAdapter = new OracleDataAdapter();
@@ -1035,9 +1032,9 @@ namespace Component.DAl
             _cmdCommand.CommandType = CommandType.StoredProcedure;
             _cmdCommand.CommandText = "GET_NEXT_EXECUTING_ACTIVITY";
 
-            OracleParameter oracleParameterUN = _cmdCommand.Parameters.Add("P_DOCUMENT_WORKFLOW_ID", OracleDbType.Varchar2);
-            oracleParameterUN.Direction = ParameterDirection.Input;
-            oracleParameterUN.Value = sWorkflowGUID;
+            OracleParameter oracleParameterWFID = _cmdCommand.Parameters.Add("P_DOCUMENT_WORKFLOW_ID", OracleDbType.Varchar2);
+            oracleParameterWFID.Direction = ParameterDirection.Input;
+            oracleParameterWFID.Value = sWorkflowGUID;
 
             OracleParameter oracleParameterEO = _cmdCommand.Parameters.Add("P_EVENT_ORDER", OracleDbType.Int32);
             oracleParameterEO.Direction = ParameterDirection.Input;
@@ -1048,24 +1045,22 @@ namespace Component.DAl
             oracleParameterACT.Value = null;
 
             _dataAdapter.SelectCommand = _cmdCommand;
-            // The rows are filled into dt2. The dt created at the start of the method is not
-            // returned.
-            DataTable dt2 = new DataTable();
+            DataTable dt = new DataTable();
             try
             {
                 _conConnection.Open();
-                _dataAdapter.Fill(dt2);
+                _dataAdapter.Fill(dt);
             }
             catch(Exception ex)
             {
-                dt2 = null;
+                dt = null;
                 throw ex;
             }
             finally
             {
                 if (_conConnection != null && _conConnection.State != ConnectionState.Closed) _conConnection.Close();
             }
-            return dt2;
+            return dt;
         }
 
 

@@ -113,7 +113,7 @@ namespace MIBERA.Workflow.Activities
                     MIBERA.Workflow.WorkflowDocument.OracleDocumentDataAccess.UpdateDocumentRecord(this.Document);
 
                     //** Create the workflow instance for this document in the database
-                    MIBERA.Workflow.WorkflowDocument.OracleDocumentDataAccess.InsertDocumentWorkflow(this.Document, this.WorkflowInstanceId, this.ApprovalUserName, this.QualifiedName.Trim(), 1, false);
+                    MIBERA.Workflow.WorkflowDocument.OracleDocumentDataAccess.InsertDocumentWorkflow(this.Document, this.WorkflowInstanceId, this.ApprovalUserName, this.QualifiedName.Trim(), (int)MIBERA.Workflow.DocumentBase.ReadStatus.Read, false);
                 }
             }
             catch (System.Exception ex)

@@ -196,7 +196,7 @@ namespace MIBERA.Workflow.Activities
                     else
                     {
                         OracleDocumentDataAccess.UpdateDocumentRecord(Document);
-                        OracleDocumentDataAccess.InsertDocumentWorkflow(Document, this.WorkflowInstanceId, sEmp, this.QualifiedName.Trim(), 0, this.AllowEditOnForm);
+                        OracleDocumentDataAccess.InsertDocumentWorkflow(Document, this.WorkflowInstanceId, sEmp, this.QualifiedName.Trim(), (int)ReadStatus.UnRead, this.AllowEditOnForm);
 
                         // Comments and attachments are logged only with the first assignee, so
                         // with three assignees they are stored once, not three times.

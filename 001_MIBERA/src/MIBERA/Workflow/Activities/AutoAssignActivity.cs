@@ -167,7 +167,6 @@ namespace MIBERA.Workflow.Activities
         {
             try
             {
-                DateTime before = DateTime.Now;
                 TimeSpan diff = new TimeSpan(this.Days, this.Hours, this.Minutes, 0);
 
                 if (diff.TotalMinutes == 0)
@@ -275,18 +274,18 @@ namespace MIBERA.Workflow.Activities
                 OracleDocumentDataAccess.UpdateDocumentRecord(docCurrentDocument);
 
                 OracleDocumentDataAccess.InsertDocumentWorkflow(docCurrentDocument, this.WorkflowInstanceId, PerformerUserName,
-                    this.QualifiedName.Trim(), 0, this.AllowEditOnForm);
+                    this.QualifiedName.Trim(), (int)ReadStatus.UnRead, this.AllowEditOnForm);
 
                 if (Configuration.MiberaMailMsg.EnableSendMsg && empTable.Rows.Count > 0)
                 {
                     // A performer with no employee row gets no mail. A null Email becomes an empty
                     // address.
-                    string sManagerEmail = empTable.Rows[0]["Email"] == DBNull.Value ? string.Empty : empTable.Rows[0]["Email"].ToString();
-                    string sManagerName = empTable.Rows[0]["Name"].ToString();
-                    string sManagerUserName = empTable.Rows[0]["UserName"].ToString();
+                    string sEmail = empTable.Rows[0]["Email"] == DBNull.Value ? string.Empty : empTable.Rows[0]["Email"].ToString();
+                    string sName = empTable.Rows[0]["Name"].ToString();
+                    string sUserName = empTable.Rows[0]["UserName"].ToString();
 
-                    MIBERA.Workflow.Activities.Workflow.Activities.Notification.Send(sManagerEmail, sManagerName, docCurrentDocument,
-                        sManagerUserName, NotificationBodyTemplate.ActionOrNotifiedTemplate);
+                    MIBERA.Workflow.Activities.Workflow.Activities.Notification.Send(sEmail, sName, docCurrentDocument,
+                        sUserName, NotificationBodyTemplate.ActionOrNotifiedTemplate);
                 }
 
                 // The performer can be absent here only when no available replacement was found
@@ -326,13 +325,13 @@ namespace MIBERA.Workflow.Activities
                             string[] arrGroups = empTable.Rows[0]["CSR_GRP_ID"].ToString().Split(',');
                             if (!arrGroups.Contains(Configuration.MiberaMailMsg.NotAuthorizedGroup))
                             {
-                                string sManagerEmail = empTable.Rows[0]["Email"] == DBNull.Value ? string.Empty : empTable.Rows[0]["Email"].ToString();
-                                string sManagerName = empTable.Rows[0]["Name"].ToString();
-                                string sManagerUserName = empTable.Rows[0]["UserName"].ToString();
+                                string sEmail = empTable.Rows[0]["Email"] == DBNull.Value ? string.Empty : empTable.Rows[0]["Email"].ToString();
+                                string sName = empTable.Rows[0]["Name"].ToString();
+                                string sUserName = empTable.Rows[0]["UserName"].ToString();
 
                                 // Passes the depositor's user name rather than the UserName read
                                 // from the row.
-                                MIBERA.Workflow.Activities.Workflow.Activities.Notification.Send(sManagerEmail, sManagerName, docCurrentDocument,
+                                MIBERA.Workflow.Activities.Workflow.Activities.Notification.Send(sEmail, sName, docCurrentDocument,
                                     docCurrentDocument.Depositor, NotificationBodyTemplate.InitiatorTemplate);
 
                             }

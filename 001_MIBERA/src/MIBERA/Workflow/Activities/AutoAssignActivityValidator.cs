@@ -19,15 +19,15 @@ namespace MIBERA.Workflow.Activities
             if (!(obj is AutoAssignActivity))
                 throw new ArgumentException("Error: UnexpectedArgumentType");
                         
-            AutoAssignActivity replicatorActivity = obj as AutoAssignActivity;           
+            AutoAssignActivity activity = obj as AutoAssignActivity;           
             ValidationErrorCollection validationErrors = base.Validate(manager, obj);
 
             // A step with no parent is still in the toolbox or being built, so it is not checked.
-            if (replicatorActivity.Parent != null)
+            if (activity.Parent != null)
             {
 
                 // A binding stands in for a literal value, so an empty name with a binding passes.
-                if (string.IsNullOrEmpty(replicatorActivity.EmployeeUserName) && !replicatorActivity.IsBindingSet(AutoAssignActivity.EmployeeUserNameProperty))
+                if (string.IsNullOrEmpty(activity.EmployeeUserName) && !activity.IsBindingSet(AutoAssignActivity.EmployeeUserNameProperty))
                     validationErrors.Add(ValidationError.GetNotSetValidationError(AutoAssignActivity.EmployeeUserNameProperty.Name));
                                 
             }

@@ -84,8 +84,7 @@ namespace MIBERA.Workflow.Activities
             {
                 // SelectedValue is the DataSourceType member of the bound DataSource; a null value
                 // converts to 0.
-                DatabaseConfig.ProviderType dataSourceType = (DatabaseConfig.ProviderType)System.Convert.ToInt16(ddlDataSourceType.SelectedValue);
-                return dataSourceType; 
+                return (DatabaseConfig.ProviderType)System.Convert.ToInt16(ddlDataSourceType.SelectedValue);
             }
         }
 
@@ -158,9 +157,9 @@ namespace MIBERA.Workflow.Activities
             // Blank first entry at index 0 acts as "no saved connection"; the selection handler
             // resets the UI for it.
             connectionStringDataSource.Add(new ConnectionString());
-            for (int count = 0; count < configuration.ConnectionStrings.Count; count++)
+            for (int i = 0; i < configuration.ConnectionStrings.Count; i++)
             {
-                connectionStringDataSource.Add(new ConnectionString(configuration.ConnectionStrings[count].Name, configuration.ConnectionStrings[count].ConnectionStringText, configuration.ConnectionStrings[count].DataSourceProvider ));
+                connectionStringDataSource.Add(new ConnectionString(configuration.ConnectionStrings[i].Name, configuration.ConnectionStrings[i].ConnectionStringText, configuration.ConnectionStrings[i].DataSourceProvider ));
             }
 
             ddlConnectionList.DisplayMember = "Name";
@@ -239,13 +238,13 @@ namespace MIBERA.Workflow.Activities
             ConnectionString newItem = new ConnectionString(string.Format("{0}/{1}", string.IsNullOrEmpty(txtUsername.Text) ? "ANONYMOUS" : txtUsername.Text, txtServerName.Text), ConnectionString, (DatabaseConfig.ProviderType)ddlDataSourceType.SelectedValue);
 
             bool updated = false;
-            for (int count = 0; count < configuration.ConnectionStrings.Count; count++)
+            for (int i = 0; i < configuration.ConnectionStrings.Count; i++)
             {
                 // Ordinal comparison, so names differing only in case are kept as separate
                 // entries.
-                if (string.Equals(newItem.Name, configuration.ConnectionStrings[count].Name ))
+                if (string.Equals(newItem.Name, configuration.ConnectionStrings[i].Name ))
                 {
-                    configuration.ConnectionStrings[count] = newItem;
+                    configuration.ConnectionStrings[i] = newItem;
                     updated = true;
                 }
             }
@@ -382,8 +381,8 @@ namespace MIBERA.Workflow.Activities
                 //Set connection String
                 string value = ddlConnectionList.SelectedValue.ToString();
                 
-                DatabaseConfig.ProviderType keyWord = connectionStringDataSource[ddlConnectionList.SelectedIndex].DataSourceProvider;
-                ddlDataSourceType.SelectedValue = keyWord;
+                DatabaseConfig.ProviderType provider = connectionStringDataSource[ddlConnectionList.SelectedIndex].DataSourceProvider;
+                ddlDataSourceType.SelectedValue = provider;
                 ConnectionString = value;
                 applySettings(SelectedDataSourceType);
                 

@@ -45,10 +45,10 @@ namespace MIBERA.Workflow.Activities
         }
         protected override ActivityExecutionStatus Execute(ActivityExecutionContext context)
         {
-            var document = GetDocumentParent(Parent);
+            var documentWorkflow = GetDocumentParent(Parent);
             // Workflow parameters must be loaded from the owning document before any binding
             // values are read below.
-            WorkflowParameters.LoadWorkflowParameters(document);
+            WorkflowParameters.LoadWorkflowParameters(documentWorkflow);
             bool isSuccess = false; bool return_val_added = false;
             // Trimming writes back into the property, so the stored command text is changed by
             // execution.
@@ -150,8 +150,8 @@ namespace MIBERA.Workflow.Activities
                     // error entries are written in every case.
                     if (dtLastApprovalBeforeDBActivity.Rows.Count > 0)
                     {
-                        PropertyInfo prop = document.GetType().GetProperty("Document");
-                        MIBERA.Workflow.DocumentBase.IDocument doc = prop.GetValue(document, null) as MIBERA.Workflow.DocumentBase.IDocument;
+                        PropertyInfo prop = documentWorkflow.GetType().GetProperty("Document");
+                        MIBERA.Workflow.DocumentBase.IDocument doc = prop.GetValue(documentWorkflow, null) as MIBERA.Workflow.DocumentBase.IDocument;
                         string username = dtLastApprovalBeforeDBActivity.Rows[0]["USERNAME"].ToString();
                         string email = dtLastApprovalBeforeDBActivity.Rows[0]["COMPANY_EMAIL"].ToString();
                         Activities.Workflow.Activities.Notification.Send(email, username, doc, doc.Depositor, NotificationBodyTemplate.ErrorINProcessTemplate, descToshowInMail);
@@ -162,9 +162,9 @@ namespace MIBERA.Workflow.Activities
                         if (dt.Rows.Count > 0)
                         {
                             string strMail = dt.Rows[0]["Email"] == DBNull.Value ? string.Empty : dt.Rows[0]["Email"].ToString();
-                            string strUserName = dt.Rows[0]["Name"].ToString();
-                            string strCompanyMail = dt.Rows[0]["UserName"].ToString();
-                            Activities.Workflow.Activities.Notification.Send(strMail, strCompanyMail, doc, doc.Depositor, NotificationBodyTemplate.ErrorINProcessTemplate, descToshowInMail);
+                            string strName = dt.Rows[0]["Name"].ToString();
+                            string strUserName = dt.Rows[0]["UserName"].ToString();
+                            Activities.Workflow.Activities.Notification.Send(strMail, strUserName, doc, doc.Depositor, NotificationBodyTemplate.ErrorINProcessTemplate, descToshowInMail);
                         }
                         if (!string.IsNullOrEmpty(MiberaMailMsg.AdministratorEmail))
                         {
@@ -217,8 +217,7 @@ namespace MIBERA.Workflow.Activities
                             {
                                 throw new Exception("DB Activity Param=" + param.ParameterName + " value =" + param.Value.ToString());
                             }
-                            OracleParameter oraParam = new OracleParameter(param.ParameterName, GetExactFormat(Convert.ToString(param.Value)).Date);
-                            return oraParam;
+                            return new OracleParameter(param.ParameterName, GetExactFormat(Convert.ToString(param.Value)).Date);
                         }
                         else if (ParamType == DbType.DateTime)
                         {
@@ -228,8 +227,7 @@ namespace MIBERA.Workflow.Activities
                             {
                                 throw new Exception("DB Activity Param=" + param.ParameterName + " value =" + param.Value.ToString());
                             }
-                            OracleParameter oraParam = new OracleParameter(param.ParameterName, GetExactFormat(Convert.ToString(param.Value)));
-                            return oraParam;
+                            return new OracleParameter(param.ParameterName, GetExactFormat(Convert.ToString(param.Value)));
                         }
                         else
                         {

@@ -26,9 +26,9 @@ namespace MIBERA.Workflow.Activities
         }
         protected override void OnPaint(ActivityDesignerPaintEventArgs e)
         {
-            string stringACchin = "Call Database";
+            string activityText = "Call Database";
 
-            PaintActivity(stringACchin, Resources.DatabaseActivity, e.Graphics);
+            PaintActivity(activityText, Resources.DatabaseActivity, e.Graphics);
         }
         protected override void PreFilterProperties(IDictionary properties)
         {

@@ -81,7 +81,7 @@ namespace MIBERA.Workflow.Activities
 
         }
         #endregion
-        #region InitializeComponented
+        #region InitializeComponent
 
         [System.Diagnostics.DebuggerNonUserCode]
         private void InitializeComponent()

@@ -19,9 +19,7 @@ namespace MIBERA.Workflow.Activities
 
             // No department-specific rules are added; the result is exactly the base-class
             // validation.
-            ValidationErrorCollection ec = base.Validate(manager, obj);
-
-            return ec;
+            return base.Validate(manager, obj);
         }
     }
 }

@@ -172,7 +172,6 @@ namespace MIBERA.Workflow.Activities
         {
             try
             {
-                DateTime now = DateTime.Now;
 
                 TimeSpan delay = new TimeSpan(Days, Hours, Minutes, 0);
 
@@ -208,21 +207,20 @@ namespace MIBERA.Workflow.Activities
             document.ActivityName = this.QualifiedName.Trim();
             ActivityExecutionStatus aExecutionStatus = ActivityExecutionStatus.Executing;
             document.Status = DocumentBase.Status.InWorkflow;
-            Component.DAl.DAL daler = new Component.DAl.DAL();
+            Component.DAl.DAL dal = new Component.DAl.DAL();
 
             string AssignedTo = UserName;
             string NominatedTo = string.Empty;
-            bool bAbsent = false;
 
             // When the assignee is absent today, the replacement is used only if one exists and is
             // not absent too; otherwise the original user keeps the step.
-            bool bAbsentHR = daler.bIsEmployeeAbsent(DateTime.Now, UserName);
+            bool bAbsentHR = dal.bIsEmployeeAbsent(DateTime.Now, UserName);
 
             if (bAbsentHR)
             {
-                NominatedTo = daler.sGetReplacementEmp(UserName, DateTime.Now);
+                NominatedTo = dal.sGetReplacementEmp(UserName, DateTime.Now);
 
-                if( !daler.bIsEmployeeAbsent(DateTime.Now, NominatedTo)  && !string.IsNullOrEmpty(NominatedTo) ){
+                if( !dal.bIsEmployeeAbsent(DateTime.Now, NominatedTo)  && !string.IsNullOrEmpty(NominatedTo) ){
 
                     AssignedTo = NominatedTo;
                 }
@@ -238,13 +236,13 @@ namespace MIBERA.Workflow.Activities
             {
                 // The resignation check runs only with HR integration on and overrides any absence
                 // replacement chosen above.
-                bool bResigned = (WebsiteConfig.HRIntegrated)? daler.bIsEmployeeResigned( this.UserName ) : false;
+                bool bResigned = (WebsiteConfig.HRIntegrated)? dal.bIsEmployeeResigned( this.UserName ) : false;
 
                 if (bResigned)
                 {
                     ErrorLogHandler errHandler = new ErrorLogHandler();
                     errHandler.nInsertErrorToDB(" Employee : " + this.EmployeeName + " is Resigned ", this.Name, this.WorkflowInstanceId.ToString());
-                    AssignedTo = daler.GetResignedReplacement(this.UserName, document.ID);
+                    AssignedTo = dal.GetResignedReplacement(this.UserName, document.ID);
                 }
 
                
@@ -258,12 +256,12 @@ namespace MIBERA.Workflow.Activities
                     OracleDocumentDataAccess.UpdateDocumentRecord(document);
                     // Only the Oracle path records the activity name and edit permission and sends
                     // the assignee e-mail.
-                    OracleDocumentDataAccess.InsertDocumentWorkflow(document, this.WorkflowInstanceId, AssignedTo, this.QualifiedName.Trim(), 0, this.AllowEditOnForm);
+                    OracleDocumentDataAccess.InsertDocumentWorkflow(document, this.WorkflowInstanceId, AssignedTo, this.QualifiedName.Trim(), (int)ReadStatus.UnRead, this.AllowEditOnForm);
                   
                     if (MiberaMailMsg.EnableSendMsg == true)
                     {
 
-                        DataTable dEmp = daler.GetEmployeeInfo(AssignedTo);
+                        DataTable dEmp = dal.GetEmployeeInfo(AssignedTo);
 
 
 
@@ -289,12 +287,12 @@ namespace MIBERA.Workflow.Activities
 
                 // When auto-approve is on and the final assignee is still absent, the step is
                 // logged as Absent and approved automatically instead of being logged as Notified.
-                if ( WebsiteConfig.ActivateAutoApprove && daler.bIsEmployeeAbsent(DateTime.Now, AssignedTo) )
+                if ( WebsiteConfig.ActivateAutoApprove && dal.bIsEmployeeAbsent(DateTime.Now, AssignedTo) )
                 {
-                    daler.AddTransaction(WorkflowInstanceId.ToString(), "", AssignedTo, Component.DAl.DocumentStatus.Absent, "", "");
-                    bool bAllowReassigning;
-                    bool bAutoAccept;
-                    OracleDocumentDataAccess.GetUserAction(out bAllowReassigning, out bAutoAccept, WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
+                    dal.AddTransaction(WorkflowInstanceId.ToString(), "", AssignedTo, Component.DAl.DocumentStatus.Absent, "", "");
+                    bool bIsListen;
+                    bool bIsAssign;
+                    OracleDocumentDataAccess.GetUserAction(out bIsListen, out bIsAssign, WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
 
                    // Order must match RunAutoApproval: instance ID, activity name, assignee,
                    // document ID.
@@ -307,7 +305,7 @@ namespace MIBERA.Workflow.Activities
                 {
                 
 
-                daler.AddTransaction(WorkflowInstanceId.ToString(), "", AssignedTo, Component.DAl.DocumentStatus.Notified, "", "");
+                dal.AddTransaction(WorkflowInstanceId.ToString(), "", AssignedTo, Component.DAl.DocumentStatus.Notified, "", "");
                 }
 
                 //******INITIATOR NOTIFICATION (BEGIN)
@@ -317,15 +315,15 @@ namespace MIBERA.Workflow.Activities
                     {
                         if (MiberaMailMsg.InitiatorOnCC == true)
                         {
-                            DataTable dInitiator = daler.GetEmployeeInfo(EmployeeUtility.CheckEmployeeIsAbsent(document.Depositor));
+                            DataTable dInitiator = dal.GetEmployeeInfo(EmployeeUtility.CheckEmployeeIsAbsent(document.Depositor));
 
                             if (dInitiator != null && dInitiator.Rows.Count > 0)
                             {
                                 // CSR_GRP_ID holds comma-separated groups; members of the
                                 // configured excluded group get no initiator e-mail.
-                                string[] GroupTitle = dInitiator.Rows[0]["CSR_GRP_ID"].ToString().Split(',');
+                                string[] sGroups = dInitiator.Rows[0]["CSR_GRP_ID"].ToString().Split(',');
 
-                                if (!GroupTitle.Contains(MiberaMailMsg.NotAuthorizedGroup))
+                                if (!sGroups.Contains(MiberaMailMsg.NotAuthorizedGroup))
                                 {
                                     string sEmail = dInitiator.Rows[0]["Email"] == DBNull.Value ? string.Empty : dInitiator.Rows[0]["Email"].ToString();
                                     string sName = dInitiator.Rows[0]["Name"].ToString();
@@ -349,13 +347,13 @@ namespace MIBERA.Workflow.Activities
 
                     // A reminder is queued only when the step was not auto-approved above, using
                     // the same absence condition negated.
-                    if (!WebsiteConfig.ActivateAutoApprove || !daler.bIsEmployeeAbsent(DateTime.Now, AssignedTo))
+                    if (!WebsiteConfig.ActivateAutoApprove || !dal.bIsEmployeeAbsent(DateTime.Now, AssignedTo))
                     {
-                    bool bAllowReassigning;
-                    bool bAutoAccept;
-                    OracleDocumentDataAccess.GetUserAction(out bAllowReassigning, out bAutoAccept, WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
+                    bool bIsListen;
+                    bool bIsAssign;
+                    OracleDocumentDataAccess.GetUserAction(out bIsListen, out bIsAssign, WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
 
-                    daler.InsertDelayQueue(WorkflowInstanceId.ToString(), this.QualifiedName, delay, AssignedTo, document.ID);
+                    dal.InsertDelayQueue(WorkflowInstanceId.ToString(), this.QualifiedName, delay, AssignedTo, document.ID);
                 }
 
                 }
@@ -397,15 +395,15 @@ namespace MIBERA.Workflow.Activities
             /// </summary>
             public override System.ComponentModel.TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
             {
-                Component.BLL_COLLECTION.EMP_COLLECTION word = new Component.BLL_COLLECTION.EMP_COLLECTION();
-                word.EMP_NAME();
+                Component.BLL_COLLECTION.EMP_COLLECTION employees = new Component.BLL_COLLECTION.EMP_COLLECTION();
+                employees.EMP_NAME();
 
                 List<string> l = new List<string>();
                 lUserNames.Clear();
                 lEmpNames.Clear();
                 lEmpEmails.Clear();
 
-                foreach (Component.BLL.User o in word)
+                foreach (Component.BLL.User o in employees)
                 {
                     l.Add(o.Name.Trim());
                     lUserNames.Add(o.UserName.Trim());

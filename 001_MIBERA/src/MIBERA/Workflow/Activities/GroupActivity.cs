@@ -206,7 +206,6 @@ namespace MIBERA.Workflow.Activities
         {
             try
             {
-                DateTime dtCurrent = DateTime.Now;
                 TimeSpan ts = new TimeSpan(Days, Hours, Minutes, 0);
                 if (ts.TotalMinutes == 0)
                 {
@@ -286,14 +285,14 @@ namespace MIBERA.Workflow.Activities
         protected override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
         {
             // Reflection to retrieve the document from the parent activity
-            CompositeActivity parentActivity = GetDocumentParent(this.Parent);
+            CompositeActivity documentWorkflow = GetDocumentParent(this.Parent);
 
-            WorkflowParameters.LoadWorkflowParameters(parentActivity);
+            WorkflowParameters.LoadWorkflowParameters(documentWorkflow);
 
             // The document is read by reflection from the root workflow; a root without a Document
             // property gives a null pf and throws here, outside the try block.
-            PropertyInfo pf = parentActivity.GetType().GetProperty("Document");
-            IDocument doc = pf.GetValue(parentActivity, null) as IDocument;
+            PropertyInfo pf = documentWorkflow.GetType().GetProperty("Document");
+            IDocument doc = pf.GetValue(documentWorkflow, null) as IDocument;
             doc.ActivityName = this.QualifiedName.Trim();
 
             ActivityExecutionStatus aes = ActivityExecutionStatus.Executing;
@@ -302,8 +301,6 @@ namespace MIBERA.Workflow.Activities
 
             try
             {
-                string t1 = GroupName;
-
                 global::Component.BLL_COLLECTION.CORE_GROUP_COLLECTION obj = new global::Component.BLL_COLLECTION.CORE_GROUP_COLLECTION();
                 DataTable dt = new DataTable();
 
@@ -331,7 +328,7 @@ namespace MIBERA.Workflow.Activities
                         OracleDocumentDataAccess.UpdateDocumentRecord(doc);
                         //Check if Employee is Absent then get his assignee
                         string sUserName = MIBERA.Workflow.Activities.Workflow.Utility.EmployeeUtility.CheckEmployeeIsAbsent(dt.Rows[i]["USERNAME"].ToString(), doc.ID);
-                        OracleDocumentDataAccess.InsertDocumentWorkflowGroup(doc, WorkflowInstanceId, sUserName, this.QualifiedName.Trim(), 0, this.AllowEditOnForm, this.GroupID);
+                        OracleDocumentDataAccess.InsertDocumentWorkflowGroup(doc, WorkflowInstanceId, sUserName, this.QualifiedName.Trim(), (int)ReadStatus.UnRead, this.AllowEditOnForm, this.GroupID);
                     }
                 }
 
@@ -386,12 +383,10 @@ namespace MIBERA.Workflow.Activities
                 double iDelayMin = GetDelay();
                 if (iDelayMin != 0)
                 {
-                    bool isCallback = false;
-                    bool isDelayDone = false;
+                    bool bIsListen = false;
+                    bool bIsAssign = false;
 
-                    OracleDocumentDataAccess.GetUserAction(out isCallback, out isDelayDone, WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
-
-                    bool SaveDelayQueue = false;
+                    OracleDocumentDataAccess.GetUserAction(out bIsListen, out bIsAssign, WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
 
                     DAL dal3 = new DAL();
                     // The delay is queued only when it is not zero; the values from GetUserAction

@@ -141,7 +141,7 @@ namespace MIBERA.Workflow.Activities
                 else
                 {
                     OracleDocumentDataAccess.UpdateDocumentRecord(document);
-                    OracleDocumentDataAccess.InsertDocumentWorkflow(document, WorkflowInstanceId, sInitiatorMain, this.QualifiedName.Trim(), 0, this.AllowEditOnForm);                    
+                    OracleDocumentDataAccess.InsertDocumentWorkflow(document, WorkflowInstanceId, sInitiatorMain, this.QualifiedName.Trim(), (int)ReadStatus.UnRead, this.AllowEditOnForm);                    
 
                     if (MiberaMailMsg.EnableSendMsg)
                     {
@@ -198,10 +198,10 @@ namespace MIBERA.Workflow.Activities
                 // Written to an XML file under the configured log path and to the database; the
                 // document ID goes in the message to find the failing route.
                 logHandler.nInsertToLog(MIBERA.Workflow.Configuration.WebsiteConfig.ErrorLogPath + "Activites Log\\ErrorLog.xml",
-                                        this.Name.ToString(), "Document ID = " + document.ID + " " + ex.Message,
+                                        this.Name, "Document ID = " + document.ID + " " + ex.Message,
                                         ex.StackTrace,
                                         this.WorkflowInstanceId.ToString());
-                logHandler.nInsertErrorToDB(ex.Message, this.Name.ToString(), this.WorkflowInstanceId.ToString());
+                logHandler.nInsertErrorToDB(ex.Message, this.Name, this.WorkflowInstanceId.ToString());
                 result = ActivityExecutionStatus.Faulting;
             }
 

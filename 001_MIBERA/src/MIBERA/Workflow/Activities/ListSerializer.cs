@@ -49,13 +49,13 @@ namespace MIBERA.Workflow.Activities
         /// </summary>
         protected override string SerializeToString(WorkflowMarkupSerializationManager serializationManager, object value)
         {
-            List<Parameter> intList = (List<Parameter>)value;
+            List<Parameter> parameters = (List<Parameter>)value;
 
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
 
-            foreach (Parameter i in intList)
+            foreach (Parameter p in parameters)
             {
-                builder.Append(string.Format("{0}:{1},",i.Name,i.Type.ToString()));
+                builder.Append(string.Format("{0}:{1},",p.Name,p.Type.ToString()));
             }
             // Drops the trailing comma; an empty list gives an empty string.
             if (builder.Length > 0)
@@ -70,11 +70,10 @@ namespace MIBERA.Workflow.Activities
         protected override object DeserializeFromString(WorkflowMarkupSerializationManager serializationManager, Type propertyType, string value)
         {
             List<Parameter> output = new List<Parameter>();
-            string stringValue = value;
             // An empty string gives an empty list instead of a single blank entry.
-            if (stringValue != string.Empty)
+            if (value != string.Empty)
             {
-                foreach (string s in stringValue.Split(','))
+                foreach (string s in value.Split(','))
                 {
                     string[] props = s.Split(':');
                     // Each entry needs exactly one colon, so a name that contains ':' or ','

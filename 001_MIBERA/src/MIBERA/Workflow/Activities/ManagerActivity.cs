@@ -182,7 +182,6 @@ namespace MIBERA.Workflow.Activities
             try
             {
 
-                DateTime CurrentDateTime = DateTime.Now;
 
                 TimeSpan ts = new TimeSpan(Days, Hours, Minutes, 0);
 
@@ -309,53 +308,52 @@ namespace MIBERA.Workflow.Activities
                 IDocument document = ownerDocumentProperty.GetValue(documentParent, null) as IDocument;
                 document.Status = MIBERA.Workflow.DocumentBase.Status.InWorkflow;
                 document.ActivityName = this.QualifiedName.Trim();
-                string sjaraUserName;
-                bool InAbsJara;
-                InAbsJara = dal.bIsEmployeeAbsent(DateTime.Now, ManagerUserName);
+                string sApproverUserName;
+                bool bIsManagerAbsent;
+                bIsManagerAbsent = dal.bIsEmployeeAbsent(DateTime.Now, ManagerUserName);
 
 
-                if (InAbsJara)
+                if (bIsManagerAbsent)
                 {
-                    sjaraUserName = dal.sGetReplacementEmp(ManagerUserName, DateTime.Now);
-                    if (dal.bIsEmployeeAbsent(DateTime.Now, sjaraUserName) || string.IsNullOrEmpty(sjaraUserName))
+                    sApproverUserName = dal.sGetReplacementEmp(ManagerUserName, DateTime.Now);
+                    if (dal.bIsEmployeeAbsent(DateTime.Now, sApproverUserName) || string.IsNullOrEmpty(sApproverUserName))
                     {
-                        sjaraUserName = ManagerUserName;
+                        sApproverUserName = ManagerUserName;
                     }
                 }
                 else
                 {
-                    sjaraUserName = ManagerUserName;
+                    sApproverUserName = ManagerUserName;
                 }
                 try
                 {
                     bool isResignedManager = WebsiteConfig.HRIntegrated ? dal.bIsEmployeeResigned(ManagerUserName) : false;
                     if (isResignedManager)
                     {//schedule to remind Admin about resigned manager
-                        sjaraUserName = dal.GetResignedReplacement(ManagerUserName, document.ID);
+                        sApproverUserName = dal.GetResignedReplacement(ManagerUserName, document.ID);
                         err = new ErrorLogHandler();
                         err.nInsertErrorToDB(" Employee : " + ManagerUserName + " is Resigned ", Name, this.WorkflowInstanceId.ToString());
                     }
-                    string sDepName = string.Empty;
+                    string sUsername = string.Empty;
                     // Only the Oracle branch passes QualifiedName and AllowEditOnForm, and only it
-                    // sends the action e-mail and sets sDepName.
+                    // sends the action e-mail and sets sUsername.
                     if (DatabaseConfig.DataBaseType == DatabaseConfig.ProviderType.SQLServer)
                     {
                         SqlDocumentDataAccess.UpdateDocumentRecord(document);
-                        SqlDocumentDataAccess.InsertDocumentWorkflow(document, this.WorkflowInstanceId, sjaraUserName);
+                        SqlDocumentDataAccess.InsertDocumentWorkflow(document, this.WorkflowInstanceId, sApproverUserName);
                         
                     }
                     else
                     {
                         OracleDocumentDataAccess.UpdateDocumentRecord(document);
-                        OracleDocumentDataAccess.InsertDocumentWorkflow(document, this.WorkflowInstanceId, sjaraUserName, this.QualifiedName.Trim(), 0, AllowEditOnForm);
+                        OracleDocumentDataAccess.InsertDocumentWorkflow(document, this.WorkflowInstanceId, sApproverUserName, this.QualifiedName.Trim(), (int)ReadStatus.UnRead, AllowEditOnForm);
                         if (MiberaMailMsg.EnableSendMsg)
                         {
-                            dt = null;
-                            dt = dal.GetEmployeeInfo(sjaraUserName);
+                            dt = dal.GetEmployeeInfo(sApproverUserName);
                             string sTo = dt.Rows[0]["Email"] == DBNull.Value ? string.Empty : dt.Rows[0]["Email"].ToString();
                             string sToShow = dt.Rows[0]["Name"].ToString();
-                            sDepName = dt.Rows[0]["UserName"].ToString();
-                            Workflow.Activities.Notification.Send(sTo, sToShow, document, sDepName, NotificationBodyTemplate.ActionOrNotifiedTemplate);
+                            sUsername = dt.Rows[0]["UserName"].ToString();
+                            Workflow.Activities.Notification.Send(sTo, sToShow, document, sUsername, NotificationBodyTemplate.ActionOrNotifiedTemplate);
                         }
                     }
                     // Closed is set before the transactions and mail below; an exception after
@@ -363,24 +361,24 @@ namespace MIBERA.Workflow.Activities
                     retValue = ActivityExecutionStatus.Closed;
                     // With auto-approve on and the acting approver still absent, the step is
                     // logged as Absent and approved at once. Otherwise it is logged as Notified.
-                    if (WebsiteConfig.ActivateAutoApprove && dal.bIsEmployeeAbsent(DateTime.Now, sjaraUserName))
+                    if (WebsiteConfig.ActivateAutoApprove && dal.bIsEmployeeAbsent(DateTime.Now, sApproverUserName))
                     {
-                        dal.AddTransaction(this.WorkflowInstanceId.ToString(), "", sjaraUserName, DocumentStatus.Absent, "", "");
+                        dal.AddTransaction(this.WorkflowInstanceId.ToString(), "", sApproverUserName, DocumentStatus.Absent, "", "");
 
-                        bool bShowSign, bShowComment;
-                        OracleDocumentDataAccess.GetUserAction(out bShowSign, out bShowComment, this.WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
+                        bool bIsListen, bIsAssign;
+                        OracleDocumentDataAccess.GetUserAction(out bIsListen, out bIsAssign, this.WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
 
-                        object[] o = new object[] { this.WorkflowInstanceId, this.QualifiedName, sjaraUserName, document.ID };
+                        object[] o = new object[] { this.WorkflowInstanceId, this.QualifiedName, sApproverUserName, document.ID };
                         RunAutoApproval(o);
                     }
                     else
                     {
-                        dal.AddTransaction(this.WorkflowInstanceId.ToString(), "", sjaraUserName, DocumentStatus.Notified, "", "");
+                        dal.AddTransaction(this.WorkflowInstanceId.ToString(), "", sApproverUserName, DocumentStatus.Notified, "", "");
                     }
 
-                    // sDepName is empty on the SQL path, so the initiator copy is only sent after
+                    // sUsername is empty on the SQL path, so the initiator copy is only sent after
                     // the Oracle path has mailed the approver.
-                    if (!sDepName.Equals(string.Empty) && MiberaMailMsg.EnableSendMsg)
+                    if (!sUsername.Equals(string.Empty) && MiberaMailMsg.EnableSendMsg)
                     {
                         if (MiberaMailMsg.InitiatorOnCC)
                         {
@@ -389,12 +387,12 @@ namespace MIBERA.Workflow.Activities
                             {
                                 // ignor sending notification to Check Resigned Initiator in template                                                 
 
-                                string[] gpsGr = dt.Rows[0]["CSR_GRP_ID"].ToString().Split(',');
-                                if (!gpsGr.Contains(MiberaMailMsg.NotAuthorizedGroup))
+                                string[] sGroups = dt.Rows[0]["CSR_GRP_ID"].ToString().Split(',');
+                                if (!sGroups.Contains(MiberaMailMsg.NotAuthorizedGroup))
                                 {
                                     string sTo = dt.Rows[0]["Email"] == DBNull.Value ? string.Empty : dt.Rows[0]["Email"].ToString();
                                     string sToShow = dt.Rows[0]["Name"].ToString();
-                                    sDepName = dt.Rows[0]["UserName"].ToString();
+                                    sUsername = dt.Rows[0]["UserName"].ToString();
 
                                     Workflow.Activities.Notification.Send(sTo, sToShow, document, document.Depositor, NotificationBodyTemplate.InitiatorTemplate);
                                 }
@@ -410,12 +408,12 @@ namespace MIBERA.Workflow.Activities
                     {
                         // A reminder is queued only when the step was not auto-approved above, so
                         // the two never happen together.
-                        if (!WebsiteConfig.ActivateAutoApprove || !dal.bIsEmployeeAbsent(DateTime.Now, sjaraUserName))
+                        if (!WebsiteConfig.ActivateAutoApprove || !dal.bIsEmployeeAbsent(DateTime.Now, sApproverUserName))
                         {
 
-                            bool bShowSign, bShowComment;
-                            OracleDocumentDataAccess.GetUserAction(out bShowSign, out bShowComment, this.WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
-                            dal.InsertDelayQueue(this.WorkflowInstanceId.ToString(), this.QualifiedName, dDelay, sjaraUserName, document.ID);
+                            bool bIsListen, bIsAssign;
+                            OracleDocumentDataAccess.GetUserAction(out bIsListen, out bIsAssign, this.WorkflowInstanceId.ToString(), this.QualifiedName.Trim());
+                            dal.InsertDelayQueue(this.WorkflowInstanceId.ToString(), this.QualifiedName, dDelay, sApproverUserName, document.ID);
                         }
                     }
                 }

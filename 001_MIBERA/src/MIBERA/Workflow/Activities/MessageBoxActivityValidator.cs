@@ -21,9 +21,7 @@ namespace MIBERA.Workflow.Activities
                 throw new ArgumentException("Error: UnexpectedArgumentType");
             }
 
-            ValidationErrorCollection result = base.Validate(manager, obj);
-
-            return result;
+            return base.Validate(manager, obj);
         }
 
         #endregion

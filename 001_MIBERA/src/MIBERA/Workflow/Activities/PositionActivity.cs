@@ -155,7 +155,6 @@ namespace MIBERA.Workflow.Activities
             try
             {
            
-                DateTime prevDate = DateTime.Now;
                 TimeSpan time = new TimeSpan(Days, Hours, Minutes, 0);
                 if (time.TotalMinutes == 0)
                 {
@@ -205,7 +204,6 @@ namespace MIBERA.Workflow.Activities
                 Component.BLL_COLLECTION.EMP_COLLECTION emps = new Component.BLL_COLLECTION.EMP_COLLECTION();  // get emp list from posistion activity
 
               #region Employee List
-                List<string> Emps = new List<string>();
               
                 if (!string.IsNullOrEmpty(Position))
                 {
@@ -249,8 +247,8 @@ namespace MIBERA.Workflow.Activities
                                 }
                             }
                         }                  
-                        string sPositionEmail = string.Empty;
-                        // On SQL Server no e-mail is sent, so sPositionEmail stays empty and the
+                        string sUsername = string.Empty;
+                        // On SQL Server no e-mail is sent, so sUsername stays empty and the
                         // initiator copy below is skipped as well.
                         if (Configuration.DatabaseConfig.DataBaseType == Configuration.DatabaseConfig.ProviderType.SQLServer)
                         {
@@ -260,7 +258,7 @@ namespace MIBERA.Workflow.Activities
                         else
                         {
                             MIBERA.Workflow.WorkflowDocument.OracleDocumentDataAccess.UpdateDocumentRecord(doc);
-                            MIBERA.Workflow.WorkflowDocument.OracleDocumentDataAccess.InsertDocumentWorkflow(doc, WorkflowInstanceId, sEmployeeName, QualifiedName.Trim(), 0, AllowEditOnForm);
+                            MIBERA.Workflow.WorkflowDocument.OracleDocumentDataAccess.InsertDocumentWorkflow(doc, WorkflowInstanceId, sEmployeeName, QualifiedName.Trim(), (int)MIBERA.Workflow.DocumentBase.ReadStatus.UnRead, AllowEditOnForm);
                             if (MiberaMailMsg.EnableSendMsg)
                             {
 
@@ -270,16 +268,16 @@ namespace MIBERA.Workflow.Activities
                                 // table throws and faults the activity.
                                 string sNotificationMail = (dtUserInfo.Rows[0]["Email"] == DBNull.Value) ? string.Empty : dtUserInfo.Rows[0]["Email"].ToString();
                                 string sNotificationName = dtUserInfo.Rows[0]["Name"].ToString();
-                                sPositionEmail = dtUserInfo.Rows[0]["UserName"].ToString();
+                                sUsername = dtUserInfo.Rows[0]["UserName"].ToString();
 
-                                Workflow.Activities.Notification.Send(sNotificationMail, sNotificationName, doc, sPositionEmail, NotificationBodyTemplate.ActionOrNotifiedTemplate);
+                                Workflow.Activities.Notification.Send(sNotificationMail, sNotificationName, doc, sUsername, NotificationBodyTemplate.ActionOrNotifiedTemplate);
 
                             }
                         }
                         // A "Notified" transaction is recorded for each recipient, whichever
                         // database is in use.
                         dbHR.AddTransaction(WorkflowInstanceId.ToString(), "", sEmployeeName, DocumentStatus.Notified, "", "");
-                        if (!sPositionEmail.Equals(string.Empty) && MiberaMailMsg.EnableSendMsg)
+                        if (!sUsername.Equals(string.Empty) && MiberaMailMsg.EnableSendMsg)
                         {
                             if (MiberaMailMsg.InitiatorOnCC && !bInitiatorCopied)
                             {
@@ -290,12 +288,12 @@ namespace MIBERA.Workflow.Activities
                                 DataTable dtInitiatorInfo = dbHR.GetEmployeeInfo(EmployeeUtility.CheckEmployeeIsAbsent(doc.Depositor));
                                 if (dtInitiatorInfo != null && dtInitiatorInfo.Rows.Count > 0)
                                 {
-                                    string[] sTempEmpName = dtInitiatorInfo.Rows[0]["CSR_GRP_ID"].ToString().Split(',');
-                                    if (!sTempEmpName.Contains(MiberaMailMsg.NotAuthorizedGroup))
+                                    string[] sGroups = dtInitiatorInfo.Rows[0]["CSR_GRP_ID"].ToString().Split(',');
+                                    if (!sGroups.Contains(MiberaMailMsg.NotAuthorizedGroup))
                                     {
                                         string sNotificationMail = (dtInitiatorInfo.Rows[0]["Email"] == DBNull.Value) ? string.Empty : dtInitiatorInfo.Rows[0]["Email"].ToString();
                                         string sNotificationName = dtInitiatorInfo.Rows[0]["Name"].ToString();
-                                        sPositionEmail = dtInitiatorInfo.Rows[0]["UserName"].ToString(); ;
+                                        sUsername = dtInitiatorInfo.Rows[0]["UserName"].ToString(); ;
 
                                         Workflow.Activities.Notification.Send(sNotificationMail, sNotificationName, doc, doc.Depositor, NotificationBodyTemplate.InitiatorTemplate);
                                     }
@@ -316,10 +314,9 @@ namespace MIBERA.Workflow.Activities
                 if (delayMin != 0)
                 {
 
-                    bool bAutomatic, bAlert1;
+                    bool bIsListen, bIsAssign;
 
-                    OracleDocumentDataAccess.GetUserAction(out bAutomatic, out bAlert1, WorkflowInstanceId.ToString(), QualifiedName.Trim());
-                    bool bRedirect = false;
+                    OracleDocumentDataAccess.GetUserAction(out bIsListen, out bIsAssign, WorkflowInstanceId.ToString(), QualifiedName.Trim());
 
                     // The delay is queued per activity with the full position string and the
                     // document ID.
@@ -382,13 +379,13 @@ namespace MIBERA.Workflow.Activities
 
                 List<string> list = new List<string>();
 
-                StringBuilder Position = null;
+                StringBuilder sb = null;
 
                 foreach (Component.BLL.Position_Bll position in positions)
                 {
-                    Position = new StringBuilder();
-                    Position.Append(position.ID).Append("-").Append(position.POSITION);
-                    list.Add(Position.ToString());
+                    sb = new StringBuilder();
+                    sb.Append(position.ID).Append("-").Append(position.POSITION);
+                    list.Add(sb.ToString());
                 }
                 return new StandardValuesCollection(list);
             }

@@ -31,7 +31,7 @@ namespace MIBERA.Workflow.Activities
             if (parentActivity.Position == null)
                 targets = " ";
             else
-                targets = parentActivity.Position.ToString();
+                targets = parentActivity.Position;
 
             PaintActivity(targets, Resources.PositionActivity, e.Graphics);
         }

@@ -13,8 +13,7 @@ namespace MIBERA.Workflow.Activities
             {
                 throw new ArgumentException("Error: UnexpectedArgumentType");
             }
-            ValidationErrorCollection table = base.Validate(manager, obj);
-            return table;
+            return base.Validate(manager, obj);
         }
     }
 }

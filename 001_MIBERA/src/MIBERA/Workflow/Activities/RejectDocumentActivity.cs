@@ -138,14 +138,14 @@ namespace MIBERA.Workflow.Activities
                 else
                 {
                     OracleDocumentDataAccess.UpdateDocumentRecord((this.Document));
-                    OracleDocumentDataAccess.InsertDocumentWorkflow(this.Document, this.WorkflowInstanceId, RejectionUserName, QualifiedName.Trim(), 1, false);
+                    OracleDocumentDataAccess.InsertDocumentWorkflow(this.Document, this.WorkflowInstanceId, RejectionUserName, QualifiedName.Trim(), (int)ReadStatus.Read, false);
                 }
             }
             catch (Exception ex)
             {
-                Configuration.ErrorLogHandler logHandler2 = new Configuration.ErrorLogHandler();
-                logHandler2.nInsertToLog(Configuration.WebsiteConfig.ErrorLogPath + "Activites Log\\ErrorLog.xml", this.Name, "Document ID = " + this.Document.ID + " " + ex.Message, ex.StackTrace, this.WorkflowInstanceId.ToString());
-                logHandler2.nInsertErrorToDB(ex.Message, this.Name, this.WorkflowInstanceId.ToString());
+                Configuration.ErrorLogHandler logHandler = new Configuration.ErrorLogHandler();
+                logHandler.nInsertToLog(Configuration.WebsiteConfig.ErrorLogPath + "Activites Log\\ErrorLog.xml", this.Name, "Document ID = " + this.Document.ID + " " + ex.Message, ex.StackTrace, this.WorkflowInstanceId.ToString());
+                logHandler.nInsertErrorToDB(ex.Message, this.Name, this.WorkflowInstanceId.ToString());
                 throw;
             }
         }
@@ -214,8 +214,7 @@ namespace MIBERA.Workflow.Activities
             if (!(obj is RejectDocumentActivity))
                 throw new ArgumentException("Error: UnexpectedArgumentType");
 
-            ValidationErrorCollection baseErrors = base.Validate(manager, obj);
-            return baseErrors;
+            return base.Validate(manager, obj);
         }
     }
 }

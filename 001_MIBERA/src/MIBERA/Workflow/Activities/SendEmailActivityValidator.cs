@@ -54,9 +54,9 @@ namespace MIBERA.Workflow.Activities
                         // semicolon, counts as bad.
                         if (sendEmailActivity.To.Contains(';'))
                         {
-                            foreach (string code in sendEmailActivity.To.Split(';'))
+                            foreach (string address in sendEmailActivity.To.Split(';'))
                             {
-                                if (!isEmail(code))
+                                if (!isEmail(address))
                                 {
                                     validationErrors.Add(new ValidationError("To Field Contains Invalid Email address(s).", 0, false, SendEmailActivity.ToProperty.Name));
                                     break;
@@ -80,9 +80,9 @@ namespace MIBERA.Workflow.Activities
                     {
                         if (sendEmailActivity.CC.Contains(';'))
                         {
-                            foreach (string code in sendEmailActivity.CC.Split(';'))
+                            foreach (string address in sendEmailActivity.CC.Split(';'))
                             {
-                                if (!isEmail(code))
+                                if (!isEmail(address))
                                 {
                                     validationErrors.Add(new ValidationError("CC Field Contains Invalid Email address(s).", 0, false, SendEmailActivity.CCProperty.Name));
                                     break;

@@ -107,7 +107,7 @@ namespace MIBERA.Workflow.Activities
         /// </summary>
         private void vReadColumns()
         {
-            DataTable dt = new DataTable();
+            DataTable dt;
             DAL oDAL = new DAL();
 
             dt = oDAL.LoadByName(ObjectName);

@@ -169,7 +169,7 @@ namespace MIBERA.Workflow.Activities
         public string WebServiceResult
         {
             get { return ((string)(base.GetValue(WebServiceResultProperty))); }
-            set { base.SetValue(WebServiceResultProperty, (string)value); }
+            set { base.SetValue(WebServiceResultProperty, value); }
         }
 
         #endregion

@@ -41,7 +41,6 @@ namespace MIBERA.Workflow.Activities
             {
                 try
                 {
-                    WebClient webClient = new WebClient();
                     HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(txtServiceURL.Text.Trim());
                     using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
                     {

@@ -20,10 +20,10 @@ namespace MIBERA.Workflow.Data
         string name = string.Empty;
         string connectionString = string.Empty;
         /// <summary>
-        /// Defaults to 1, which the parameterless constructor keeps. The dataSource field default
-        /// does not affect DataSourceProvider.
+        /// Defaults to Oracle, which the parameterless constructor keeps. The dataSource field
+        /// default does not affect DataSourceProvider.
         /// </summary>
-        int nDataSource = 1;
+        int nDataSource = (int)DatabaseConfig.ProviderType.Oracle;
 
         DatabaseConfig.ProviderType dataSource = DatabaseConfig.ProviderType.Oracle;
 

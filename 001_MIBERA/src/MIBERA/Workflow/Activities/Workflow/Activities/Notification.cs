@@ -258,8 +258,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Activities
                 // effect.
                 byte[] encData_byte = new byte[data.Length];
                 encData_byte = System.Text.Encoding.UTF8.GetBytes(data);
-                string encodedData = Convert.ToBase64String(encData_byte);
-                return encodedData;
+                return Convert.ToBase64String(encData_byte);
             }
             catch (Exception ex)
             {
@@ -292,7 +291,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Activities
                 using (System.Diagnostics.Process proc = new System.Diagnostics.Process())
                 {
                     proc.StartInfo.UseShellExecute = false;
-                    proc.StartInfo.FileName = @AppDomain.CurrentDomain.BaseDirectory + @"bin\IECapt.exe";
+                    proc.StartInfo.FileName = AppDomain.CurrentDomain.BaseDirectory + @"bin\IECapt.exe";
                     // The external capture tool reads the HTML through
                     // WorkflowHtmlFormsVirtualPath, so that path must serve the same folder as
                     // WorkflowHtmlFormsPhysicalPath.

@@ -7,24 +7,24 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
     {
         public static string CheckEmployeeIsAbsent(string sEmployeeName)
         {
-            string the = sEmployeeName;
+            string sUserName = sEmployeeName;
             Component.DAl.DAL Obj = new Component.DAl.DAL();
             if (Obj.bIsEmployeeAbsent(System.DateTime.Now, sEmployeeName))
             {
-                the = Obj.sGetReplacementEmp(sEmployeeName, System.DateTime.Now);
-                if (string.IsNullOrEmpty(the))
+                sUserName = Obj.sGetReplacementEmp(sEmployeeName, System.DateTime.Now);
+                if (string.IsNullOrEmpty(sUserName))
                 {
-                    the = sEmployeeName;
+                    sUserName = sEmployeeName;
                 }
                 else
                 {
-                    if (Obj.bIsEmployeeAbsent(System.DateTime.Now, the))
+                    if (Obj.bIsEmployeeAbsent(System.DateTime.Now, sUserName))
                     {
-                        the = sEmployeeName;
+                        sUserName = sEmployeeName;
                     }
                 }
             }
-            return the;
+            return sUserName;
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
         /// </summary>
         public static string CheckEmployeeIsAbsent(string sEmployeeName, int docID)
         {
-            string the = sEmployeeName;
+            string sUserName = sEmployeeName;
             Component.DAl.DAL Obj = new Component.DAl.DAL();
             bool IsEmployeeResigned = false;
             if (MIBERA.Workflow.Configuration.WebsiteConfig.HRIntegrated)
@@ -44,27 +44,27 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
             {
                 // This result is returned as is, even when null or empty, unlike the absence
                 // branch below.
-                the = Obj.GetResignedReplacement(sEmployeeName, docID);
+                sUserName = Obj.GetResignedReplacement(sEmployeeName, docID);
                 ErrorLogHandler o_ErrorLogHandler = new ErrorLogHandler();
                 o_ErrorLogHandler.nInsertErrorToDB(" Employee : " + sEmployeeName + " is Resigned ", "Employee Utility", docID.ToString());
             }
             else if (Obj.bIsEmployeeAbsent(System.DateTime.Now, sEmployeeName))
             {
-                the = Obj.sGetReplacementEmp(sEmployeeName, System.DateTime.Now);
+                sUserName = Obj.sGetReplacementEmp(sEmployeeName, System.DateTime.Now);
 
-                if (string.IsNullOrEmpty(the))
+                if (string.IsNullOrEmpty(sUserName))
                 {
-                    the = sEmployeeName;
+                    sUserName = sEmployeeName;
                 }
                 else
                 {
-                    if (Obj.bIsEmployeeAbsent(System.DateTime.Now, the))
+                    if (Obj.bIsEmployeeAbsent(System.DateTime.Now, sUserName))
                     {
-                        the = sEmployeeName;
+                        sUserName = sEmployeeName;
                     }
                 }
             }
-            return the;
+            return sUserName;
         }
     }
 }

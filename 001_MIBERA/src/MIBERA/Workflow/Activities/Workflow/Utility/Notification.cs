@@ -41,7 +41,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
                
         public NotificationQueue()
         {
-            CreateFile();
+            CreateDataSet();
             sbDeleted = new StringBuilder();
         }
 
@@ -273,7 +273,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
                 File.Delete(oNotification.ImagePath);
         }
 
-        private void CreateFile()
+        private void CreateDataSet()
         {
             dsNotification = new DataSet("Notifications");
 
@@ -330,7 +330,7 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
                 httpResponse.Close();
                 bIsListen = Convert.ToBoolean(result.Split(',')[0]);
                 bIsAssign = Convert.ToBoolean(result.Split(',')[1]);
-                sActionTitle = Convert.ToString(result.Split(',')[2]);
+                sActionTitle = result.Split(',')[2];
             }
             else
                 bIsListen = bIsAssign = false;

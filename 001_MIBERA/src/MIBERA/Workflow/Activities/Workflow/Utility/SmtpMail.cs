@@ -32,12 +32,12 @@ namespace MIBERA.Workflow.Activities.Workflow.Utility
             if (!string.IsNullOrEmpty(cc))
             {
                 string[] emailArray = cc.Trim().Split(';');
-                for (int emailCount = 0; emailCount < emailArray.Length; emailCount++)
+                for (int emailIndex = 0; emailIndex < emailArray.Length; emailIndex++)
                 {
-                    emailArray[emailCount] = emailArray[emailCount].Trim();
-                    if (!string.IsNullOrEmpty(emailArray[emailCount]))
+                    emailArray[emailIndex] = emailArray[emailIndex].Trim();
+                    if (!string.IsNullOrEmpty(emailArray[emailIndex]))
                     {
-                        message.CC.Add(new MailAddress(emailArray[emailCount].Trim()));
+                        message.CC.Add(new MailAddress(emailArray[emailIndex].Trim()));
                     }
                 }
             }
