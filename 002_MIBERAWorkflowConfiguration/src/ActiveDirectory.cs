@@ -33,8 +33,8 @@ namespace MIBERA.Workflow.Configuration
                     XmlDocument document = new XmlDocument();
 
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//ActiveDirectory/Domain");
-                    sDomain = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//ActiveDirectory/Domain");
+                    sDomain = node.InnerText;
                 }
 
                 return sDomain;
@@ -55,8 +55,8 @@ namespace MIBERA.Workflow.Configuration
                     XmlDocument document = new XmlDocument();
 
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//ActiveDirectory/DomainUsername");
-                    sDomainUsername = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//ActiveDirectory/DomainUsername");
+                    sDomainUsername = node.InnerText;
                 }
 
                 return sDomainUsername;
@@ -77,8 +77,8 @@ namespace MIBERA.Workflow.Configuration
                     XmlDocument document = new XmlDocument();
 
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//ActiveDirectory/DomainPassword");
-                    sDomainPassword = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//ActiveDirectory/DomainPassword");
+                    sDomainPassword = node.InnerText;
                 }
 
                 return sDomainPassword;
@@ -99,8 +99,8 @@ namespace MIBERA.Workflow.Configuration
                     XmlDocument document = new XmlDocument();
 
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//ActiveDirectory/PositionAttribute");
-                    sPosition = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//ActiveDirectory/PositionAttribute");
+                    sPosition = node.InnerText;
                 }
 
                 return sPosition;
@@ -121,8 +121,8 @@ namespace MIBERA.Workflow.Configuration
                     XmlDocument document = new XmlDocument();
 
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//ActiveDirectory/ManagerAttribute");
-                    sManager = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//ActiveDirectory/ManagerAttribute");
+                    sManager = node.InnerText;
                 }
 
                 return sManager;
@@ -142,8 +142,8 @@ namespace MIBERA.Workflow.Configuration
                     XmlDocument document = new XmlDocument();
 
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//ActiveDirectory/ActiveDirectoryPassword");
-                    sActiveDirectoryPassword = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//ActiveDirectory/ActiveDirectoryPassword");
+                    sActiveDirectoryPassword = node.InnerText;
                 }
 
                 return sActiveDirectoryPassword;

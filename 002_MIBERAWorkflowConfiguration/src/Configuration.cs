@@ -65,12 +65,12 @@ namespace MIBERA.Workflow.Configuration
                 // Maps the entry name to the backing field name stored in the property's ChildNode
                 // attribute, again ignoring case. An unknown entry leaves stringField null and
                 // nothing is changed.
-                var prop = from p in type.GetProperties()
+                var fieldNames = from p in type.GetProperties()
                                 where Attribute.GetCustomAttribute(p, typeof(ChildNode)) != null
                                                   && ((ChildNode)Attribute.GetCustomAttribute(p, typeof(ChildNode))).tagName.ToLower().Equals(sChild.ToLower())
                                 select ((ChildNode)Attribute.GetCustomAttribute(p, typeof(ChildNode))).fieldName;
 
-                string stringField = prop.FirstOrDefault();
+                string stringField = fieldNames.FirstOrDefault();
 
 
                 if (!string.IsNullOrEmpty(stringField))
@@ -146,7 +146,7 @@ namespace MIBERA.Workflow.Configuration
         static string dateFormat = string.Empty;
 
         ///<Summary>
-        /// the path of the xml files parsed from the omol file
+        /// the path of the xml files parsed from the xoml file
         /// thses xml files will be submitted by the activities.dll to the PageBuilder.exe
         ///</Summary>
         [ChildNode("ExtractPagePath", "sExtractPagePath")]
@@ -246,7 +246,7 @@ namespace MIBERA.Workflow.Configuration
         static string sServerLocalPath = string.Empty;
 
         /// <summary>
-        /// path of the location and the name of the compiled omol file that will be edited by the designer
+        /// path of the location and the name of the compiled xoml file that will be edited by the designer
         /// </summary>
         [ChildNode("XmolFilePathandName", "sXmolFilePathandName")]
         public static string XmolFilePathandName

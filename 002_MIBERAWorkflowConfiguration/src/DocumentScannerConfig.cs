@@ -37,7 +37,7 @@ namespace MIBERA.Workflow.Configuration
             {
                 // Not synchronized, so two first readers may both load the file. Both then store
                 // the same text.
-                if (string.IsNullOrEmpty(uploadServiceURL) != false)
+                if (string.IsNullOrEmpty(uploadServiceURL))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     // Loads the entire settings file to read this one value. The path comes from
@@ -54,7 +54,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(scannerLocation) != false)
+                if (string.IsNullOrEmpty(scannerLocation))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -74,7 +74,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(faxServiceURL) != false)
+                if (string.IsNullOrEmpty(faxServiceURL))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -94,7 +94,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(inwardVirtualFilePath) != false)
+                if (string.IsNullOrEmpty(inwardVirtualFilePath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -113,7 +113,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(inwardFilePath) != false)
+                if (string.IsNullOrEmpty(inwardFilePath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -132,7 +132,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(outwardVirtualFilePath) != false)
+                if (string.IsNullOrEmpty(outwardVirtualFilePath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -151,7 +151,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(outwardFilePath) != false)
+                if (string.IsNullOrEmpty(outwardFilePath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);

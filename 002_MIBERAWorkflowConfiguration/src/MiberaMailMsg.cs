@@ -70,8 +70,8 @@ namespace MIBERA.Workflow.Configuration
             {
                 XmlDocument document = new XmlDocument();
                 document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/SplitMailBody");
-                splitMailBody = Convert.ToBoolean(node2.InnerText);
+                XmlNode node = document.SelectSingleNode("//MiberaMailMsg/SplitMailBody");
+                splitMailBody = Convert.ToBoolean(node.InnerText);
                 return splitMailBody;
             }
         }
@@ -87,8 +87,8 @@ namespace MIBERA.Workflow.Configuration
             {
                 XmlDocument document = new XmlDocument();
                 document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/EmailPassword");
-                emailPassword = node2.InnerText;
+                XmlNode node = document.SelectSingleNode("//MiberaMailMsg/EmailPassword");
+                emailPassword = node.InnerText;
                 return emailPassword;
             }
         }
@@ -104,8 +104,8 @@ namespace MIBERA.Workflow.Configuration
             {
                 XmlDocument document = new XmlDocument();
                 document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/EnableSsl");
-                enableSsl = Convert.ToBoolean(node2.InnerText);
+                XmlNode node = document.SelectSingleNode("//MiberaMailMsg/EnableSsl");
+                enableSsl = Convert.ToBoolean(node.InnerText);
                 return enableSsl;
             }
         }
@@ -122,8 +122,8 @@ namespace MIBERA.Workflow.Configuration
             {
                 XmlDocument document = new XmlDocument();
                 document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/Host");
-                host = node2.InnerText;
+                XmlNode node = document.SelectSingleNode("//MiberaMailMsg/Host");
+                host = node.InnerText;
                 return host;
             }
         }
@@ -138,8 +138,8 @@ namespace MIBERA.Workflow.Configuration
             {
                 XmlDocument document = new XmlDocument();
                 document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/IsExchange");
-                isExchange = Convert.ToBoolean(node2.InnerText);
+                XmlNode node = document.SelectSingleNode("//MiberaMailMsg/IsExchange");
+                isExchange = Convert.ToBoolean(node.InnerText);
                 return isExchange;
             }
         }
@@ -158,8 +158,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/SMTPServerIP");
-                    _SMTPServerIP = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/SMTPServerIP");
+                    _SMTPServerIP = node.InnerText;
                 }
 
                 return _SMTPServerIP;
@@ -181,8 +181,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/SMTPPort");
-                    _SMTPPort = Convert.ToInt32(node2.InnerText);
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/SMTPPort");
+                    _SMTPPort = Convert.ToInt32(node.InnerText);
                 }
 
                 return _SMTPPort;
@@ -202,8 +202,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/SubjectTemplate");
-                    subjectTemplate = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/SubjectTemplate");
+                    subjectTemplate = node.InnerText;
                 }
 
                 return subjectTemplate;
@@ -223,8 +223,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/ErrorSubjectTemplate");
-                    errorSubjectTemplate = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/ErrorSubjectTemplate");
+                    errorSubjectTemplate = node.InnerText;
                 }
 
                 return errorSubjectTemplate;
@@ -244,8 +244,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/InitiatorBodyTemplate");
-                    initiatorBodyTemplate = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/InitiatorBodyTemplate");
+                    initiatorBodyTemplate = node.InnerText;
                 }
 
                 return initiatorBodyTemplate;
@@ -265,8 +265,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/SubmitBodyTemplate");
-                    submitBodyTemplate = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/SubmitBodyTemplate");
+                    submitBodyTemplate = node.InnerText;
                 }
 
                 return submitBodyTemplate;
@@ -286,8 +286,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/ActionBodyTemplate");
-                    actionBodyTemplate = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/ActionBodyTemplate");
+                    actionBodyTemplate = node.InnerText;
                 }
 
                 return actionBodyTemplate;
@@ -307,8 +307,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/AssignBodyTemplate");
-                    assignBodyTemplate = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/AssignBodyTemplate");
+                    assignBodyTemplate = node.InnerText;
                 }
 
                 return assignBodyTemplate;
@@ -328,8 +328,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/NotifyBodyTemplate");
-                    notifyBodyTemplate = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/NotifyBodyTemplate");
+                    notifyBodyTemplate = node.InnerText;
                 }
 
                 return notifyBodyTemplate;
@@ -349,8 +349,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/ErrorBodyTemplate");
-                    errorBodyTemplate = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/ErrorBodyTemplate");
+                    errorBodyTemplate = node.InnerText;
                 }
 
                 return errorBodyTemplate;
@@ -370,8 +370,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/TargetPageURL");
-                    targetPageURL = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/TargetPageURL");
+                    targetPageURL = node.InnerText;
                 }
 
                 return targetPageURL;
@@ -390,8 +390,8 @@ namespace MIBERA.Workflow.Configuration
             {
                 XmlDocument document = new XmlDocument();
                 document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/EnableSendMsg");
-                enableSendMsg = Convert.ToBoolean(node2.InnerText);
+                XmlNode node = document.SelectSingleNode("//MiberaMailMsg/EnableSendMsg");
+                enableSendMsg = Convert.ToBoolean(node.InnerText);
 
                 return enableSendMsg;
             }
@@ -410,8 +410,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/SystemSenderEmailAdderss");
-                    systemSenderEmailAdderss = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/SystemSenderEmailAdderss");
+                    systemSenderEmailAdderss = node.InnerText;
                 }
 
                 return systemSenderEmailAdderss;
@@ -431,8 +431,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/DummyPageVPath");
-                    dummyPageVPath = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/DummyPageVPath");
+                    dummyPageVPath = node.InnerText;
                 }
 
                 return dummyPageVPath;
@@ -452,8 +452,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/DummyPageVPathExternal");
-                    dummyPageVPathExternal = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/DummyPageVPathExternal");
+                    dummyPageVPathExternal = node.InnerText;
                 }
 
                 return dummyPageVPathExternal;
@@ -473,8 +473,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/ApprovePath");
-                    approvePath = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/ApprovePath");
+                    approvePath = node.InnerText;
                 }
 
                 return approvePath;
@@ -494,8 +494,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/RejectPath");
-                    rejectPath = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/RejectPath");
+                    rejectPath = node.InnerText;
                 }
 
                 return rejectPath;
@@ -515,8 +515,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/AssignPath");
-                    assignPath = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/AssignPath");
+                    assignPath = node.InnerText;
                 }
 
                 return assignPath;
@@ -536,8 +536,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/NotificationQueue");
-                    notificationQueue = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/NotificationQueue");
+                    notificationQueue = node.InnerText;
                 }
 
                 return notificationQueue;
@@ -558,8 +558,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/InitiatorOnCC");
-                    initiatorOnCC = new bool?(Convert.ToBoolean(node2.InnerText));
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/InitiatorOnCC");
+                    initiatorOnCC = Convert.ToBoolean(node.InnerText);
                 }
 
                 // Value is safe here because the branch above always assigns when the field is
@@ -580,8 +580,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/NotAuthorizedGroup");
-                    notAuthorizedGroup = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/NotAuthorizedGroup");
+                    notAuthorizedGroup = node.InnerText;
                 }
 
                 return notAuthorizedGroup;
@@ -601,8 +601,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/ShowProcessStages");
-                    showProcessStages = new bool?(Convert.ToBoolean(node2.InnerText));
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/ShowProcessStages");
+                    showProcessStages = Convert.ToBoolean(node.InnerText);
                 }
                 return showProcessStages.Value;
             }
@@ -621,8 +621,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/CompanyName");
-                    companyName = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/CompanyName");
+                    companyName = node.InnerText;
                 }
 
                 return companyName;
@@ -642,8 +642,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/AdministratorEmail");
-                    administratorEmail = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/AdministratorEmail");
+                    administratorEmail = node.InnerText;
                 }
 
                 return administratorEmail;
@@ -663,8 +663,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/AdminUsername");
-                    adminUsername = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/AdminUsername");
+                    adminUsername = node.InnerText;
                 }
 
                 return adminUsername;
@@ -684,8 +684,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/PanelEmailNotificationcolor");
-                    panelEmailNotificationcolor = node2.InnerText;
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/PanelEmailNotificationcolor");
+                    panelEmailNotificationcolor = node.InnerText;
                 }
 
                 return panelEmailNotificationcolor;
@@ -705,8 +705,8 @@ namespace MIBERA.Workflow.Configuration
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
-                    XmlNode node2 = document.SelectSingleNode("//MiberaMailMsg/ServiceLog");
-                    serviceLog = Convert.ToBoolean(node2.InnerText);
+                    XmlNode node = document.SelectSingleNode("//MiberaMailMsg/ServiceLog");
+                    serviceLog = Convert.ToBoolean(node.InnerText);
                 }
 
                 return serviceLog;

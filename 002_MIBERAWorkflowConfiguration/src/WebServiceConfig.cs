@@ -64,7 +64,7 @@ namespace MIBERA.Workflow.Configuration
                 Configuration.Change("MiberaWebService","ServiceIdle", value.ToString());
                 // Saving writes to the same path it loaded from; a concurrent writer between the
                 // load and the save would have its change overwritten.
-                doc.Save(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"].ToString());
+                doc.Save(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
             }
         }
 

@@ -130,9 +130,8 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                // "!= false" is the same as testing for true, so this branch runs while the cache
-                // is null or empty.
-                if (string.IsNullOrEmpty(sProcessMultiApproval) != false)
+                // This branch runs while the cache is null or empty.
+                if (string.IsNullOrEmpty(sProcessMultiApproval))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -207,7 +206,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(errorLogPath) != false)
+                if (string.IsNullOrEmpty(errorLogPath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -226,7 +225,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sAttachmentPath) != false)
+                if (string.IsNullOrEmpty(sAttachmentPath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -246,7 +245,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sAttachmentVirtualPath) != false)
+                if (string.IsNullOrEmpty(sAttachmentVirtualPath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -266,7 +265,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sStampsPath) != false)
+                if (string.IsNullOrEmpty(sStampsPath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -282,7 +281,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sStampsVirtualPath) != false)
+                if (string.IsNullOrEmpty(sStampsVirtualPath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -301,7 +300,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sSignaturesPath) != false)
+                if (string.IsNullOrEmpty(sSignaturesPath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -317,7 +316,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sSignaturesVirtualPath) != false)
+                if (string.IsNullOrEmpty(sSignaturesVirtualPath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -336,7 +335,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sRuntimePath) != false)
+                if (string.IsNullOrEmpty(sRuntimePath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -352,7 +351,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sRuntimeVirtualPath) != false)
+                if (string.IsNullOrEmpty(sRuntimeVirtualPath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -368,7 +367,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sEmployeePhotoVirtualPath) != false)
+                if (string.IsNullOrEmpty(sEmployeePhotoVirtualPath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -384,7 +383,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sEmployeePhotoPath) != false)
+                if (string.IsNullOrEmpty(sEmployeePhotoPath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -404,7 +403,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(submitWorkflowUrl) != false)
+                if (string.IsNullOrEmpty(submitWorkflowUrl))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -436,7 +435,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sWorkflowHtmlFormsVirtualPath) != false)
+                if (string.IsNullOrEmpty(sWorkflowHtmlFormsVirtualPath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -451,7 +450,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sWorkflowHtmlFormsPhysicalPath) != false)
+                if (string.IsNullOrEmpty(sWorkflowHtmlFormsPhysicalPath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -466,7 +465,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sHtmlGenerationServicePath) != false)
+                if (string.IsNullOrEmpty(sHtmlGenerationServicePath))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -561,7 +560,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sEncryptPassword) != false)
+                if (string.IsNullOrEmpty(sEncryptPassword))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -711,7 +710,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sInternalURL) != false)
+                if (string.IsNullOrEmpty(sInternalURL))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
@@ -730,7 +729,7 @@ namespace MIBERA.Workflow.Configuration
         {
             get
             {
-                if (string.IsNullOrEmpty(sExternalURL) != false)
+                if (string.IsNullOrEmpty(sExternalURL))
                 {
                     XmlDocument xdConfig = new XmlDocument();
                     xdConfig.Load(ConfigurationManager.AppSettings["MiberaWorkflowConfiguration"]);
