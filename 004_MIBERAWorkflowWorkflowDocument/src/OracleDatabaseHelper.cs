@@ -23,20 +23,20 @@ namespace MIBERA.Workflow.WorkflowDocument
         public static DataTable ExecuteQuery(string storedProcedureName, ArrayList parameters)
         {
             OracleConnection con = new OracleConnection(ConnectionString);
-            OracleDataAdapter a = new OracleDataAdapter();
-            a.SelectCommand = new OracleCommand(storedProcedureName, con);
+            OracleDataAdapter adapter = new OracleDataAdapter();
+            adapter.SelectCommand = new OracleCommand(storedProcedureName, con);
 
             // Each OracleParameter can belong to only one command, so the same parameter objects
             // cannot be passed to a second call.
             foreach (OracleParameter o in parameters)
             {
-                a.SelectCommand.Parameters.Add(o);
+                adapter.SelectCommand.Parameters.Add(o);
             }
 
-            a.SelectCommand.CommandType = CommandType.StoredProcedure;
+            adapter.SelectCommand.CommandType = CommandType.StoredProcedure;
             DataSet ds = new DataSet();
             // The result is stored under the fixed name "tableData" so it can be looked up below.
-            a.Fill(ds, "tableData");
+            adapter.Fill(ds, "tableData");
 
             if (con.State != ConnectionState.Closed)
             {
@@ -60,7 +60,7 @@ namespace MIBERA.Workflow.WorkflowDocument
                 cmd.Parameters.Add(o);
             }
 
-            Object o1 = null;
+            Object result = null;
             try
             {
                 if (con.State != ConnectionState.Open)
@@ -68,7 +68,7 @@ namespace MIBERA.Workflow.WorkflowDocument
                     con.Open();
                 }
 
-                o1 = cmd.ExecuteScalar();
+                result = cmd.ExecuteScalar();
             }
             catch (Exception ex)
             {
@@ -82,7 +82,7 @@ namespace MIBERA.Workflow.WorkflowDocument
                 cmd.Dispose();
             }
 
-            return o1;
+            return result;
         }
 
         #region Parameter Helpers

@@ -54,11 +54,7 @@ namespace MIBERA.Workflow.WorkflowDocument
             _Params.Add(OracleDatabaseHelper.CreateRefCursorParameter("P_REF_CUR"));
 
 
-            DataTable _Documents = OracleDatabaseHelper.ExecuteQuery("Pkg_DMS.DBP_CHECK_DOCUMENT_APPROVAL", _Params);
-
-
-
-            return _Documents;
+            return OracleDatabaseHelper.ExecuteQuery("Pkg_DMS.DBP_CHECK_DOCUMENT_APPROVAL", _Params);
         }
 
         public static System.Data.DataTable getUserGroup(string sUsername)
@@ -68,11 +64,7 @@ namespace MIBERA.Workflow.WorkflowDocument
             _Params.Add(OracleDatabaseHelper.CreateRefCursorParameter("P_REF_CUR"));
 
 
-            DataTable _Documents = OracleDatabaseHelper.ExecuteQuery("Pkg_DMS.DBP_getUserGroup", _Params);
-
-
-
-            return _Documents;
+            return OracleDatabaseHelper.ExecuteQuery("Pkg_DMS.DBP_getUserGroup", _Params);
         }
         #endregion
 
@@ -284,9 +276,9 @@ namespace MIBERA.Workflow.WorkflowDocument
             // parameters as the overload above.
             if (nTransactionID > 0)
             {
-                OracleParameter _NullValue = new OracleParameter("P_GROUP_ID", OracleType.Number);
-                _NullValue.Value = DBNull.Value;
-                _Params.Add(_NullValue);
+                OracleParameter _GroupIdParam = new OracleParameter("P_GROUP_ID", OracleType.Number);
+                _GroupIdParam.Value = DBNull.Value;
+                _Params.Add(_GroupIdParam);
                 //INSERT THE TRANSACTTON ID
                 _Params.Add(OracleDatabaseHelper.CreateIntParameter("P_USER_TRANSACTION_ID", nTransactionID));
             }
@@ -384,8 +376,7 @@ namespace MIBERA.Workflow.WorkflowDocument
                 // the procedure applies no lower bound.
                 if (dtiFromDate.Value != new DateTime(1900, 1, 1))
                 {
-                    DateTime _DateFrom = dtiFromDate.Value;
-                    _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_DATE_FROM", _DateFrom));
+                    _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_DATE_FROM", dtiFromDate.Value));
                 }
             }
 
@@ -394,8 +385,7 @@ namespace MIBERA.Workflow.WorkflowDocument
                 // The same 1900-01-01 marker means no upper bound.
                 if (dtiToDate.Value != new DateTime(1900, 1, 1))
                 {
-                    DateTime _DateTo = dtiToDate.Value;
-                    _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_DATE_TO", _DateTo));
+                    _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_DATE_TO", dtiToDate.Value));
                 }
             }
             if (menuId != null)
@@ -551,10 +541,7 @@ namespace MIBERA.Workflow.WorkflowDocument
 
         public static int Get_WF_UNread_Task_Count(DataTable menuForms, string userName, DateTime? dtiFromDate, DateTime? dtiToDate, string menuId)
         {
-            String _ProcedureText = string.Empty;
-
-
-            _ProcedureText = "WORKFLOW_DOCUMENT_PKG.Get_WF_UNread_Task_Count";
+            String _ProcedureText = "WORKFLOW_DOCUMENT_PKG.Get_WF_UNread_Task_Count";
 
 
             ArrayList _Params = new ArrayList();
@@ -563,8 +550,7 @@ namespace MIBERA.Workflow.WorkflowDocument
             {
                 if (dtiFromDate.Value != new DateTime(1900, 1, 1))
                 {
-                    DateTime _DateFrom = dtiFromDate.Value;
-                    _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_DATE_FROM", _DateFrom));
+                    _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_DATE_FROM", dtiFromDate.Value));
                 }
             }
 
@@ -572,8 +558,7 @@ namespace MIBERA.Workflow.WorkflowDocument
             {
                 if (dtiToDate.Value != new DateTime(1900, 1, 1))
                 {
-                    DateTime _DateTo = dtiToDate.Value;
-                    _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_DATE_TO", _DateTo));
+                    _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_DATE_TO", dtiToDate.Value));
                 }
             }
             if (menuId != null)
@@ -672,8 +657,7 @@ namespace MIBERA.Workflow.WorkflowDocument
             {
                 if (dtiFromDate.Value != new DateTime(1900, 1, 1))
                 {
-                    DateTime _DateFrom = dtiFromDate.Value;
-                    _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_DATE_FROM", _DateFrom));
+                    _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_DATE_FROM", dtiFromDate.Value));
                 }
             }
 
@@ -681,8 +665,7 @@ namespace MIBERA.Workflow.WorkflowDocument
             {
                 if (dtiToDate.Value != new DateTime(1900, 1, 1))
                 {
-                    DateTime _DateTo = dtiToDate.Value;
-                    _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_DATE_TO", _DateTo));
+                    _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_DATE_TO", dtiToDate.Value));
                 }
             }
             _Params.Add(OracleDatabaseHelper.CreateRefCursorParameter("p_ref_cur"));
@@ -773,14 +756,12 @@ namespace MIBERA.Workflow.WorkflowDocument
             DocumentListBase _DocumentList = new Documents();
             DataTable _Documents = null;
             _Params.Add(OracleDatabaseHelper.CreateStringParameter("P_UserName", userName));
-            bool _IsValid = false;
             // The 1900-01-01 marker means no start date, and the parameter is left out.
             if (dtFrom != new DateTime(1900, 1, 1)
             )
             {
                 _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_FROMDATE", dtFrom));
             }
-            _IsValid = false;
             // The same marker on the end date leaves out the upper bound.
             if (dtTo != new DateTime(1900, 1, 1)
                )
@@ -815,13 +796,11 @@ namespace MIBERA.Workflow.WorkflowDocument
             // P_IsSent = 1 is the only difference from the finished-documents query, and the
             // procedure uses it to return sent tasks instead.
             _Params.Add(OracleDatabaseHelper.CreateIntParameter("P_IsSent", 1));
-            bool _IsValid = false;
             if (dtFrom != new DateTime(1900, 1, 1)
             )
             {
                 _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_FROMDATE", dtFrom));
             }
-            _IsValid = false;
             if (dtTo != new DateTime(1900, 1, 1)
                )
             {
@@ -911,12 +890,12 @@ namespace MIBERA.Workflow.WorkflowDocument
             _Params.Add(OracleDatabaseHelper.CreateStringParameter("P_WORKFLOW_ID", sWorkflowID));
             _Params.Add(OracleDatabaseHelper.CreateIntParameter("P_TRANSACTION_ID1", TransactionID1));
             // The activity names are bound as NCLOBs rather than as plain strings.
-            OracleParameter aa = new OracleParameter("P_CurrentActivityQualifiedName", OracleType.NClob);
-            aa.Value = sCurrentActivityQualifiedName;
-            _Params.Add(aa);
-            OracleParameter bb = new OracleParameter("P_ApproveActivityQualifiedName", OracleType.NClob);
-            bb.Value = sApproveActivityQualifiedName;
-            _Params.Add(bb);
+            OracleParameter _CurrentActivityParam = new OracleParameter("P_CurrentActivityQualifiedName", OracleType.NClob);
+            _CurrentActivityParam.Value = sCurrentActivityQualifiedName;
+            _Params.Add(_CurrentActivityParam);
+            OracleParameter _ApproveActivityParam = new OracleParameter("P_ApproveActivityQualifiedName", OracleType.NClob);
+            _ApproveActivityParam.Value = sApproveActivityQualifiedName;
+            _Params.Add(_ApproveActivityParam);
             _Params.Add(OracleDatabaseHelper.CreateIntParameter("P_ACTION_TRANSACTION_ID", nActionTransactionID));
             OracleDatabaseHelper.ExecuteScaler(_ProcedureText, _Params);
         }
@@ -1015,12 +994,12 @@ namespace MIBERA.Workflow.WorkflowDocument
             _Params.Add(OracleDatabaseHelper.CreateStringParameter("P_DOCUMENT_WORKFLOW_ID", sDOCUMENT_WORKFLOW_ID ));
             // The out parameter starts at 1, and the procedure's value is converted with 1 meaning
             // terminable.
-            OracleParameter _InitiatorParam = OracleDatabaseHelper.CreateIntOutParameter("P_IS_TERMINABLE", 1);
-            _Params.Add(_InitiatorParam);
+            OracleParameter _IsTerminableParam = OracleDatabaseHelper.CreateIntOutParameter("P_IS_TERMINABLE", 1);
+            _Params.Add(_IsTerminableParam);
 
             OracleDatabaseHelper.ExecuteScaler(_ProcedureText, _Params);
 
-            return Convert.ToBoolean(_InitiatorParam.Value);
+            return Convert.ToBoolean(_IsTerminableParam.Value);
         }
 
 
@@ -1067,7 +1046,6 @@ namespace MIBERA.Workflow.WorkflowDocument
 
         public static void InsertDocumentControls(int nDocumentID, string sControlID, string sControlValue, int nControlType)
         {
-            String sReturnValue = (String)sControlValue;
             String sDocControlsID = "";
             using (OracleConnection _Connection = new OracleConnection(DatabaseConfig.WorkflowDBConnectionString))
             {
@@ -1097,7 +1075,7 @@ namespace MIBERA.Workflow.WorkflowDocument
                         parameter2.OracleType = OracleType.Clob;
                         // An empty or null value is sent as a database NULL rather than an empty
                         // string.
-                        parameter2.Value = (String.IsNullOrEmpty(sReturnValue)) ? DBNull.Value : (object)sReturnValue;
+                        parameter2.Value = (String.IsNullOrEmpty(sControlValue)) ? DBNull.Value : (object)sControlValue;
 
                         _Command.Parameters.Add(parameter2);
                     }
@@ -1106,7 +1084,7 @@ namespace MIBERA.Workflow.WorkflowDocument
                         // Drop-down and multi-value values longer than 15000 characters are not
                         // stored in the main row. The literal "extend" is stored there as a
                         // marker, and the real text goes into extension rows afterwards.
-                        if (sReturnValue != null && sReturnValue.Length > 15000)
+                        if (sControlValue != null && sControlValue.Length > 15000)
                         {
                             parameter2 = new OracleParameter();
                             parameter2.ParameterName = "P_CONTROL_VALUE";
@@ -1119,7 +1097,7 @@ namespace MIBERA.Workflow.WorkflowDocument
                             parameter2 = new OracleParameter();
                             parameter2.ParameterName = "P_CONTROL_VALUE";
                             parameter2.OracleType = OracleType.Clob;
-                            parameter2.Value = (String.IsNullOrEmpty(sReturnValue)) ? DBNull.Value : (object)sReturnValue;
+                            parameter2.Value = (String.IsNullOrEmpty(sControlValue)) ? DBNull.Value : (object)sControlValue;
 
                             _Command.Parameters.Add(parameter2);
                         }
@@ -1149,7 +1127,7 @@ namespace MIBERA.Workflow.WorkflowDocument
             // This step must run after the main insert, because the extension rows need the
             // P_DOC_CTRL_ID that the insert returns. The length test must match the one that chose
             // the "extend" marker above, or the marker would be stored with no pieces behind it.
-            if ((nControlType == (int)ControlType.DropDownList || nControlType == (int)ControlType.CheckBoxList) && sReturnValue != null && sReturnValue.Length > 15000)
+            if ((nControlType == (int)ControlType.DropDownList || nControlType == (int)ControlType.CheckBoxList) && sControlValue != null && sControlValue.Length > 15000)
             {
                 InsertDocumentControlsExtender(nDocumentID, sControlID, sControlValue, nControlType, Convert.ToInt32(sDocControlsID));
             }
@@ -1157,8 +1135,6 @@ namespace MIBERA.Workflow.WorkflowDocument
 
         public static void InsertDocumentControlsExtender(int nDocumentID, string sControlID, string sControlValue, int nControlType, int nDocControlsID)
         {
-            int nStringLength = sControlValue.Length;
-
             List<String> sArray = new List<String>();
             // The value is cut into 15000-character pieces, and the last piece takes whatever
             // remains. For example, 40000 characters gives 40000 / 15000 = 2 pieces: characters
@@ -1347,24 +1323,23 @@ namespace MIBERA.Workflow.WorkflowDocument
             // The configuration flag is sent as 1 or 0.
             _Params.Add(OracleDatabaseHelper.CreateIntParameter("P_HR_INTEGRATED", Convert.ToInt32(WebsiteConfig.HRIntegrated)));
             // Search criteria go as a CLOB, so their length is not limited to a VARCHAR.
-            OracleParameter aa = new OracleParameter("P_SEARCH_CRITERIA", OracleType.Clob);
-            aa.Value = sSearchCriteria;
-            aa.OracleType = OracleType.Clob;
-            _Params.Add(aa);
+            OracleParameter _SearchCriteriaParam = new OracleParameter("P_SEARCH_CRITERIA", OracleType.Clob);
+            _SearchCriteriaParam.Value = sSearchCriteria;
+            _SearchCriteriaParam.OracleType = OracleType.Clob;
+            _Params.Add(_SearchCriteriaParam);
             _Params.Add(OracleDatabaseHelper.CreateRefCursorParameter("P_REF_CUR"));
-            DataTable _Documents = OracleDatabaseHelper.ExecuteQuery("WORKFLOW_DOCUMENT_PKG.SP_GFT_DOCUMENTS_BY_CONTENT", _Params);
-            return _Documents;
+            return OracleDatabaseHelper.ExecuteQuery("WORKFLOW_DOCUMENT_PKG.SP_GFT_DOCUMENTS_BY_CONTENT", _Params);
         }
 
         public static DataTable GetAllDocumentsByKeywords(string sUserName, String sFormName, string sKeywords, string sSubMenuForms)
         {
             ArrayList _Params = new ArrayList();
-            OracleParameter aa = new OracleParameter("P_FORM_NAME", OracleType.VarChar);
-            aa.Value = sFormName;
-            _Params.Add(aa);
-            OracleParameter bb = new OracleParameter("P_USERNAME", OracleType.VarChar);
-            bb.Value = sUserName;
-            _Params.Add(bb);
+            OracleParameter _FormNameParam = new OracleParameter("P_FORM_NAME", OracleType.VarChar);
+            _FormNameParam.Value = sFormName;
+            _Params.Add(_FormNameParam);
+            OracleParameter _UserNameParam = new OracleParameter("P_USERNAME", OracleType.VarChar);
+            _UserNameParam.Value = sUserName;
+            _Params.Add(_UserNameParam);
             OracleParameter parameter1 = new OracleParameter();
             parameter1.ParameterName = "P_SEARCH_CRITERIA";
             parameter1.Value = sKeywords;
@@ -1375,12 +1350,11 @@ namespace MIBERA.Workflow.WorkflowDocument
             parameter2.Value = Convert.ToInt32(WebsiteConfig.HRIntegrated);
             parameter2.OracleType = OracleType.Number;
             _Params.Add(parameter2);
-            OracleParameter cc = new OracleParameter("P_SUB_MENU_FORMS", OracleType.VarChar);
-            cc.Value = sSubMenuForms;
-            _Params.Add(cc);
+            OracleParameter _SubMenuFormsParam = new OracleParameter("P_SUB_MENU_FORMS", OracleType.VarChar);
+            _SubMenuFormsParam.Value = sSubMenuForms;
+            _Params.Add(_SubMenuFormsParam);
             _Params.Add(OracleDatabaseHelper.CreateRefCursorParameter("P_REF_CUR"));
-            DataTable _Documents = OracleDatabaseHelper.ExecuteQuery("WORKFLOW_DOCUMENT_PKG.SP_Get_Documents_By_Keywords", _Params);
-            return _Documents;
+            return OracleDatabaseHelper.ExecuteQuery("WORKFLOW_DOCUMENT_PKG.SP_Get_Documents_By_Keywords", _Params);
         }
 
         public static string sGetFormByHTML(string sFormHTML)
@@ -1395,7 +1369,6 @@ namespace MIBERA.Workflow.WorkflowDocument
 
             _Params.Add(OracleDatabaseHelper.CreateStringParameter("P_FORMHTML", sFormHTML));
             _Params.Add(OracleDatabaseHelper.CreateRefCursorParameter("P_REF_CUR"));
-            DataTable _Documents = new DataTable();
             try
             {
                 DataTable _dt = OracleDatabaseHelper.ExecuteQuery(_ProcedureText, _Params);
@@ -1404,8 +1377,6 @@ namespace MIBERA.Workflow.WorkflowDocument
             }
             catch (Exception ex)
             {
-
-                _Documents = null;
                 return string.Empty;
             }
         }
@@ -1423,7 +1394,6 @@ namespace MIBERA.Workflow.WorkflowDocument
 
             _Params.Add(OracleDatabaseHelper.CreateStringParameter("P_FORMHTML", sFormHTML));
             _Params.Add(OracleDatabaseHelper.CreateRefCursorParameter("P_REF_CUR"));
-            DataTable _Documents = new DataTable();
             try
             {
                 DataTable _dt = OracleDatabaseHelper.ExecuteQuery(_ProcedureText, _Params);
@@ -1432,8 +1402,6 @@ namespace MIBERA.Workflow.WorkflowDocument
             }
             catch (Exception ex)
             {
-
-                _Documents = null;
                 return -1;
             }
 
@@ -1462,26 +1430,21 @@ namespace MIBERA.Workflow.WorkflowDocument
         public static DataTable GET_ACTION_DOCUMENT_INFO(int nTransID)
         {
             ArrayList _Params = new ArrayList();
-            OracleParameter aa = new OracleParameter("P_TRANS_ID", OracleType.Number);
-            aa.Value = nTransID;
-            _Params.Add(aa);
+            OracleParameter _TransIdParam = new OracleParameter("P_TRANS_ID", OracleType.Number);
+            _TransIdParam.Value = nTransID;
+            _Params.Add(_TransIdParam);
             _Params.Add(OracleDatabaseHelper.CreateRefCursorParameter("P_REF_CUR"));
-            DataTable _Documents = OracleDatabaseHelper.ExecuteQuery("WORKFLOW_DOCUMENT_PKG.GET_ACTION_DOCUMENT_INFO", _Params);
-            return _Documents;
+            return OracleDatabaseHelper.ExecuteQuery("WORKFLOW_DOCUMENT_PKG.GET_ACTION_DOCUMENT_INFO", _Params);
         }
         public static int nGetWorkflowInitiator(int nDocID)
         {
-            String _ProcedureText = string.Empty;
-
-
-            _ProcedureText = "WORKFLOW_DOCUMENT_PKG.GET_WORKFLOW_INITIATOR";
+            String _ProcedureText = "WORKFLOW_DOCUMENT_PKG.GET_WORKFLOW_INITIATOR";
 
 
             ArrayList _Params = new ArrayList();
             _Params.Add(OracleDatabaseHelper.CreateIntParameter("P_DocID", nDocID));
             _Params.Add(OracleDatabaseHelper.CreateRefCursorParameter("P_REF_CUR"));
-            DataTable _Documents = new DataTable();
-            _Documents = OracleDatabaseHelper.ExecuteQuery(_ProcedureText, _Params);
+            DataTable _Documents = OracleDatabaseHelper.ExecuteQuery(_ProcedureText, _Params);
             // This returns the number of initiator rows for the document, not an id.
             return _Documents.Rows.Count;
         }
@@ -1490,24 +1453,18 @@ namespace MIBERA.Workflow.WorkflowDocument
         public static DataTable GetMenuFormsCount(string sDocumentApproval, DateTime sFromDate, DateTime sToDate)
         {
             ArrayList _Params = new ArrayList();
-            OracleParameter aa = new OracleParameter("P_DOCUMENT_APPROVAL", OracleType.VarChar);
-            aa.Value = sDocumentApproval;
-            _Params.Add(aa);
+            OracleParameter _DocumentApprovalParam = new OracleParameter("P_DOCUMENT_APPROVAL", OracleType.VarChar);
+            _DocumentApprovalParam.Value = sDocumentApproval;
+            _Params.Add(_DocumentApprovalParam);
 
-            bool _IsValid = false;
-            DateTime _DateFilter;
-            _DateFilter = sFromDate;
             // Both dates are always sent here. The 1900-01-01 marker has no special meaning in
             // this method.
-            _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_FROM_DATE", _DateFilter));
-            _IsValid = false;
-            _DateFilter = sToDate;
-            _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_TO_DATE", _DateFilter));
+            _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_FROM_DATE", sFromDate));
+            _Params.Add(OracleDatabaseHelper.CreateDateTimeParameter("P_TO_DATE", sToDate));
 
 
             _Params.Add(OracleDatabaseHelper.CreateRefCursorParameter("P_REF_CUR"));
-            DataTable _Documents = OracleDatabaseHelper.ExecuteQuery("DBPKG_USERSIDE.DBP_GET_FORMS_MENU_COUNT", _Params);
-            return _Documents;
+            return OracleDatabaseHelper.ExecuteQuery("DBPKG_USERSIDE.DBP_GET_FORMS_MENU_COUNT", _Params);
         }
 
         public static int Get_TaskHasTransaction(int nDocumentID,string sRepUserName)
@@ -1592,8 +1549,7 @@ namespace MIBERA.Workflow.WorkflowDocument
             _Params.Add(OracleDatabaseHelper.CreateIntParameter("P_DOC_ID", nDocumentID));
             _Params.Add(OracleDatabaseHelper.CreateStringParameter("P_ACTIVITY_QUALIFIED_NAME", sActivityName));
             _Params.Add(OracleDatabaseHelper.CreateRefCursorParameter("P_REF_CUR"));
-            DataTable _Documents = OracleDatabaseHelper.ExecuteQuery("Pkg_DMS.DBP_GET_ALL_ASSIGNED_USERS", _Params);
-            return _Documents;
+            return OracleDatabaseHelper.ExecuteQuery("Pkg_DMS.DBP_GET_ALL_ASSIGNED_USERS", _Params);
         }
     }
 }

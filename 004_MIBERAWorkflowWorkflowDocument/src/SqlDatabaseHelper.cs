@@ -91,30 +91,30 @@ namespace MIBERA.Workflow.WorkflowDocument
         /// </summary>
         public static SqlParameter CreateIntParameter(string name, int value)
         {
-            SqlParameter paramIntParentID = new SqlParameter(name, SqlDbType.Int);
-            paramIntParentID.Value = value;
-            return paramIntParentID;
+            SqlParameter parameter = new SqlParameter(name, SqlDbType.Int);
+            parameter.Value = value;
+            return parameter;
         }
         /// <summary>
         /// NVarChar with no size set takes its size from the value; a null value is sent as is.
         /// </summary>
         public static SqlParameter CreateStringParameter(string name, string value)
         {
-            SqlParameter paramStringParent = new SqlParameter(name, SqlDbType.NVarChar);
-            paramStringParent.Value = value;
-            return paramStringParent;
+            SqlParameter parameter = new SqlParameter(name, SqlDbType.NVarChar);
+            parameter.Value = value;
+            return parameter;
         }
         public static SqlParameter CreateDateTimeParameter(string name, DateTime value)
         {
-            SqlParameter paramStringParent = new SqlParameter(name, SqlDbType.DateTime);
-            paramStringParent.Value = value;
-            return paramStringParent;
+            SqlParameter parameter = new SqlParameter(name, SqlDbType.DateTime);
+            parameter.Value = value;
+            return parameter;
         }
         public static SqlParameter CreateUniqueIdentifierParameter(string name, Guid value)
         {
-            SqlParameter paramStringParent = new SqlParameter(name, SqlDbType.UniqueIdentifier);
-            paramStringParent.Value = value;
-            return paramStringParent;
+            SqlParameter parameter = new SqlParameter(name, SqlDbType.UniqueIdentifier);
+            parameter.Value = value;
+            return parameter;
         }
     }
 }

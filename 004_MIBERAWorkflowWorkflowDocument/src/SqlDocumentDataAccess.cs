@@ -170,8 +170,7 @@ namespace MIBERA.Workflow.WorkflowDocument
             //---------- to_date filter ---------
             if (dtiFromDate.HasValue && dtiToDate.HasValue)
             {
-                List<DocumentBase.IDocument> filteredDoc = null;
-                filteredDoc = docList.FindAll(doc =>
+                List<DocumentBase.IDocument> filteredDoc = docList.FindAll(doc =>
                 {
                     DateTime createdDate = doc.CreatedDate;
                                         
@@ -185,13 +184,11 @@ namespace MIBERA.Workflow.WorkflowDocument
                 // The list is refilled in place because filtering returns a separate list.
                 docList.Clear();
                 docList.AddRange(filteredDoc);
-                filteredDoc = null;
             }
             //-------- url check filter -----
             if (menuForms != null)
             {
-                List<DocumentBase.IDocument> filteredDoc = new List<DocumentBase.IDocument>();
-                    filteredDoc = docList.FindAll(doc =>
+                List<DocumentBase.IDocument> filteredDoc = docList.FindAll(doc =>
                     {
                         return isFormUrlInMenu(menuForms, doc.Description);
                     });

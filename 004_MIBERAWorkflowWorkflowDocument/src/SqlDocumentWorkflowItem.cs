@@ -76,9 +76,9 @@ namespace MIBERA.Workflow.WorkflowDocument
         /// </summary>
         private void LoadWorkflow()
         {
-            SqlDocumentWorkflowItem childItem= SqlDocumentDataAccess.GetWorkflowItem(this.Document.ID);
-            if (!isStatusSet) _status= childItem._status;
-            if (!isWorkflowIDSet) _workflowID = childItem._workflowID;
+            SqlDocumentWorkflowItem loadedItem= SqlDocumentDataAccess.GetWorkflowItem(this.Document.ID);
+            if (!isStatusSet) _status= loadedItem._status;
+            if (!isWorkflowIDSet) _workflowID = loadedItem._workflowID;
             isLoaded = true;
         }
 

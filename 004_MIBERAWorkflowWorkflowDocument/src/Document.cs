@@ -303,7 +303,7 @@ namespace MIBERA.Workflow.WorkflowDocument
         }
 
         /// <summary>
-        /// Example: id 5 with title "Leave" in draft gives "5, Leave, InDraft".
+        /// Example: id 5 with title "Leave" still open gives "5, Leave, Open".
         /// </summary>
         public override string ToString()
         {
