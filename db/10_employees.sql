@@ -1,6 +1,6 @@
 -- Stand-in for the Oracle workflow database's employee side (PostgreSQL 15): the tables and the package
 -- procedures PKG_Employees, PKG_Employees_core, dbpkg_wfl_objects and DBPKG_USERSIDE's notification queue
--- (DBP_WRITE_NOTIFICATION, DBP_WRITE_NOTIFICATION_WAITING, DBP_GET_NOTIFICATIONS) that the 001 data layer
+-- (DBP_WRITE_NOTIFICATION, DBP_WRITE_NOTIFICATION_WAITING, DBP_GET_NOTIFICATIONS) that the activity library
 -- calls through ODP.NET. An Oracle package is a schema; arguments are in the callers' order (ODP.NET binds
 -- by position); every OUT is `INOUT ... DEFAULT NULL` (see the header of stubs/Oracle/Common.cs).
 -- User names are stored as given and compared with upper() on both sides.

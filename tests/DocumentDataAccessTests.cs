@@ -9,7 +9,7 @@ using ODA = MIBERA.Workflow.WorkflowDocument.OracleDocumentDataAccess;
 
 namespace MIBERA.Tests
 {
-    /// <summary>The document data access (004) and the database log (002) against the workflow database.</summary>
+    /// <summary>The document data access and the database log against the workflow database.</summary>
     public class DocumentDataAccessTests
     {
         static readonly DateTime NoDate = new DateTime(1900, 1, 1);
